@@ -453,6 +453,7 @@ public class PointSystem : MonoBehaviour
         if (other.tag == "Good")
         {
             blueOnground++;
+            score += pointPerObject;
 
             other.tag = "Consumed";
         }
@@ -475,6 +476,7 @@ public class PointSystem : MonoBehaviour
         if (other.tag == "Consumed")
         {
             blueOnground--;
+            score -= pointPerObject;
 
             other.tag = "Good";
         }
@@ -650,7 +652,7 @@ public class PointSystem : MonoBehaviour
     /// </summary>
     public void ShowGameUI()
     {
-        if(GameManager.instance.currentTheme != GameManager.Themes.Factory)
+        if(GameManager.instance.currentTheme != GameManager.Theme.Factory)
         {
             if (metadataPanel)
             {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using src;
 
 public class UndoSystem_Baro : UndoSystem
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using src;
 
 public class UndoSystem_Bombs : UndoSystem
 {

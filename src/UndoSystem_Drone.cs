@@ -1,5 +1,4 @@
 using UnityEngine;
-using src;
 
 /// <summary>
 /// Drone snapshot covers attachment, battery, done, drag, gravity and the first child Canvas.

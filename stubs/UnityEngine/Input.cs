@@ -1,0 +1,144 @@
+// Stand-in for the Unity engine (UnityEngine): Input fed by the host, KeyCode, Event for OnGUI. Not the real engine.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        // Set by the host at any time; latched at the start of each frame.
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        static readonly HashSet<string> buttons = new HashSet<string>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static HashSet<KeyCode> keysNow = new HashSet<KeyCode>(), keysBefore = new HashSet<KeyCode>();
+        static HashSet<string> buttonsNow = new HashSet<string>(), buttonsBefore = new HashSet<string>();
+        static Dictionary<string, float> axesNow = new Dictionary<string, float>(), axesBefore = new Dictionary<string, float>();
+        static Vector3 lastMouse;
+        static bool mouseMoved;
+
+        /// <summary>Host-settable, in pixels from the bottom left.</summary>
+        public static Vector3 mousePosition { get; set; }
+
+        /// <summary>Host side. Joystick1ButtonN and JoystickButtonN are one key.</summary>
+        public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(Norm(key)); else keys.Remove(Norm(key)); }
+        public static void SetButton(string name, bool down) { if (down) buttons.Add(name); else buttons.Remove(name); }
+        public static void SetAxis(string name, float value) => axes[name] = value;
+        public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
+
+        internal static void Advance()
+        {
+            keysBefore = keysNow; keysNow = new HashSet<KeyCode>(keys);
+            buttonsBefore = buttonsNow; buttonsNow = new HashSet<string>(buttons);
+            axesBefore = axesNow; axesNow = new Dictionary<string, float>(axes);
+            mouseMoved = mousePosition != lastMouse;
+            lastMouse = mousePosition;
+        }
+
+        internal static void Reset()
+        {
+            keys.Clear(); buttons.Clear(); axes.Clear();
+            keysNow.Clear(); keysBefore.Clear(); buttonsNow.Clear(); buttonsBefore.Clear(); axesNow.Clear(); axesBefore.Clear();
+            mousePosition = lastMouse = Vector3.zero;
+        }
+
+        static KeyCode Norm(KeyCode k) =>
+            k >= KeyCode.Joystick1Button0 && k <= KeyCode.Joystick1Button19 ? KeyCode.JoystickButton0 + (k - KeyCode.Joystick1Button0) : k;
+        static KeyCode Parse(string name)
+        {
+            var s = name.Replace(" ", "").ToLowerInvariant();
+            if (s.Length == 1 && char.IsDigit(s[0])) return KeyCode.Alpha0 + (s[0] - '0');
+            if (s == "enter") return KeyCode.Return;
+            if (s == "up" || s == "down" || s == "left" || s == "right") s += "arrow";
+            if (Enum.TryParse(s, true, out KeyCode k)) return k;
+            throw new ArgumentException("Input Key named: " + name + " is unknown");
+        }
+
+        public static bool GetKey(KeyCode key) => keysNow.Contains(Norm(key));
+        public static bool GetKeyDown(KeyCode key) => keysNow.Contains(Norm(key)) && !keysBefore.Contains(Norm(key));
+        public static bool GetKeyUp(KeyCode key) => !keysNow.Contains(Norm(key)) && keysBefore.Contains(Norm(key));
+        public static bool GetKey(string name) => GetKey(Parse(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
+        public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
+
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        // A button is held when set, or when an axis of that name is off zero (as a key-driven axis would be).
+        static bool Held(HashSet<string> b, Dictionary<string, float> a, string name) =>
+            b.Contains(name) || a.TryGetValue(name, out var v) && v != 0;
+        public static bool GetButton(string name) => Held(buttonsNow, axesNow, name);
+        public static bool GetButtonDown(string name) => Held(buttonsNow, axesNow, name) && !Held(buttonsBefore, axesBefore, name);
+        public static bool GetButtonUp(string name) => !Held(buttonsNow, axesNow, name) && Held(buttonsBefore, axesBefore, name);
+
+        public static float GetAxis(string name) => axesNow.TryGetValue(name, out var v) ? v : 0;
+        public static float GetAxisRaw(string name) => GetAxis(name);
+
+        public static bool anyKey => keysNow.Count > 0 || buttonsNow.Count > 0;
+        public static bool anyKeyDown => keysNow.Any(k => !keysBefore.Contains(k)) || buttonsNow.Any(b => !buttonsBefore.Contains(b));
+
+        static bool Keyboard(KeyCode k) => k != KeyCode.None && k < KeyCode.Mouse0;
+
+        // The one GUI event of this frame: a mouse press or release, else a key press or release, else a move, else Repaint.
+        internal static Event MakeEvent()
+        {
+            var e = new Event
+            {
+                type = EventType.Repaint,
+                mousePosition = new Vector2(mousePosition.x, Screen.height - mousePosition.y),
+                shift = GetKey(KeyCode.LeftShift) || GetKey(KeyCode.RightShift),
+                control = GetKey(KeyCode.LeftControl) || GetKey(KeyCode.RightControl),
+                alt = GetKey(KeyCode.LeftAlt) || GetKey(KeyCode.RightAlt),
+            };
+            for (int b = 0; b < 3 && e.type == EventType.Repaint; b++)
+            {
+                if (GetMouseButtonDown(b)) { e.type = EventType.MouseDown; e.button = b; }
+                else if (GetMouseButtonUp(b)) { e.type = EventType.MouseUp; e.button = b; }
+            }
+            if (e.type != EventType.Repaint) return e;
+            var down = keysNow.Where(k => Keyboard(k) && !keysBefore.Contains(k)).ToList();
+            var up = keysBefore.Where(k => Keyboard(k) && !keysNow.Contains(k)).ToList();
+            if (down.Count > 0) { e.type = EventType.KeyDown; e.keyCode = down[0]; }
+            else if (up.Count > 0) { e.type = EventType.KeyUp; e.keyCode = up[0]; }
+            else if (mouseMoved) e.type = GetMouseButton(0) ? EventType.MouseDrag : EventType.MouseMove;
+            return e;
+        }
+    }
+
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
+
+    public class Event
+    {
+        /// <summary>Set only while OnGUI runs.</summary>
+        public static Event current { get; set; }
+        public EventType type;
+        public KeyCode keyCode;
+        public int button;
+        public Vector2 mousePosition;
+        public bool shift, control, alt;
+        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
+        public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag;
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9, KeypadEnter = 271,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5,
+        JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11,
+        JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15, JoystickButton16, JoystickButton17,
+        JoystickButton18, JoystickButton19,
+        Joystick1Button0 = 350, Joystick1Button1, Joystick1Button2, Joystick1Button3, Joystick1Button4, Joystick1Button5,
+        Joystick1Button6, Joystick1Button7, Joystick1Button8, Joystick1Button9, Joystick1Button10, Joystick1Button11,
+        Joystick1Button12, Joystick1Button13, Joystick1Button14, Joystick1Button15, Joystick1Button16, Joystick1Button17,
+        Joystick1Button18, Joystick1Button19,
+    }
+}

@@ -1,0 +1,214 @@
+// Stand-in for the Unity engine (UnityEngine): Time, Debug, PlayerPrefs, Resources, Application, Screen, settings, attributes, JsonUtility. Not the real engine.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static double now, unscaledNow, fixedNow, levelStart;
+        internal static float frameDelta = 0.02f;
+        internal static bool inFixed;
+
+        public static float time => (float)(inFixed ? fixedNow : now);
+        public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
+        public static float smoothDeltaTime => frameDelta;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime => (float)fixedNow;
+        public static float timeScale { get; set; } = 1;
+        public static float unscaledDeltaTime { get; internal set; } = 0.02f;
+        public static float unscaledTime => (float)unscaledNow;
+        public static float realtimeSinceStartup => (float)unscaledNow;
+        public static float timeSinceLevelLoad => (float)(now - levelStart);
+        public static int frameCount { get; internal set; }
+
+        internal static void Reset()
+        {
+            now = unscaledNow = fixedNow = levelStart = 0;
+            frameDelta = unscaledDeltaTime = fixedDeltaTime = 0.02f;
+            timeScale = 1;
+            frameCount = 0;
+            inFixed = false;
+        }
+    }
+
+    public static class Debug
+    {
+        static void Write(string kind, object message)
+        {
+            Host.Logs.Add(kind + ": " + message);
+            if (Host.Verbose) Console.Error.WriteLine(kind + ": " + message);
+        }
+        public static void Log(object message) => Write("Log", message);
+        public static void Log(object message, Object context) => Write("Log", message);
+        public static void LogWarning(object message) => Write("Warning", message);
+        public static void LogWarning(object message, Object context) => Write("Warning", message);
+        public static void LogError(object message) => Write("Error", message);
+        public static void LogError(object message, Object context) => Write("Error", message);
+        // Exceptions are always printed (one line, or in full when Host.Verbose).
+        public static void LogException(Exception exception)
+        {
+            Host.Exceptions.Add(exception);
+            Host.Logs.Add("Exception: " + exception);
+            var at = exception.StackTrace?.Split('\n')[0].Trim();
+            Console.Error.WriteLine(Host.Verbose ? exception.ToString() : exception.GetType().Name + ": " + exception.Message + " " + at);
+        }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
+    }
+
+    // Kept in memory only.
+    public static class PlayerPrefs
+    {
+        static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
+        public static bool HasKey(string key) => prefs.ContainsKey(key);
+        public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static void SetInt(string key, int value) => prefs[key] = value;
+        public static void SetFloat(string key, float value) => prefs[key] = value;
+        public static void SetString(string key, string value) => prefs[key] = value;
+        public static void DeleteKey(string key) => prefs.Remove(key);
+        public static void DeleteAll() => prefs.Clear();
+        public static void Save() { }
+    }
+
+    public static class Resources
+    {
+        internal static readonly Dictionary<string, Object> registry = new Dictionary<string, Object>();
+        /// <summary>Host side: makes an asset loadable by its path.</summary>
+        public static void Register(string path, Object asset) => registry[path] = asset;
+        public static Object Load(string path) => registry.TryGetValue(path, out var o) ? o : null;
+        public static Object Load(string path, Type type)
+        {
+            var o = Load(path);
+            if (o is GameObject g && typeof(Component).IsAssignableFrom(type)) return g.GetComponent(type);
+            return type.IsInstanceOfType(o) ? o : null;
+        }
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+    }
+
+    public static class Application
+    {
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string dataPath => AppContext.BaseDirectory;
+        /// <summary>Host-settable; a folder under the system temp folder by default.</summary>
+        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "standin-persistent-data");
+        public static string version { get; set; } = "1.0";
+        public static bool isPlaying => true;
+        public static int targetFrameRate { get; set; } = -1;
+        public static void Quit() => Host.QuitRequested = true;
+        public static void OpenURL(string url) => Host.OpenedURLs.Add(url);
+    }
+
+    public struct Resolution
+    {
+        public int width, height, refreshRate;
+        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; }
+        public static int height { get; set; }
+        public static bool fullScreen { get; set; }
+        /// <summary>Host-settable.</summary>
+        public static Resolution[] resolutions { get; set; }
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreen = fullscreen;
+        }
+        static Screen() => Reset();
+        internal static void Reset()
+        {
+            width = 1920;
+            height = 1080;
+            fullScreen = true;
+            resolutions = new[] { R(1280, 720), R(1600, 900), R(1920, 1080) };
+        }
+        static Resolution R(int w, int h) => new Resolution { width = w, height = h, refreshRate = 60 };
+    }
+
+    public static class QualitySettings
+    {
+        static int level = 5;
+        public static string[] names { get; set; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+        public static int vSyncCount { get; set; } = 1;
+        public static int GetQualityLevel() => level;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Math.Clamp(index, 0, names.Length - 1);
+        internal static void Reset() { level = 5; vSyncCount = 1; }
+    }
+
+    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+
+    public static class RenderSettings
+    {
+        public static bool fog;
+        public static Color fogColor;
+        public static float fogDensity;
+        public static FogMode fogMode;
+        public static Color ambientLight;
+        public static UnityEngine.Rendering.AmbientMode ambientMode;
+        static RenderSettings() => Reset();
+        internal static void Reset()
+        {
+            fog = false;
+            fogColor = new Color(0.5f, 0.5f, 0.5f, 1);
+            fogDensity = 0.01f;
+            fogMode = FogMode.ExponentialSquared;
+            ambientLight = new Color(0.2f, 0.2f, 0.2f, 1);
+            ambientMode = default;
+        }
+    }
+
+    public enum CursorLockMode { None, Locked, Confined }
+
+    public static class Cursor
+    {
+        public static bool visible = true;
+        public static CursorLockMode lockState;
+    }
+
+    public static class JsonUtility
+    {
+        static readonly JsonSerializerOptions plain = new JsonSerializerOptions { IncludeFields = true };
+        static readonly JsonSerializerOptions pretty = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, plain);
+        public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, plain);
+        public static string ToJson(object obj, bool prettyPrint = false) =>
+            obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : plain);
+    }
+
+    // Attributes the scripts carry; they only mark members.
+    public sealed class SerializeField : Attribute { }
+    public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TextAreaAttribute : Attribute
+    {
+        public readonly int minLines = 3, maxLines = 3;
+        public TextAreaAttribute() { }
+        public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
+    }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
+    // Honoured by AddComponent: the named components are added first when missing.
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+    }
+}
