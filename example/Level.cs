@@ -48,7 +48,7 @@ public static class Level
         SceneManager.Register(2, "Level", BuildLevel);
         SceneManager.Register(3, "Buffer", BuildBuffer);
         SceneManager.Register(4, "Level 2", BuildLevel);
-        SceneManager.Register(9, "Tutorial_MediumBomb", BuildTutorial);
+        foreach (T t in Tools.Keys) SceneManager.Register(10 + (int)t, Tools[t].tutorialSceneToLoad, BuildTutorial);
     }
 
     // ---- helpers ----
@@ -101,7 +101,7 @@ public static class Level
     static GameObject Button(string name, GameObject parent, UnityAction action)
     {
         GameObject g = Go(name, parent, typeof(RectTransform), typeof(Image), typeof(Button));
-        g.Get<Button>().onClick.AddListener(action);
+        if (action != null) g.Get<Button>().onClick.AddListener(action);
         return g;
     }
 
@@ -320,8 +320,8 @@ public static class Level
         GameObject win = Go("Winning Canvas", null, typeof(Canvas), typeof(CanvasGroup));
         Go("Title", Go("Winning Panel", win, typeof(Animator)), typeof(Text));
         GameObject meta = Go("Panel MetaData", win, typeof(Animator));
-        Button("Retry button", win, () => SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex));
-        Button("Reset Button", win, () => SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex));
+        Button("Retry button", win, null);
+        Button("Reset Button", win, null);
         Button("Undo Button", win, () => UndoManager.instance.UndoAction());
         Button("Continue_Button", win, () => GameManager.instance.LoadNextLevel());
 

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-static class Program
+public static class Program
 {
     static string lastScene, lastScore, lastTitle, lastWarning;
 
@@ -22,6 +22,11 @@ static class Program
 
     static int Main(string[] args)
     {
+        if (args.Length > 0 && !File.Exists(args[0]))
+        {
+            Console.WriteLine("no such file: " + args[0]);
+            return 2;
+        }
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         Level.Register();
         Host.LoadFirstScene(2);
@@ -38,14 +43,15 @@ static class Program
         return 0;
     }
 
-    static void Run(string line)
+    public static void Run(string line)
     {
         line = line.Trim();
         if (line.Length == 0 || line.StartsWith("#")) return;
         Console.WriteLine("> " + line);
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string rest = line.Substring(w[0].Length).Trim();
-        switch (w[0].ToLowerInvariant())
+        w[0] = w[0].ToLowerInvariant();
+        switch (w[0])
         {
             case "select":
                 if (!Enum.TryParse(rest, true, out Tool.ToolTypes type)) { Console.WriteLine("unknown tool: " + rest); return; }
