@@ -26,21 +26,20 @@ public class SelectToolsWithController : MonoBehaviour
     }
 
     /// <summary>
-    /// Acts only when the selection changes to a button of another tool, so a ToolsButton that
-    /// follows GameManager.selectedTool changes nothing here.
+    /// Acts when the selection changes to a tool button while the game UI is shown and no placed
+    /// tool is clicked (a clicked tool's ToolsButton follows GameManager.selectedTool).
     /// </summary>
     void Update()
     {
-        GameObject selected = EventSystem.current.currentSelectedGameObject;
-        if (selected && selected != lastSelected)
+        if (GameManager.instance.isAllUIVisible && !GameManager.instance.clicked)
         {
-            ToolsButton button = selected.GetComponentInChildren<ToolsButton>();
-            if (button && button.toolAsset != GameManager.instance.selectedTool)
+            GameObject selected = EventSystem.current.currentSelectedGameObject;
+            if (selected && selected != lastSelected && selected.GetComponentInChildren<ToolsButton>())
             {
-                GameManager.instance.selectedTool = button.toolAsset;
+                GameManager.instance.selectedTool = selected.GetComponentInChildren<ToolsButton>().toolAsset;
                 GameManager.instance.placing = true;
             }
+            lastSelected = selected;
         }
-        lastSelected = selected;
     }
 }
