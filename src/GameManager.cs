@@ -119,7 +119,8 @@ public class GameManager : MonoBehaviour
                     currentClickedObj.GetComponentInChildren<ToolBase>().Spawn(null, hit.collider.gameObject, hit.point, rotation);
                 }
             }
-            else if (placing && selectedTool && Stock(selectedTool.type) > 0)
+            // A click on a placed tool selects or deselects it (OnMouseDown, before Update): it places nothing.
+            else if (placing && selectedTool && Stock(selectedTool.type) > 0 && !hit.collider.GetComponentInParent<ToolBase>())
             {
                 selectedTool.prefab.GetComponentInChildren<ToolBase>().Spawn(selectedTool.prefab, hit.collider.gameObject, hit.point, rotation);
                 if (selectedTool.type == Tool.ToolTypes.Beacon)
