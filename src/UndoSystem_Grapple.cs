@@ -65,7 +65,7 @@ public class UndoSystem_Grapple : UndoSystem
                 hook.position = hookPos;
                 transform.rotation = baseRot;
                 hook.rotation = hookrot;
-                GetComponent<SpringJoint>().minDistance = minDistance;
+                if (GetComponent<SpringJoint>()) GetComponent<SpringJoint>().minDistance = minDistance;
                 StartCoroutine(WaitPhysics());
             }
             else
@@ -81,7 +81,7 @@ public class UndoSystem_Grapple : UndoSystem
             hook.position = hookPos;
             transform.rotation = baseRot;
             hook.rotation = hookrot;
-            GetComponent<SpringJoint>().minDistance = minDistance;
+            if (GetComponent<SpringJoint>()) GetComponent<SpringJoint>().minDistance = minDistance;
             StartCoroutine(WaitPhysics());
 
             GetComponent<GrappleBase>().enabled = true;
@@ -91,8 +91,9 @@ public class UndoSystem_Grapple : UndoSystem
     }
 
     /// <summary>
-    /// Joints are added only after the next physics step, once the positions are restored. Both
-    /// saved partners must still exist here.
+    /// Joints are added only after the next physics step, once the positions are restored. The
+    /// base's saved partner must still exist here; a half-placed grapple has no spring and no hook
+    /// partner yet.
     /// </summary>
     IEnumerator WaitPhysics()
     {
@@ -103,7 +104,7 @@ public class UndoSystem_Grapple : UndoSystem
         GetComponent<BoxCollider>().enabled = true;
 
         joint1 = hook.gameObject.AddComponent<FixedJoint>();
-        joint1.connectedBody = hookConnectedRB.GetComponent<Rigidbody>();
+        joint1.connectedBody = hookConnectedRB ? hookConnectedRB.GetComponent<Rigidbody>() : null;
         hook.GetComponent<Rigidbody>().isKinematic = false;
     }
 

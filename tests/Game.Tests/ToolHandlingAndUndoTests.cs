@@ -232,4 +232,38 @@ public class ToolHandlingAndUndoTests
         Assert.Equal(Away, a.transform.position);
         Assert.Empty(Host.Exceptions);
     }
+
+    [Fact]
+    public void UndoRebuildsGrappleSupportPoleAndBalloonJointsAfterAPhysicsStep()
+    {
+        Load("grapple", "supportPole", "hotAirBalloon");
+        Host.Build(() => { var c = new GameObject("Crate"); c.AddComponent<BoxCollider>(); c.AddComponent<Rigidbody>().isKinematic = true; c.transform.position = new Vector3(0, 2.5f, -2); });
+        Play.Do("select SmallBomb", Play.At(new Vector3(-8, 0, -6)), "select HotAirBalloon", Play.At(Bad), "select SupportPole", Play.At(new Vector3(-2, 0, -3)),
+            Play.At(new Vector3(-2, 0, -1.5f)), "select Grapple", Play.At(CubeA), Play.At(new Vector3(0, 2, -2)));
+        GameManager gm = GameManager.instance;
+        Transform g = gm.grapples[0].transform, hab = gm.hotAirBallons[0].transform, sp = gm.supportPoles[0].transform;
+        float reel = g.GetComponent<SpringJoint>().minDistance;
+        Play.Do("key B", "hold G 0.5", "hold H 0.5");
+        Assert.True(g.GetComponent<SpringJoint>().minDistance < reel);
+        UndoManager.instance.UndoAction();
+        Assert.Equal(reel, g.GetComponent<SpringJoint>().minDistance);
+        Assert.True(hab.GetChild(0).GetComponent<Rigidbody>().isKinematic);
+        Host.Frame();
+        Assert.False(hab.GetChild(0).GetComponent<Rigidbody>().isKinematic);
+        Assert.Same(Cube("Corrupted cube").GetComponent<Rigidbody>(), hab.GetChild(1).GetComponent<FixedJoint>().connectedBody);
+        Assert.Same(GameObject.Find("Crate").GetComponent<Rigidbody>(), g.GetChild(1).GetComponents<FixedJoint>().Last().connectedBody);
+        Assert.Same(Cube("Data cube A").GetComponent<Rigidbody>(), g.GetComponents<FixedJoint>().Last().connectedBody);
+        Assert.Equal(2, sp.GetChild(0).GetComponents<FixedJoint>().Length);
+        Assert.Empty(Host.Exceptions);
+
+        // A grapple with its base only (no spring yet) is undone with the rest.
+        Load("grapple");
+        Play.Do("select Grapple", Play.At(CubeA));
+        GameManager.instance.Save();
+        Cube("Data cube B").transform.position = Away;
+        UndoManager.instance.UndoAction();
+        Host.Frame();
+        Assert.NotEqual(Away, Cube("Data cube B").transform.position);
+        Assert.Empty(Host.Exceptions);
+    }
 }
