@@ -102,6 +102,18 @@ public class ToolHandlingAndUndoTests
     public void ARightClickOnAToolDeletesItRefundsItAndKeepsItForUndo()
     {
         GameObject bomb = Bomb();
+        // Pressed elsewhere and released over it, or pressed over it and released after leaving it: kept.
+        foreach (Vector3 p in new[] { Away, global::Level.BombSpot })
+        {
+            Mouse(p);
+            Input.SetMouseButton(1, true);
+            Host.Frame();
+            Mouse(Away + global::Level.BombSpot - p);
+            Mouse(global::Level.BombSpot);
+            Input.SetMouseButton(1, false);
+            Host.Frame();
+        }
+        Assert.True(bomb.GetComponent<BombBase>().enabled);
         Play.Do("wait 2", Play.At(global::Level.BombSpot, "rclick"));
         Assert.Equal(3, PointSystem.instance.bombsAmount);
         Assert.Contains(Object.FindObjectsOfType<SpendingUI>(), s => s.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == "+1");
