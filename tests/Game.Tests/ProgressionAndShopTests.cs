@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -135,5 +137,113 @@ public class ProgressionAndShopTests
         Host.Frame();
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
         Assert.Empty(Host.Exceptions);
+    }
+
+    static ToolsButton[] Buttons() => UnityEngine.Object.FindObjectsOfType<ToolsButton>();
+    static ToolsButton Button(T t) => Buttons().First(b => b.toolAsset.type == t);
+    static string Selected => EventSystem.current.currentSelectedGameObject?.GetComponentInChildren<ToolsButton>()?.toolAsset.type.ToString();
+
+    [Fact]
+    public void TheToolbarShowsTheBeaconUntilOneIsPlacedThenTheUnlockedTools()
+    {
+        Load(2, ("mediumBomb", 1));
+        Assert.Equal(new[] { T.Beacon }, Buttons().Select(b => b.toolAsset.type));
+        Assert.Equal("Beacon", Selected);
+        Assert.Equal(T.Beacon, GameManager.instance.selectedTool.type);
+        Play.Beacon();
+        Assert.Equal(new[] { T.SmallBomb, T.MediumBomb }, Buttons().Select(b => b.toolAsset.type));
+        Assert.Equal("SmallBomb", Selected);
+        Assert.Equal(T.SmallBomb, GameManager.instance.selectedTool.type);
+        Play.Do("select MediumBomb", Play.At(Level.BombSpot));
+        Assert.Equal("MediumBomb", Selected);
+        Assert.NotNull(GameObject.Find("MediumBomb(Clone)"));
+        Assert.Null(GameObject.Find("SmallBomb(Clone)"));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void AButtonShowsItsAmountAndIsDisabledAtZero()
+    {
+        Load(2, ("supportPole", 1));
+        Play.Do(Play.At(Level.BeaconSpot), "wait 0.1");
+        TextMeshProUGUI amount = Button(T.SmallBomb).toolAmount;
+        Assert.Equal("3", amount.text);
+        PointSystem.instance.bombsAmount = 99;
+        Host.Frame();
+        Assert.Equal("-", amount.text);
+        PointSystem.instance.bombsAmount = 1;
+        Play.Do(Play.At(Level.BombSpot), "wait 0.1");
+        Assert.Equal("0", amount.text);
+        Assert.False(Button(T.SmallBomb).GetComponent<Button>().interactable);
+        Assert.Null(GameManager.instance.selectedTool);
+
+        // A half-placed support pole keeps its selection at 0; finishing it drops the selection.
+        Play.Do("select SupportPole", "click 2 0 -3");
+        Assert.False(Button(T.SupportPole).GetComponent<Button>().interactable);
+        Assert.Equal(T.SupportPole, GameManager.instance.selectedTool.type);
+        Play.Do("click 2 0 -5", "wait 0.1");
+        Assert.True(UnityEngine.Object.FindObjectOfType<SupportPole>().placed);
+        Assert.Null(GameManager.instance.selectedTool);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void HoveringAButtonFillsTheSharedInfoPanelAndExitPutsItBack()
+    {
+        Load();
+        CanvasGroup info = GameObject.Find("Canvas Tool Info").GetComponent<CanvasGroup>();
+        Transform panel = GameObject.Find("Panel_Tool_Info").transform;
+        ToolsButton beacon = Button(T.Beacon);
+        Assert.Equal(0, info.alpha);
+        beacon.OnPointerEnter();
+        Assert.Equal(1, info.alpha);
+        Assert.Equal(beacon.transform.position.y + 150, panel.position.y);
+        Assert.False(GameObject.Find("_Tool function").GetComponent<Image>().enabled);
+        beacon.OnPointerExit();
+        Assert.Equal(0, info.alpha);
+        Assert.Equal(200, panel.position.y);
+
+        Play.Do(Play.At(Level.BeaconSpot), "wait 0.1");
+        Button(T.SmallBomb).OnPointerEnter();
+        Tool sb = Level.Tools[T.SmallBomb];
+        Assert.Equal(new[] { sb.iconName, sb.description, sb.tooltip },
+            new[] { "_Tool Name", "_Tool Info", "_Tool Inputs" }.Select(n => GameObject.Find(n).GetComponent<TextMeshProUGUI>().text));
+        Assert.True(GameObject.Find("_Tool function").GetComponent<Image>().enabled);
+        Assert.Equal(200, panel.position.y);
+    }
+
+    // A ToolBarGUI with its six slots (bomb, warp, grapple, hab, support, scaler), all hidden.
+    static Transform ToolBar()
+    {
+        GameObject bar = null;
+        Host.Build(() =>
+        {
+            bar = new GameObject("Tool Bar GUI");
+            foreach (string n in new[] { "Bomb", "Warp", "Grapple", "Hab", "Support", "Scaler" })
+            {
+                var slot = new GameObject(n);
+                slot.transform.SetParent(bar.transform);
+                new GameObject("Amount").AddComponent<TextMeshProUGUI>().transform.SetParent(slot.transform);
+                slot.SetActive(false);
+            }
+            bar.AddComponent<ToolBarGUI>();
+        });
+        Host.Run(0.1f);
+        return bar.transform;
+    }
+
+    [Fact]
+    public void ToolBarGuiShowsTheSlotsWithAStartingAmountAndHidesAllOnDay()
+    {
+        Load();
+        PointSystem.instance.initBombsAmount = 4;
+        PointSystem.instance.initGrappleAmount = 0;
+        Transform bar = ToolBar();
+        Assert.Equal(new[] { true, true, false, true, true, true }, bar.Cast<Transform>().Select(c => c.gameObject.activeSelf));
+        Assert.Equal("4", bar.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Equal("1", bar.GetChild(5).GetComponentInChildren<TextMeshProUGUI>().text);
+
+        GameManager.instance.currentTheme = GameManager.Theme.P1Day;
+        Assert.All(ToolBar().Cast<Transform>(), c => Assert.False(c.gameObject.activeSelf));
     }
 }
