@@ -20,6 +20,8 @@ public static class Level
     public static readonly Vector3 BeaconSpot = new Vector3(4, 0, 0), BombSpot = new Vector3(-1.5f, 0, 0);
     public static readonly Vector3 BaroStart = new Vector3(-3, 0, 6);
     public static GameObject GmPrefab, AmPrefab, ToolsSettingPrefab, ToolMousePrefab;
+    // The hats by hatID (0: the default one); CharacterSetup puts the saved one on Baro's head.
+    public static readonly GameObject[] Hats = new GameObject[3];
 
     static GameObject neededCanvas, unlockCanvas, unlockBar, explosion, dust;
 
@@ -43,6 +45,7 @@ public static class Level
         foreach (T t in Enum.GetValues(typeof(T)))
             if (t != T.None) Tools[t] = MakeTool(t);
         MakeManagers();
+        for (int i = 0; i < Hats.Length; i++) (Hats[i] = Prefab("Hat " + i, typeof(HatsSetup))).Get<HatsSetup>().hatIndex = i;
 
         SceneManager.Register(1, "Menu", () => { });
         SceneManager.Register(2, "Level", BuildLevel);
@@ -435,6 +438,9 @@ public static class Level
         foreach (string s in new[] { "Grass", "Wood", "Stone", "Dirt", "Metal" })
             fields["footstepsSound_" + s] = new[] { Clip("Step " + s) };
         foreach (var f in fields) Host.Set(b, f.Key, f.Value);
+        CharacterSetup hat = g.AddComponent<CharacterSetup>();
+        Host.Set(hat, "hatSocket", g.transform.Find("Head"));
+        Host.Set(hat, "hatsPrefabs", Hats);
         return g;
     }
 

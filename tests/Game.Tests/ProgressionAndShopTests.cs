@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using Xunit;
 using T = Tool.ToolTypes;
 
@@ -245,5 +246,129 @@ public class ProgressionAndShopTests
 
         GameManager.instance.currentTheme = GameManager.Theme.P1Day;
         Assert.All(ToolBar().Cast<Transform>(), c => Assert.False(c.gameObject.activeSelf));
+    }
+
+    static GameObject Child(string name, GameObject parent, params Type[] types)
+    {
+        var g = new GameObject(name);
+        if (parent != null) g.transform.SetParent(parent.transform);
+        foreach (Type t in types) g.AddComponent(t);
+        return g;
+    }
+
+    [Fact]
+    public void ToolsHelpListsTheUnlockedToolsAndPlaysTheChosenOnesVideoInALoop()
+    {
+        Load(2, ("mediumBomb", 1));
+        GameObject help = null, prefab = Host.Prefab("Help Button");
+        prefab.AddComponent<Image>(); prefab.AddComponent<Button>();
+        Child("Icon", prefab, typeof(Image));
+        Host.Build(() =>
+        {
+            help = Child("Tools Help", null, typeof(Canvas));
+            Child("Panel With all tools", help);
+            Child("_ToolName", help, typeof(TextMeshProUGUI));
+            Child("_Description", help, typeof(TextMeshProUGUI));
+            Child("_Video", help, typeof(VideoPlayer), typeof(PlayVideoLoop));
+            Host.Set(help.AddComponent<ToolsHelp>(), "toolsHelpPrefab", prefab);
+        });
+        Host.Run(0.1f);
+        Transform panel = help.transform.Find("Panel With all tools");
+        Assert.Equal(new[] { "SmallBomb", "MediumBomb" }, panel.Cast<Transform>().Select(b => b.GetChild(0).GetComponent<Image>().sprite.name));
+        string Text(string n) => GameObject.Find(n).GetComponent<TextMeshProUGUI>().text;
+        VideoPlayer video = GameObject.Find("_Video").GetComponent<VideoPlayer>();
+        Assert.Equal("SmallBomb", Text("_ToolName"));
+        Assert.Same(Level.Tools[T.SmallBomb].video, video.clip);
+        Assert.True(video.isPlaying);
+
+        panel.GetChild(1).GetComponent<Button>().Press();
+        Assert.Equal(new[] { "MediumBomb", "The mediumbomb." }, new[] { Text("_ToolName"), Text("_Description") });
+        Assert.Same(Level.Tools[T.MediumBomb].video, video.clip);
+        Host.Run(5); // longer than the 4 s clip
+        Assert.True(video.isPlaying);
+
+        help.GetComponent<ToolsHelp>().Back();
+        Host.Frame();
+        Assert.True(help == null);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    // The menu's hat socket (holding the default hat) and two shop items: hat 1 for 50 MD, hat 2 for 100 MD.
+    static (Transform socket, Button[] items) Shop()
+    {
+        GameObject confirm = Host.Prefab("Confirmation Canvas");
+        ConfirmationCanvas cc = confirm.AddComponent<ConfirmationCanvas>();
+        Child("Yes", confirm, typeof(Button)).GetComponent<Button>().onClick.AddListener(cc.Yes);
+        Child("No", confirm, typeof(Button)).GetComponent<Button>().onClick.AddListener(cc.No);
+        Transform socket = null;
+        var items = new Button[2];
+        Host.Build(() =>
+        {
+            GameObject menu = Child("Customization", null, typeof(CustomizationMenu));
+            socket = Child("Hat Socket", menu).transform;
+            Child("Default hat", socket.gameObject);
+            Host.Set(menu.GetComponent<CustomizationMenu>(), "hatSocket", socket);
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject item = Child("Item " + (i + 1), menu, typeof(Image), typeof(Button));
+                Child("Price", item, typeof(TextMeshProUGUI));
+                PurchasableItems p = item.AddComponent<PurchasableItems>();
+                var fields = new (string, object)[] { ("itemSavePrefix", "hat"), ("itemPrefab", Level.Hats[i + 1]),
+                    ("panel", menu.GetComponent<CustomizationMenu>()), ("costForThisItem", 50 * (i + 1)),
+                    ("confirmationCanvas", confirm), ("buySound", new AudioClip("Buy")), ("equipSounds", new[] { new AudioClip("Equip") }) };
+                foreach (var (f, v) in fields) Host.Set(p, f, v);
+                (items[i] = item.GetComponent<Button>()).onClick.AddListener(p.ClickOnItem);
+            }
+        });
+        Host.Frame();
+        return (socket, items);
+    }
+
+    [Fact]
+    public void TheHatShopSellsThroughTheConfirmationAndEquipsBoughtHats()
+    {
+        Load(2, ("MetaData", 60));
+        PlayerPrefs.SetString("hat2", "bought"); // bought in an earlier run
+        var (socket, items) = Shop();
+        GameObject Price(int i) => items[i].transform.GetChild(0).gameObject;
+        Assert.Equal("50 MD", Price(0).GetComponent<TextMeshProUGUI>().text);
+        Assert.True(Price(0).activeSelf);
+        Assert.False(Price(1).activeSelf);
+        Assert.True(items[0].interactable);
+        Assert.True(items[1].interactable, "bought, though 60 < 100");
+
+        items[0].Press();
+        Play.Do("button No", "wait 0.1");
+        Assert.Null(GameObject.Find("Confirmation Canvas(Clone)"));
+        Assert.Equal(60, ProgressManager.instance.metaData);
+        Assert.False(PlayerPrefs.HasKey("hat1"));
+        Assert.True(Price(0).activeSelf);
+
+        items[0].Press();
+        Play.Do("button Yes", "wait 0.1");
+        Assert.Equal(10, ProgressManager.instance.metaData);
+        Assert.Equal(10, PlayerPrefs.GetInt("MetaData"));
+        Assert.Equal("bought", PlayerPrefs.GetString("hat1"));
+        Assert.False(Price(0).activeSelf);
+        Assert.Equal("Buy", Sfx.Played.Last().name);
+        Assert.True(items[0].interactable, "bought, though 10 < 50");
+
+        items[0].Press();
+        Host.Frame();
+        Assert.Equal("Equip", Sfx.Played.Last().name);
+        Assert.Equal(new[] { "Hat 1(Clone)" }, socket.Cast<Transform>().Select(c => c.name));
+        items[1].Press();
+        Host.Frame();
+        Assert.Equal(new[] { "Hat 2(Clone)" }, socket.Cast<Transform>().Select(c => c.name));
+        Assert.Equal(2, PlayerPrefs.GetInt("hatID"));
+
+        // A level puts the saved hat on Baro's head; a fresh shop finds both hats bought.
+        Load(2, ("hatID", 2), ("MetaData", 0));
+        Assert.Equal("Hat 2(Clone)", GameObject.Find("Baro/Head").transform.GetChild(0).name);
+        PlayerPrefs.SetString("hat1", "bought");
+        items = Shop().items;
+        Assert.False(items[0].transform.GetChild(0).gameObject.activeSelf);
+        Assert.False(items[1].interactable);
+        Assert.Empty(Host.Exceptions);
     }
 }
