@@ -1,0 +1,111 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ExplosivesAndLiftersTests
+{
+    static readonly Vector3 OnCubeA = new Vector3(0, 1, 0);
+
+    // What the toolbar does on a press: the tool is selected for placing.
+    static void Select(Tool.ToolTypes type)
+    {
+        GameManager.instance.selectedTool = Level.Tools[type];
+        GameManager.instance.placing = true;
+    }
+
+    static GameObject Find(string name) => GameObject.Find(name);
+    static ToolsSetting Panel() => Object.FindObjectOfType<ToolsSetting>();
+    static string Warning() => FeedbackManager.instance.transform.Find("Feedback Canvas/Warning").GetComponent<TextMeshProUGUI>().text;
+
+    [Fact]
+    public void ABombOnACubeIsSetAndBlowsTheLevelApart()
+    {
+        Play.Level();
+        Play.Beacon();
+        Play.Do("select SmallBomb", Play.At(OnCubeA));
+        GameObject bomb = Find("SmallBomb(Clone)");
+        Assert.Same(Find("Data cube A").transform, bomb.transform.parent);
+        Assert.Contains(bomb, GameManager.instance.bombs);
+        Assert.Equal(2, PointSystem.instance.bombsAmount);
+        Assert.Equal("-1", Find("Canvas_Spending(Clone)").GetComponentInChildren<TextMeshProUGUI>().text);
+
+        Play.Do(Play.At(OnCubeA + new Vector3(0, 0.2f, 0)));
+        ToolsSetting ts = Panel();
+        Assert.Equal(500, ts.powerSlider.maxValue);
+        Assert.Equal("Power: 500.0", ts.powertext.text);
+        Assert.Equal("Delay: 0.0 Seconds", ts.delayText.text);
+        ts.powerSlider.value = 400;
+        ts.delaySlider.value = 1;
+        Host.Frame();
+        BombBase bb = bomb.GetComponent<BombBase>();
+        Assert.Equal(400, bb.explosionPower);
+        Assert.Equal(1, bb.delay);
+        Play.Do("button Done");
+        Assert.Null(Panel());
+
+        GameObject crate = Crate(new Vector3(-1.5f, 0.5f, 0));
+        GameObject baro = GameManager.instance.baro.gameObject;
+        baro.transform.position = new Vector3(-1, 0, 1);
+        Rigidbody cubeB = Find("Data cube B").GetComponent<Rigidbody>();
+        Play.Do("key B", "wait 0.5");
+        Assert.True(bomb.GetComponent<MeshRenderer>().enabled);
+        Play.Do("wait 0.6");
+        Assert.True(bb.done);
+        Assert.False(bomb.GetComponent<MeshRenderer>().enabled);
+        Assert.True(cubeB.velocity.x > 0);
+        Assert.True(crate.GetComponent<FractureObject>().fractured);
+        Assert.True(crate.transform.GetChild(0).GetComponent<Rigidbody>().velocity.x < 0);
+        Assert.True(baro.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(PointSystem.instance.baroDied);
+        Assert.NotNull(Find("Explosion(Clone)"));
+        Assert.Single(bomb.GetComponent<AudioSource>().Played);
+        Play.Do("wait 1.5");
+        Assert.Equal("YOU DIED", PointSystem.instance.winningCanvasPrefab.GetComponentInChildren<Text>().text);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void ABombNeedsABeaconAndAnUnjammedFuseAndWaitsHalfASecondAtNoDelay()
+    {
+        Play.Level();
+        Select(Tool.ToolTypes.SmallBomb);
+        Play.Do(Play.At(Level.BombSpot), "key B", "wait 1");
+        BombBase bb = Find("SmallBomb(Clone)").GetComponent<BombBase>();
+        Assert.Equal("Need a BEACON to explode the BOMB", Warning());
+        Assert.False(bb.done);
+        Assert.Null(Find("Explosion(Clone)"));
+
+        Select(Tool.ToolTypes.Beacon);
+        Play.Beacon();
+        bb.JamTool();
+        Play.Do("key B", "wait 1");
+        Assert.Equal("This tool is jammed", Warning());
+        Assert.False(bb.done);
+        Assert.Null(Find("Explosion(Clone)"));
+
+        bb.UnJamTool();
+        Play.Do("key B", "wait 0.4");
+        Assert.Null(Find("Explosion(Clone)"));
+        Play.Do("wait 0.1");
+        Assert.NotNull(Find("Explosion(Clone)"));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    // A structure that a blast breaks into its piece (child 0, tagged Fracture).
+    static GameObject Crate(Vector3 at)
+    {
+        GameObject crate = null;
+        Host.Build(() =>
+        {
+            crate = new GameObject("Crate", typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(FractureObject));
+            crate.transform.position = at;
+            GameObject piece = new GameObject("Piece", typeof(BoxCollider), typeof(Rigidbody));
+            piece.transform.SetParent(crate.transform, false);
+            piece.tag = "Fracture";
+            piece.SetActive(false);
+        });
+        return crate;
+    }
+}
