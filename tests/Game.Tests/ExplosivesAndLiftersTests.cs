@@ -93,6 +93,79 @@ public class ExplosivesAndLiftersTests
         Assert.Empty(Host.Exceptions);
     }
 
+    [Fact]
+    public void AFastBodyArmsAMineThatBlastsAndSetsOffTheMinesInItsRadius()
+    {
+        Play.Level();
+        Mine a = MakeMine(new Vector3(-5, 0.25f, -5)), b = MakeMine(new Vector3(-3, 0.25f, -5)), c = MakeMine(new Vector3(-5, 0.25f, 2));
+        Rigidbody near = Box("Near", new Vector3(-5, 0.5f, -3));
+        Play.Do("wait 1");
+        Rigidbody falling = Box("Falling", new Vector3(-5, 2, -5));
+        Play.Do("wait 0.5");
+        Assert.True(a.exploded);
+        Assert.Contains("light_on", a.GetComponentInChildren<Animator>().Triggers);
+        Assert.Equal("Alert", a.GetComponent<AudioSource>().Played.Single().name);
+        Assert.False(b.exploded);
+        Play.Do("wait 0.5");
+        Assert.Equal("Exploded", a.tag);
+        Assert.False(a.GetComponent<MeshRenderer>().enabled);
+        Assert.True(near.velocity.z > 0);
+        Assert.Equal("Exploded", b.tag);
+        Assert.False(b.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal("Mine", c.tag);
+        Assert.True(c.GetComponent<MeshRenderer>().enabled);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void OnlyTheBodiesAfterTheFirstSecondThatAreFastOrThePlayerArmAMine()
+    {
+        Play.Level();
+        Mine m = MakeMine(new Vector3(-5, 0.25f, -5));
+        Box("Early", new Vector3(-5.6f, 2, -4.6f));
+        Play.Do("wait 1.5");
+        Box("Slow", new Vector3(-4.4f, 0.5f, -4.6f));
+        Play.Do("wait 1");
+        Assert.False(m.exploded);
+        GameObject baro = GameManager.instance.baro.gameObject;
+        baro.transform.position = new Vector3(-5, 0, -5.7f);
+        Play.Do("wait 1");
+        Assert.Equal("Exploded", m.tag);
+        Assert.True(baro.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(PointSystem.instance.baroDied);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    static Mine MakeMine(Vector3 at)
+    {
+        Mine m = null;
+        GameObject boom = Host.Prefab("Mine explosion");
+        Host.Build(() =>
+        {
+            GameObject g = new GameObject("Mine", typeof(MeshRenderer), typeof(SphereCollider), typeof(AudioSource), typeof(Mine));
+            g.tag = "Mine";
+            g.transform.position = at;
+            g.GetComponent<SphereCollider>().isTrigger = true;
+            new GameObject("Light", typeof(Animator)).transform.SetParent(g.transform, false);
+            m = g.GetComponent<Mine>();
+            m.explosionPrefab = boom;
+            Host.Set(m, "mineAlerts", new[] { new AudioClip("Alert") });
+            Host.Set(m, "explosions", new[] { new AudioClip("Boom") });
+        });
+        return m;
+    }
+
+    static Rigidbody Box(string name, Vector3 at)
+    {
+        Rigidbody rb = null;
+        Host.Build(() =>
+        {
+            rb = new GameObject(name, typeof(BoxCollider), typeof(Rigidbody)).GetComponent<Rigidbody>();
+            rb.transform.position = at;
+        });
+        return rb;
+    }
+
     // A structure that a blast breaks into its piece (child 0, tagged Fracture).
     static GameObject Crate(Vector3 at)
     {
