@@ -176,6 +176,8 @@ public static class Level
                 GameObject hook = Go("Hook", g, typeof(MeshRenderer), typeof(Rigidbody), typeof(FixedJoint)).Box(0, 0.2f, 0.2f, 0.2f).At(0, 0.1f, 0);
                 balloon.Get<HotAirBalloon>().hook = hook;
                 Host.Set(balloon.Get<HotAirBalloon>(), "oneShotHab", Clip("Burner"));
+                balloon.Get<AudioSource>().clip = Clip("Burner loop");
+                balloon.Get<AudioSource>().loop = true;
                 break;
             case T.Rocket:
                 g = Prefab("Rocket", typeof(MeshRenderer), typeof(Rigidbody), typeof(FixedJoint), typeof(Rocket), typeof(UndoSystem_Rocket)).Box(0.4f, 0.3f, 0.8f, 0.3f);

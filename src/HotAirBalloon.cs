@@ -39,7 +39,7 @@ public class HotAirBalloon : ToolBase
 
     void DeleteFromBeingEmpty()
     {
-        GameManager.instance.hotAirBallons.Remove(gameObject);
+        GameManager.instance.hotAirBallons.Remove(transform.parent.gameObject);
         KillTool();
     }
     // Update is called once per frame

@@ -136,6 +136,82 @@ public class ExplosivesAndLiftersTests
         Assert.Empty(Host.Exceptions);
     }
 
+    [Fact]
+    public void ABalloonHookedToACubeRisesAndGlowsWhileHeld()
+    {
+        Unlocked("hotAirBalloon");
+        PointSystem.instance.habAmount = 2;
+        Play.Do("select HotAirBalloon", Play.At(OnCubeA));
+        GameObject rig = Find("HotAirBalloon(Clone)");
+        HotAirBalloon hab = rig.GetComponentInChildren<HotAirBalloon>();
+        Assert.Same(Find("Data cube A").GetComponent<Rigidbody>(), hab.hook.GetComponent<FixedJoint>().connectedBody);
+        Assert.Contains(rig, GameManager.instance.hotAirBallons);
+        Assert.Equal(1, PointSystem.instance.habAmount);
+
+        float start = hab.height;
+        AudioSource sound = hab.GetComponent<AudioSource>();
+        Play.Do("hold H 1");
+        Assert.InRange(hab.height - start, 0.95f, 1.1f);
+        Assert.True(hab.done);
+        Assert.Single(sound.Played, c => c.name == "Burner");
+        Color glow = hab.GetComponent<MeshRenderer>().material.GetColor("_EmissionColor");
+        Assert.True(glow.r > 0.5f);
+        Assert.False(sound.isPlaying);
+        Play.Do("wait 1");
+        Assert.True(hab.GetComponent<MeshRenderer>().material.GetColor("_EmissionColor").r < glow.r / 2);
+
+        Assert.Same(Level.Tools[Tool.ToolTypes.HotAirBalloon], GameManager.instance.selectedTool);
+        Input.SetButton("ActivateTools", true);
+        Play.Do("wait 0.5");
+        Assert.True(sound.isPlaying);
+        Assert.InRange(hab.height - start, 1.4f, 1.6f);
+        Input.SetButton("ActivateTools", false);
+
+        Play.Do(Play.At(hab.transform.position, "rclick"));
+        Assert.False(hab.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal(1, PointSystem.instance.habAmount);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void AnUnusedBalloonIsRefundedAndOneThatLosesItsBodyGoesAway()
+    {
+        Unlocked("hotAirBalloon");
+        Play.Do("select HotAirBalloon", Play.At(OnCubeA));
+        HotAirBalloon hab = Find("HotAirBalloon(Clone)").GetComponentInChildren<HotAirBalloon>();
+        Play.Do("wait 1", Play.At(hab.transform.position, "rclick"));
+        Assert.Equal(1, PointSystem.instance.habAmount);
+        Assert.Empty(GameManager.instance.hotAirBallons);
+        Assert.Equal("+1", Find("Canvas_Spending(Clone)").GetComponentInChildren<TextMeshProUGUI>().text);
+
+        Play.Do("wait 1", "select HotAirBalloon", Play.At(OnCubeA));
+        GameObject rig = GameManager.instance.hotAirBallons.Single();
+        hab = rig.GetComponentInChildren<HotAirBalloon>();
+        FixedJoint joint = hab.hook.GetComponent<FixedJoint>();
+        Rigidbody body = joint.connectedBody;
+        joint.connectedBody = null;
+        Play.Do("wait 0.3");
+        joint.connectedBody = body;
+        Play.Do("wait 0.5");
+        Assert.True(hab.GetComponent<MeshRenderer>().enabled);
+        Object.Destroy(body);
+        Play.Do("wait 0.4");
+        Assert.True(hab.GetComponent<MeshRenderer>().enabled);
+        Play.Do("wait 0.2");
+        Assert.False(hab.GetComponent<MeshRenderer>().enabled);
+        Assert.Empty(GameManager.instance.hotAirBallons);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    // The level with a tool unlocked, as a saved game unlocks it, and the beacon placed.
+    static void Unlocked(string tool)
+    {
+        Play.Level();
+        PlayerPrefs.SetInt(tool, 1);
+        ToolManager.instance.InitTools();
+        Play.Beacon();
+    }
+
     static Mine MakeMine(Vector3 at)
     {
         Mine m = null;
