@@ -136,6 +136,7 @@ public static class Level
         b.Get<Image>().sprite = t.sprite;
         ToolsButton tb = b.Get<ToolsButton>();
         tb.toolAsset = t;
+        tb.amount = 99; // the serialized amount: tools without a counter in PointSystem show "-" and stay enabled
         if (t.type == T.Beacon) tb.toolAmount = amount;
         b.Get<Button>().onClick.AddListener(tb.OnPointerDown);
         return root;

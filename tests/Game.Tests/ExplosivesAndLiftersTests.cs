@@ -203,6 +203,56 @@ public class ExplosivesAndLiftersTests
         Assert.Empty(Host.Exceptions);
     }
 
+    [Fact]
+    public void ARocketOnACubeWaitsItsDelayThenPushesAlongItsUpAndIsSpent()
+    {
+        Unlocked("rocket");
+        Play.Do("select Rocket", Play.At(new Vector3(0, 0.5f, -0.5f)));
+        GameObject rocket = GameManager.instance.rockets.Single();
+        Rocket r = rocket.GetComponent<Rocket>();
+        Rigidbody cube = Find("Data cube A").GetComponent<Rigidbody>();
+        Assert.Same(cube, rocket.GetComponent<FixedJoint>().connectedBody);
+
+        Play.Do(Play.At(rocket.transform.position));
+        ToolsSetting ts = Panel();
+        Assert.Equal("Power: 25.0", ts.powertext.text);
+        Assert.Equal("Delay: 0.0", ts.delayText.text);
+        ts.powerSlider.value = 100;
+        ts.delaySlider.value = 0.5f;
+        Play.Do("button Done");
+        Assert.Equal(100, r.force);
+        Assert.Equal(0.5f, r.delay);
+
+        GameManager.instance.Simulate();
+        Play.Do("wait 0.4");
+        Assert.False(r.smoke.activeSelf);
+        Assert.Equal(0, cube.velocity.z, 2);
+        Play.Do("wait 0.3");
+        Assert.True(r.smoke.activeSelf);
+        Assert.Equal(RigidbodyConstraints.FreezeRotation, r.rb.constraints);
+        Assert.True(cube.velocity.z < -1);
+        Play.Do("wait 5");
+        Assert.True(r.done);
+        Assert.False(rocket.GetComponent<MeshRenderer>().enabled);
+        Assert.Null(rocket.GetComponent<FixedJoint>());
+        Assert.Null(rocket.GetComponent<Rigidbody>());
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void ARocketDeletedBeforePlayIsHiddenAndDropped()
+    {
+        Unlocked("rocket");
+        Play.Do("select Rocket", Play.At(OnCubeA));
+        GameObject rocket = GameManager.instance.rockets.Single();
+        Play.Do(Play.At(rocket.transform.position, "rclick"));
+        Assert.Empty(GameManager.instance.rockets);
+        Assert.False(rocket.GetComponent<MeshRenderer>().enabled);
+        Assert.True(rocket.GetComponent<Rigidbody>().isKinematic);
+        Assert.False(rocket.GetComponent<Rocket>().enabled);
+        Assert.Empty(Host.Exceptions);
+    }
+
     // The level with a tool unlocked, as a saved game unlocks it, and the beacon placed.
     static void Unlocked(string tool)
     {
