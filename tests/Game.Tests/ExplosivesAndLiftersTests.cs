@@ -48,13 +48,14 @@ public class ExplosivesAndLiftersTests
         GameObject crate = Crate(new Vector3(-1.5f, 0.5f, 0));
         GameObject baro = GameManager.instance.baro.gameObject;
         baro.transform.position = new Vector3(-1, 0, 1);
-        Rigidbody cubeB = Find("Data cube B").GetComponent<Rigidbody>();
+        Rigidbody cubeB = Find("Data cube B").GetComponent<Rigidbody>(), pole = Box("Pole", new Vector3(1, 0.5f, -1.5f), "Support");
         Play.Do("key B", "wait 0.5");
         Assert.True(bomb.GetComponent<MeshRenderer>().enabled);
         Play.Do("wait 0.6");
         Assert.True(bb.done);
         Assert.False(bomb.GetComponent<MeshRenderer>().enabled);
         Assert.True(cubeB.velocity.x > 0);
+        Assert.Equal(0, pole.velocity.magnitude, 2);
         Assert.True(crate.GetComponent<FractureObject>().fractured);
         Assert.True(crate.transform.GetChild(0).GetComponent<Rigidbody>().velocity.x < 0);
         Assert.True(baro.GetComponent<Rigidbody>().isKinematic);
@@ -253,6 +254,35 @@ public class ExplosivesAndLiftersTests
         Assert.Empty(Host.Exceptions);
     }
 
+    [Fact]
+    public void APlanksEndsBindOnceToTheFirstCubeOrCrateTheyTouch()
+    {
+        Unlocked("woodPlank");
+        Play.Do("select Plank_Wood", Play.At(new Vector3(0.3f, 1, 0)));
+        GameObject plank = GameManager.instance.planks.Single();
+        PlankInteract a = plank.transform.Find("End A").GetComponent<PlankInteract>(), b = plank.transform.Find("End B").GetComponent<PlankInteract>();
+        Assert.Same(Find("Data cube B").GetComponent<Rigidbody>(), b.joint.connectedBody);
+        Assert.Equal(300, b.joint.breakTorque);
+        Assert.Null(a.joint.connectedBody);
+
+        Box("Pole", new Vector3(-1.2f, 2, -0.7f), "Support");
+        Play.Do("wait 1");
+        Assert.Null(a.joint.connectedBody);
+        Rigidbody crate = Box("Crate", new Vector3(-1.2f, 2, 0.7f), "Bad");
+        Box("Late", new Vector3(1.8f, 2, 0));
+        Play.Do("wait 1");
+        Assert.Same(crate, a.joint.connectedBody);
+        Assert.Same(Find("Data cube B").GetComponent<Rigidbody>(), b.joint.connectedBody);
+
+        Play.Do(Play.At(plank.transform.position));
+        Assert.Equal("Break threshold: 300.0", Panel().breakForceText.text);
+        Play.Do("button Delete", "wait 0.1");
+        Assert.Empty(GameManager.instance.planks);
+        Assert.False(plank.GetComponent<MeshRenderer>().enabled);
+        Assert.Empty(plank.GetComponents<Joint>());
+        Assert.Empty(Host.Exceptions);
+    }
+
     // The level with a tool unlocked, as a saved game unlocks it, and the beacon placed.
     static void Unlocked(string tool)
     {
@@ -281,13 +311,14 @@ public class ExplosivesAndLiftersTests
         return m;
     }
 
-    static Rigidbody Box(string name, Vector3 at)
+    static Rigidbody Box(string name, Vector3 at, string tag = "Untagged")
     {
         Rigidbody rb = null;
         Host.Build(() =>
         {
             rb = new GameObject(name, typeof(BoxCollider), typeof(Rigidbody)).GetComponent<Rigidbody>();
             rb.transform.position = at;
+            rb.tag = tag;
         });
         return rb;
     }
