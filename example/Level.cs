@@ -325,7 +325,8 @@ public static class Level
         Button("Undo Button", win, () => UndoManager.instance.UndoAction());
         Button("Continue_Button", win, () => GameManager.instance.LoadNextLevel());
 
-        GameObject zone = Go("Point Zone", play, typeof(MeshRenderer), typeof(PointSystem), typeof(UndoSystem_Game)).Box(1, 4, 2, 4, true);
+        GameObject zone = Go("Point Zone", play, typeof(MeshRenderer), typeof(Rigidbody), typeof(PointSystem), typeof(UndoSystem_Game)).Box(1, 4, 2, 4, true);
+        zone.Get<Rigidbody>().isKinematic = true; // a moving trigger: it also meets the beacon, so RefreshZone's recount runs
         zone.transform.position = zoneAt;
         GameObject remove = Go("Remove Points Zone", zone, typeof(MeshRenderer), typeof(RemovePointsZone)).Box(0, 4, 0.5f, 4, true).At(0, -2, 0);
         zone.layer = remove.layer = 2;
@@ -396,6 +397,7 @@ public static class Level
         GameObject g = Go("Baro", null, typeof(Rigidbody), typeof(CapsuleCollider), typeof(Animator),
             typeof(AudioSource), typeof(AudioSource), typeof(AudioSource), typeof(Baro), typeof(UndoSystem_Baro));
         g.tag = "Player";
+        g.layer = 2; // Ignore Raycast: his ground check (CheckCapsule) must not meet his own collider
         g.transform.position = BaroStart;
         g.Get<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         CapsuleCollider body = g.Get<CapsuleCollider>();
