@@ -238,4 +238,266 @@ public class PlayerAndLevelTests
         Host.Run(1);
         Assert.True(ui.alpha > 0.5f && ui.interactable && GameManager.instance.isAllUIVisible);
     }
+
+    [Fact]
+    public void PlayManagerStopsTimeWhilePausedSlowsItBySliderAndGivesTheTerrainFriction()
+    {
+        Load(() => Make("Terrain", Vector3.zero, typeof(Terrain), typeof(TerrainCollider)));
+        Assert.Equal("Friction", Find("Terrain").GetComponent<TerrainCollider>().material.name);
+        Find("PlayManager").GetComponent<PlayManager>().SlowTimeSlider(0.5f);
+        Host.Frame();
+        Assert.Equal(0.5f, Time.timeScale);
+        GameManager.instance.isPaused = true;
+        Host.Frame();
+        Assert.Equal(0, Time.timeScale);
+        GameManager.instance.isPaused = false;
+        Host.Frame();
+        Assert.Equal(0.5f, Time.timeScale);
+    }
+
+    [Fact]
+    public void ThemesSetFogLightAndMusic()
+    {
+        Play.Level(); // P1Night
+        Assert.True(RenderSettings.fog);
+        Assert.Equal((Color)new Color32(39, 67, 94, 255), RenderSettings.fogColor);
+        Assert.Equal(0.03f, RenderSettings.fogDensity);
+        Assert.Equal(UnityEngine.Rendering.AmbientMode.Flat, RenderSettings.ambientMode);
+        Assert.Equal(new Color(0.1f, 0.1f, 0.1f), RenderSettings.ambientLight);
+        AudioSource music = AudioManager.instance.musicSource;
+        Assert.Contains(music.clip, AudioManager.instance.firstPlanetMusicList_Night);
+        Assert.True(music.isPlaying);
+        foreach (Theme t in new[] { Theme.P1Day, Theme.Buffer })
+        {
+            Make("Theme " + t, Vector3.zero, typeof(ThemeForLevel)).GetComponent<ThemeForLevel>().currentTheme = t;
+            Host.Frame();
+            Assert.Equal(t == Theme.Buffer, RenderSettings.fog);
+            Assert.Equal(UnityEngine.Rendering.AmbientMode.Skybox, RenderSettings.ambientMode);
+            Assert.Contains(music.clip, AudioManager.instance.firstPlanetMusicList_Day); // Buffer keeps the music
+        }
+        Assert.Equal((Color)new Color32(118, 190, 240, 255), RenderSettings.fogColor);
+    }
+
+    [Fact]
+    public void TheBeaconAndTheLightingDeviceTurnRedOnABadCubeOrADeath()
+    {
+        Load(() => new GameObject("AlienFX").AddComponent<AlienFXBehavior>());
+        uint red = 0xFFFF0000, blue = 0xFF00D8FF;
+        Assert.Equal(blue, AlienFXWrapperMap.Committed);
+        Play.Beacon();
+        GameObject beacon = Find("Beacon(Clone)");
+        Material mat = beacon.GetComponent<MeshRenderer>().sharedMaterial;
+        Light light = beacon.GetComponentInChildren<Light>();
+        Color r = new Color(7.04f, 0.72f, 0.31f), bl = new Color(0.8f, 4.4f, 7.04f);
+        Assert.Equal(bl, mat.GetColor("_EmissionColor"));
+        Put("Corrupted cube", 5.2f, 1);
+        Assert.Equal(r, mat.GetColor("_EmissionColor"));
+        Assert.True(light.enabled && light.color == r); // P1Night
+        Assert.Equal(red, AlienFXWrapperMap.Committed);
+        Put("Corrupted cube", -7, 0);
+        Assert.Equal(bl, light.color);
+        Assert.Equal(blue, AlienFXWrapperMap.Committed);
+        B.HitByExplosion();
+        Host.Frame();
+        Assert.Equal(red, AlienFXWrapperMap.Committed);
+        Assert.Equal(bl, mat.GetColor("_EmissionColor"));
+        UndoManager.instance.UndoAction();
+        Host.Frame();
+        Assert.Equal(blue, AlienFXWrapperMap.Committed);
+    }
+
+    [Fact]
+    public void InputStateFollowsTheLastDeviceUsed()
+    {
+        Play.Level();
+        Make("Input", Vector3.zero, typeof(InputControl));
+        var steps = new (Action set, GameManager.InputState state)[]
+        {
+            (() => Input.SetAxis("Horizontal", 1), GameManager.InputState.Mouse), // the left stick alone
+            (() => Input.SetKey(KeyCode.Joystick1Button3, true), GameManager.InputState.Controller),
+            (() => Input.SetKey(KeyCode.Joystick1Button3, false), GameManager.InputState.Controller),
+            (() => Input.SetKey(KeyCode.Q, true), GameManager.InputState.Mouse),
+            (() => Input.SetAxis("VerticalRightJoystick", -1), GameManager.InputState.Controller),
+            (() => Input.SetAxis("Mouse X", 1), GameManager.InputState.Mouse),
+            (() => Input.SetKey(KeyCode.JoystickButton0, true), GameManager.InputState.Controller),
+            (() => Input.mousePosition += Vector3.one, GameManager.InputState.Mouse),
+        };
+        foreach (var s in steps)
+        {
+            s.set();
+            Host.Frame();
+            Assert.Equal(s.state, GameManager.instance.inputState);
+            foreach (string a in new[] { "Horizontal", "VerticalRightJoystick", "Mouse X" }) Input.SetAxis(a, 0);
+            foreach (KeyCode k in new[] { KeyCode.Q, KeyCode.JoystickButton0 }) Input.SetKey(k, false);
+            Host.Frame();
+        }
+    }
+
+    [Fact]
+    public void ShiftF3HidesAndShowsTheGameUIExceptDuringAPauseOrTheIntro()
+    {
+        Play.Level();
+        CanvasGroup ui = Find("UI Canvas").GetComponent<CanvasGroup>();
+        Host.Build(() => ui.gameObject.AddComponent<DevTools>());
+        Play.Do("key F3");
+        Assert.Equal(1, ui.alpha);
+        Input.SetKey(KeyCode.LeftShift, true);
+        Play.Do("key F3");
+        Assert.Equal(0, ui.alpha);
+        Assert.False(GameManager.instance.isAllUIVisible);
+        GameManager.instance.isPaused = true;
+        Play.Do("key F3");
+        Assert.True(GameManager.instance.isAllUIVisible);
+        Assert.Equal(0, ui.alpha);
+        GameManager.instance.isPaused = false;
+        Host.Frame();
+        Assert.Equal(1, ui.alpha);
+        GameManager.instance.currentTheme = Theme.Intro_Theme;
+        Play.Do("key F3");
+        Assert.Equal(1, ui.alpha);
+    }
+
+    [Fact]
+    public void DemoModeGoesBackToTheMenuWhenIdleAndPlaysTheIdleVideoThere()
+    {
+        Play.Level();
+        GameObject video = null;
+        Host.Build(() =>
+        {
+            var g = new GameObject("Convention");
+            video = new GameObject("Idle video canvas");
+            video.transform.SetParent(g.transform);
+            video.SetActive(false);
+            g.AddComponent<ConventionBuildManager>().isDemoBool = true;
+            Object.DontDestroyOnLoad(g);
+        });
+        GameManager.instance.isPaused = true; // the count runs on unscaled time
+        Host.FrameTime = 0.5f;
+        Host.Run(250);
+        Input.SetAxis("Mouse Y", -1);
+        Host.Frame();
+        Input.SetAxis("Mouse Y", 0);
+        Host.Run(250);
+        Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+        Host.Run(51);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Host.Run(28);
+        Assert.False(video.activeSelf);
+        Host.Run(1.5f);
+        Assert.True(video.activeSelf && AudioManager.instance.musicSource.mute);
+        Play.Do("key Space");
+        Assert.False(video.activeSelf || AudioManager.instance.musicSource.mute);
+    }
+
+    [Fact]
+    public void TheCameraOrbitsOnTheRightButtonZoomsFadesItsBlurAndDrawsDepth()
+    {
+        Play.Level();
+        Camera cam = Camera.main;
+        Transform target = cam.GetComponent<RotateToMouse>().target;
+        float distance = Vector3.Distance(cam.transform.position, target.position), yaw = cam.transform.eulerAngles.y;
+        Input.SetAxis("Mouse X", 1);
+        Host.Frame();
+        Assert.Equal(yaw, cam.transform.eulerAngles.y, 2);
+        RotateToMouse.xSpeed = 10; // as Options sets it
+        Input.SetMouseButton(1, true);
+        Host.Frame();
+        Assert.Equal(yaw + 10, cam.transform.eulerAngles.y, 2);
+        Input.SetMouseButton(1, false);
+        Input.SetAxis("Zoom", 1);
+        Host.Frame();
+        Assert.Equal(distance - RotateToMouse.zoomSpeed, Vector3.Distance(cam.transform.position, target.position), 2);
+        RotateToMouse.xSpeed = 3;
+
+        DepthOfField dof = cam.GetComponent<DepthOfField>();
+        for (int i = 0; i < 50; i++)
+        {
+            cam.GetComponent<CameraEffectsManager>().DepthOfFieldFadeIn();
+            Host.Frame();
+        }
+        Assert.InRange(dof.focus.nearBlurRadius, 40, 41.2f); // 60 a second, stopping once past 40
+        Assert.Equal(345, dof.focus.focusPlane);
+
+        Host.Build(() => cam.gameObject.AddComponent<EnableCameraDepthInForward>());
+        GameObject other = Make("Camera 2", Vector3.zero, typeof(Camera));
+        other.GetComponent<Camera>().depthTextureMode = DepthTextureMode.DepthNormals;
+        Host.Build(() => other.AddComponent<EnableCameraDepthInForward>());
+        ParticleSystemRenderer fx = Make("Jet flame", Vector3.zero, typeof(ParticleSystemRenderer), typeof(NoMotionBlurParticles)).GetComponent<ParticleSystemRenderer>();
+        Host.Frame();
+        Assert.Equal(DepthTextureMode.Depth, cam.depthTextureMode);
+        Assert.Equal(DepthTextureMode.DepthNormals, other.GetComponent<Camera>().depthTextureMode);
+        Assert.Equal(MotionVectorGenerationMode.Camera, fx.motionVectorGenerationMode);
+
+        CursorManager cursor = Object.FindObjectOfType<CursorManager>();
+        Input.SetAxis("HorizontalRightJoystick", 1);
+        Host.Run(0.4f);
+        Assert.Equal(0.7f, cursor.cursorPos.x, 2);
+        Host.Run(2);
+        Assert.Equal(1, cursor.cursorPos.x);
+    }
+
+    [Fact]
+    public void TheLevelHelpersFollowTheirObjects()
+    {
+        Play.Level();
+        Baro b = B;
+        Rigidbody bad = Find("Corrupted cube").GetComponent<Rigidbody>(), good = Find("Data cube B").GetComponent<Rigidbody>();
+        Host.Run(0.5f);
+        Assert.True(bad.IsSleeping() && good.IsSleeping());
+        Host.Build(() => { bad.gameObject.AddComponent<WarpedObject>(); good.gameObject.AddComponent<WarpedObject>().collected = true; });
+        Object.Destroy(bad.GetComponent<WarpedObject>());
+        Object.Destroy(good.GetComponent<WarpedObject>());
+        Host.Frame();
+        Assert.False(bad.IsSleeping()); // unlinked, it wakes up
+        Assert.True(good.IsSleeping() && bad.GetComponent<BoxCollider>().enabled);
+
+        GameObject zone = Make("Bomb radius", new Vector3(-3, 0.5f, 12), typeof(BoxCollider), typeof(MeshRenderer), typeof(BombRadius), typeof(TriggerDetectionLevel1));
+        zone.GetComponent<BoxCollider>().isTrigger = true;
+        zone.GetComponent<MeshRenderer>().enabled = false;
+        b.transform.position = new Vector3(-3, 0, 12);
+        Host.Run(0.1f);
+        Assert.True(zone.GetComponent<MeshRenderer>().enabled);
+        Put("Baro", -3, 6, 0.1f);
+        Assert.False(zone.GetComponent<MeshRenderer>().enabled);
+        Put("Corrupted cube", -3, 12);
+        Assert.False(zone.GetComponent<TriggerDetectionLevel1>().good); // tagged
+        Make("Tutorial cube", new Vector3(-3, 0.5f, 12), typeof(BoxCollider), typeof(Rigidbody));
+        Host.Run(0.1f);
+        Assert.True(zone.GetComponent<TriggerDetectionLevel1>().good);
+
+        GameObject cube = Find("Data cube A");
+        b.transform.position = new Vector3(0, 0, 1.3f);
+        Host.Run(0.4f);
+        Assert.True(b.collecting && b.collectorGun.activeSelf);
+        Assert.Equal(180, b.transform.eulerAngles.y, 0); // he faces the cube
+        Host.Run(1);
+        Assert.True(cube.GetComponent<CollectCubes>().collected && !b.collecting);
+        Assert.False(cube.GetComponent<MeshRenderer>().enabled || cube.GetComponent<Rigidbody>());
+
+        OverideBone near = Make("Bone", new Vector3(50, 0, 0), typeof(OverideBone)).GetComponent<OverideBone>();
+        OverideBone far = Make("Bone 2", new Vector3(60, 0, 0), typeof(OverideBone)).GetComponent<OverideBone>();
+        near.target = Make("Up", new Vector3(51, 5, 0)).transform;
+        far.target = Make("Aside", new Vector3(65, 1, 0)).transform;
+        GameObject label = Make("Label", Vector3.zero), shadow = Make("Blob shadow", Vector3.zero, typeof(BlobShadowBaro));
+        label.transform.SetParent(cube.transform, false);
+        Host.Build(() => label.AddComponent<UIAboveFollow>().offset = Vector3.up);
+        shadow.transform.SetParent(b.transform, false);
+        DrawingLineHAB rope = Make("Ropes", Vector3.zero, typeof(LineRenderer), typeof(DrawingLineHAB)).GetComponent<DrawingLineHAB>();
+        rope.hab = label.transform;
+        rope.hook = near.transform;
+        CoffeMug mug = Make("Mug", Vector3.zero, typeof(CoffeMug)).GetComponent<CoffeMug>();
+        Host.Set(mug, "coffeeMesh", Make("Coffee", Vector3.zero));
+        mug.SetMugFilled(false);
+        Host.Frame();
+        Assert.True(Vector3.Angle(near.transform.forward, near.target.position - near.transform.position) < 0.1f);
+        Assert.Equal(Quaternion.identity, far.transform.rotation); // beyond angleToCheck
+        Assert.Equal(cube.transform.position + 2 * Vector3.up, label.transform.position);
+        Assert.True(Vector3.Angle(label.transform.forward, label.transform.position - Camera.main.transform.position) < 0.1f);
+        Assert.Equal(near.transform.position, rope.GetComponent<LineRenderer>().GetPosition(1));
+        Assert.False(mug.isFilled);
+        b.transform.position = new Vector3(0, 3, 3);
+        Host.Frame();
+        Assert.Equal(0.02f, shadow.transform.position.y, 3);
+        Assert.True(b.transform.position.y > 2);
+    }
 }
