@@ -236,8 +236,8 @@ public class Options : MonoBehaviour {
 
     // Toggles
     private void LoadTutorialToggle () {
-        int load = SaveLoad.LoadInt("tutorialsToggle");
-        // A stored value other than 0 or 1 leaves the static default, here true.
+        int load = PlayerPrefs.HasKey("tutorialsToggle") ? SaveLoad.LoadInt("tutorialsToggle") : -1;
+        // Nothing saved, or a value other than 0 or 1, leaves the static default, here true.
         switch (load) {
             case 0:
                 isTutorialsOn = false;
@@ -250,7 +250,7 @@ public class Options : MonoBehaviour {
     }
 
     private void LoadChromaticToggle () {
-        int load = SaveLoad.LoadInt("chromaticToggle");
+        int load = PlayerPrefs.HasKey("chromaticToggle") ? SaveLoad.LoadInt("chromaticToggle") : -1;
         switch (load) {
             case 0:
                 isChromaticOn = false;
@@ -263,7 +263,7 @@ public class Options : MonoBehaviour {
     }
 
     private void LoadAntialiasingToggle () {
-        int load = SaveLoad.LoadInt("antialiasingToggle");
+        int load = PlayerPrefs.HasKey("antialiasingToggle") ? SaveLoad.LoadInt("antialiasingToggle") : -1;
         switch (load) {
             case 0:
                 isAntialiasingOn = false;
@@ -279,7 +279,7 @@ public class Options : MonoBehaviour {
     /// Only the static and the control are set here; the profiles are left as they are.
     /// </summary>
     private void LoadMotionblurToggle () {
-        int load = SaveLoad.LoadInt("motionblurToggle");
+        int load = PlayerPrefs.HasKey("motionblurToggle") ? SaveLoad.LoadInt("motionblurToggle") : -1;
         switch (load) {
             case 0:
                 isMotionblurOn = false;
@@ -292,9 +292,9 @@ public class Options : MonoBehaviour {
     }
 
     private void LoadVsyncToggle () {
-        int load = SaveLoad.LoadInt("vsyncToggle");
-        // Any stored value but 0 or 1 leaves the static default, false, and leaves vSyncCount as
-        // it was.
+        int load = PlayerPrefs.HasKey("vsyncToggle") ? SaveLoad.LoadInt("vsyncToggle") : -1;
+        // Nothing saved, or any value but 0 or 1, leaves the static default, false, and leaves
+        // vSyncCount as it was.
         switch (load) {
             case 0:
                 isVsyncOn = false;

@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Events;
+using UnityEngine.PostProcessing;
+using UnityEngine.UI;
+using Xunit;
+
+public class OptionsTutorialsAndSmallScriptsTests
+{
+    Options options;
+    Toggle[] toggles;
+    Slider[] sliders;
+    Dropdown quality, resolution, language;
+    AudioMixer mixer = new AudioMixer();
+    PostProcessingProfile[] profiles = { ScriptableObject.CreateInstance<PostProcessingProfile>(), ScriptableObject.CreateInstance<PostProcessingProfile>() };
+
+    static C Control<C>(object owner, string field) where C : Component
+    {
+        C c = new GameObject(field).AddComponent<C>();
+        Host.Set(owner, field, c);
+        return c;
+    }
+
+    // The options panel as its prefab holds it: each control wired to its handler, and the language manager.
+    void OpenOptions(params (string key, object value)[] saved)
+    {
+        Host.Reset();
+        Options.isTutorialsOn = Options.isChromaticOn = Options.isAntialiasingOn = Options.isMotionblurOn = Options.fullscreen = true;
+        Options.isVsyncOn = false;
+        foreach (var (key, value) in saved)
+            if (value is int i) PlayerPrefs.SetInt(key, i); else PlayerPrefs.SetFloat(key, (float)value);
+        Host.Build(() =>
+        {
+            new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
+            Options o = options = new GameObject("Options").AddComponent<Options>();
+            string[] names = { "tutorialsToggle", "antialiasingToggle", "chromaticToggle", "motionblurToggle", "vsyncToggle" };
+            UnityAction<bool>[] toggled = { o.TutorialToggle, o.AntialiasingToggle, o.ChromaticToggle, o.MotionblurToggle, o.VsyncToggle };
+            toggles = names.Select((n, i) => { Toggle t = Control<Toggle>(o, n); t.onValueChanged.AddListener(toggled[i]); return t; }).ToArray();
+            names = new[] { "cameraSensitivityXSlider", "cameraSensitivityYSlider", "cameraZoomSensitivitySlider", "masterSlider", "sfxSlider", "musicSlider" };
+            UnityAction<float>[] moved = { o.ChangeSensitivityX, o.ChangeSensitivityY, o.ChangeSensitivityZoom, o.ChangeMasterVolume, o.ChangeSFXVolume, o.ChangeMusicVolume };
+            sliders = names.Select((n, i) =>
+            {
+                Slider s = Control<Slider>(o, n);
+                if (i < 3) s.maxValue = 10; else s.minValue = -80;
+                s.onValueChanged.AddListener(moved[i]);
+                return s;
+            }).ToArray();
+            quality = Control<Dropdown>(o, "qualityDropdown");
+            quality.options = QualitySettings.names.Select(n => new Dropdown.OptionData { text = n }).ToList();
+            quality.onValueChanged.AddListener(o.QualitySetting);
+            resolution = Control<Dropdown>(o, "resolutionDropdown");
+            resolution.onValueChanged.AddListener(o.ChangeResolution);
+            language = Control<Dropdown>(o, "languageDropdown");
+            language.options = new List<Dropdown.OptionData> { new Dropdown.OptionData { text = "xx" }, new Dropdown.OptionData { text = "en" } };
+            language.onValueChanged.AddListener(o.ChangeLanguage);
+            Host.Set(o, "mixer", mixer);
+            Host.Set(o, "profiles", profiles);
+        });
+        Host.Frame();
+    }
+
+    static float Mixed(AudioMixer m, string name) => m.GetFloat(name, out float v) ? v : float.NaN;
+
+    [Fact]
+    public void OptionsOpenShowingTheSavedValuesAndApplyThem()
+    {
+        OpenOptions(("tutorialsToggle", 0), ("antialiasingToggle", 1), ("chromaticToggle", 0), ("vsyncToggle", 0),
+            ("qualitySetting", 3), ("cameraRotX", 0f), ("masterVolume", -20f), ("musicVolume", -5f));
+        Assert.Equal(new[] { false, true, false, true, false }, toggles.Select(t => t.isOn));
+        Assert.Equal(new[] { false, true, false, true, false }, new[] { Options.isTutorialsOn, Options.isAntialiasingOn, Options.isChromaticOn, Options.isMotionblurOn, Options.isVsyncOn });
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.Equal(3, quality.value);
+        Assert.Equal(3, QualitySettings.GetQualityLevel());
+        Assert.Equal(new[] { 0f, 4, 3, -20, 0, -5 }, sliders.Select(s => s.value));
+        Assert.Equal(new[] { 0f, 4, 3 }, new[] { RotateToMouse.xSpeed, RotateToMouse.ySpeed, RotateToMouse.zoomSpeed });
+        Assert.Equal(new[] { -20f, 0, -5 }, new[] { "masterVol", "sfxVol", "musicVol" }.Select(n => Mixed(mixer, n)));
+        Assert.Equal(new[] { "1280x720", "1600x900", "1920x1080" }, resolution.options.Select(o => o.text));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void EachOptionsHandlerSavesAndAppliesItsValue()
+    {
+        OpenOptions();
+        foreach (Toggle t in toggles) t.isOn = false;
+        Assert.Equal(new[] { 0, 0, 0, 0, 0 }, new[] { "tutorialsToggle", "antialiasingToggle", "chromaticToggle", "motionblurToggle", "vsyncToggle" }.Select(k => PlayerPrefs.GetInt(k, -1)));
+        Assert.All(profiles, p => Assert.False(p.motionBlur.enabled || p.antialiasing.enabled || p.chromaticAberration.enabled));
+        foreach (Toggle t in toggles) t.isOn = true;
+        Assert.All(profiles, p => Assert.True(p.motionBlur.enabled && p.antialiasing.enabled && p.chromaticAberration.enabled));
+        Assert.Equal(1, QualitySettings.vSyncCount);
+        Assert.True(Options.isTutorialsOn && PlayerPrefs.GetInt("tutorialsToggle") == 1);
+
+        quality.value = 1;
+        Assert.Equal((1, 1), (QualitySettings.GetQualityLevel(), PlayerPrefs.GetInt("qualitySetting")));
+        float[] values = { 7, 0, 2, -30, -40, -50 };
+        for (int i = 0; i < 6; i++) sliders[i].value = values[i];
+        Assert.Equal(new[] { 7f, 0, 2 }, new[] { RotateToMouse.xSpeed, RotateToMouse.ySpeed, RotateToMouse.zoomSpeed });
+        Assert.Equal(new[] { -30f, -40, -50 }, new[] { "masterVol", "sfxVol", "musicVol" }.Select(n => Mixed(mixer, n)));
+        Assert.Equal(values, new[] { "cameraRotX", "cameraRotY", "cameraZoom", "masterVolume", "sfxVolume", "musicVolume" }.Select(k => PlayerPrefs.GetFloat(k, -1)));
+
+        options.ChangeFullscreen(0);
+        options.ChangeFullscreen(7);
+        Assert.False(Screen.fullScreen);
+        resolution.value = 0;
+        Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
+        options.ChangeFullscreen(1);
+        Assert.True(Screen.fullScreen);
+
+        var heard = new List<string>();
+        Options.ChangingLanguage onChange = () => heard.Add(LocalizationManager.instance.localizedText.GetValueOrDefault("language", "-"));
+        Options.ChangedLanguage += onChange;
+        try
+        {
+            language.value = 1;
+            Assert.Equal("en", PlayerPrefs.GetString("language"));
+            language.value = 0;
+            Assert.Equal("xx", Options.language);
+        }
+        finally { Options.ChangedLanguage -= onChange; }
+        Assert.Equal(new[] { "English", "-" }, heard);
+
+        options.Back();
+        Host.Frame();
+        Assert.True(options == null);
+        Assert.Empty(Host.Exceptions);
+    }
+}
