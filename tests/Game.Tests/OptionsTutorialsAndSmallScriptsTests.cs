@@ -126,4 +126,77 @@ public class OptionsTutorialsAndSmallScriptsTests
         Assert.True(options == null);
         Assert.Empty(Host.Exceptions);
     }
+
+    static GameObject Go(string name, Vector3 at, bool active = true, params System.Type[] types)
+    {
+        GameObject g = new GameObject(name, types);
+        g.transform.position = at;
+        g.SetActive(active);
+        return g;
+    }
+
+    static GameObject Zone(string name, Vector3 at, float size)
+    {
+        GameObject g = Go(name, at);
+        BoxCollider b = g.AddComponent<BoxCollider>();
+        b.size = new Vector3(size, 2, size);
+        b.center = Vector3.up;
+        b.isTrigger = true;
+        g.layer = 2; // Ignore Raycast, as the scene's trigger zones are
+        return g;
+    }
+
+    static void Hold(System.Action<bool> input, float seconds)
+    {
+        input(true);
+        Host.Run(seconds);
+        input(false);
+        Host.Frame();
+    }
+
+    static List<AudioClip> Sounds() => AudioManager.instance.sfxSource.Played;
+
+    [Fact]
+    public void TheLevelTutorialRunsMoveThenRotateThenZoomToTheWin()
+    {
+        Play.Level();
+        LevelTutorial lt = null;
+        AudioClip touched = new AudioClip("Touched", 1), success = new AudioClip("Success", 1);
+        Host.Build(() =>
+        {
+            lt = Zone("Move tutorial", Vector3.zero, 1).AddComponent<LevelTutorial>();
+            lt.moveTargets = new[] { Go("Target 1", Level.BaroStart + new Vector3(0, 0, 3)), Go("Target 2", Level.BaroStart + new Vector3(3, 0, 3)) };
+            lt.touchedSFX = touched;
+            lt.successSFX = success;
+            lt.movePanel = Go("Move panel", Vector3.zero);
+            lt.rotatePanel = Go("Rotate panel", Vector3.zero, false);
+            lt.zoomPanel = Go("Zoom panel", Vector3.zero, false);
+        });
+        Host.Frame();
+        Assert.Equal(new[] { true, false }, lt.moveTargets.Select(t => t.activeSelf));
+        Hold(on => Input.SetAxis("Vertical", on ? 1 : 0), 1);
+        Assert.Equal(new[] { false, true }, lt.moveTargets.Select(t => t.activeSelf));
+        Assert.Equal(Level.BaroStart.x + 3, lt.transform.position.x);
+        Hold(on => Input.SetAxis("Horizontal", on ? 1 : 0), 1);
+        Assert.Equal(new[] { false, false }, lt.moveTargets.Select(t => t.activeSelf));
+        Assert.False(lt.movePanel.activeSelf);
+        Host.Run(1);
+        Assert.True(lt.rotatePanel.activeSelf);
+        Hold(on => Input.SetMouseButton(1, on), 1);
+        Hold(on => Input.SetMouseButton(1, on), 0.3f);
+        Assert.True(lt.rotatePanel.activeSelf);
+        Hold(on => Input.SetMouseButton(1, on), 0.3f);
+        Assert.False(lt.rotatePanel.activeSelf);
+        Host.Run(1);
+        Assert.True(lt.zoomPanel.activeSelf);
+        Hold(on => Input.SetAxis("Zoom", on ? 1 : 0), 0.2f);
+        Host.Run(1);
+        Assert.False(lt.zoomPanel.activeSelf);
+        Assert.False(PointSystem.instance.won);
+        Host.Run(1.1f);
+        Assert.True(PointSystem.instance.won);
+        Assert.Equal("played", PlayerPrefs.GetString("PlayedTutorial"));
+        Assert.Equal(new[] { touched, touched, success, success, success }, Sounds().Where(c => c == touched || c == success));
+        Assert.Empty(Host.Exceptions);
+    }
 }
