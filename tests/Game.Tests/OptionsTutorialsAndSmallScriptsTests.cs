@@ -199,4 +199,53 @@ public class OptionsTutorialsAndSmallScriptsTests
         Assert.Equal(new[] { touched, touched, success, success, success }, Sounds().Where(c => c == touched || c == success));
         Assert.Empty(Host.Exceptions);
     }
+
+    static GameObject Structure(string name, Vector3 at, out TriggerDetectionLevel1 zone)
+    {
+        GameObject cube = Go(name, at + new Vector3(0, 0.5f, 0), true, typeof(BoxCollider), typeof(Rigidbody));
+        zone = Zone(name + " zone", at + new Vector3(4.5f, 0, 0), 4).AddComponent<TriggerDetectionLevel1>();
+        return cube;
+    }
+
+    [Fact]
+    public void TheSmallBombTutorialStepsOneASecondToTheWin()
+    {
+        Play.Level();
+        SmallbombTutorialLevel sb = null;
+        Vector3 front = new Vector3(-4, 0, -8), right = new Vector3(4, 0, -8), side = new Vector3(-1.5f, 0, 0);
+        Host.Build(() =>
+        {
+            Go("Next level button", Vector3.zero).transform.SetParent(Go("NewTool Level Manager", Vector3.zero).transform);
+            sb = Go("Tutorial Canvas", Vector3.zero, true, typeof(CanvasGroup)).AddComponent<SmallbombTutorialLevel>();
+            sb.stepTutorial = new[] { "Select", "Blow front", "Undo", "Blow right" };
+            sb.textToChange = Go("Step", Vector3.zero, true, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+            sb.successSFX = new AudioClip("Success", 1);
+            Structure("Front cube", front, out sb.triggerScript1);
+            Structure("Right cube", right, out sb.triggerScript2);
+            sb.radiusToBlow = Go("Radius front", front, false);
+            sb.radiustoBlow2 = Go("Radius right", right, false);
+            sb.undoArrow = Go("Undo arrow", Vector3.zero, false);
+            // The undo button the arrow points at.
+            Go("Tutorial Undo", Vector3.zero, true, typeof(Button)).GetComponent<Button>().onClick.AddListener(() => UndoManager.instance.UndoAction());
+        });
+        Play.Beacon();
+        Play.Do("select SmallBomb", "wait 1.1");
+        Assert.Equal("Blow front", sb.textToChange.text);
+        Assert.True(sb.radiusToBlow.activeSelf);
+        Play.Do(Play.At(front + side), "key B", "wait 2");
+        Assert.True(sb.triggerScript1.good);
+        Assert.Equal("Undo", sb.textToChange.text);
+        Assert.True(sb.undoArrow.activeSelf);
+        Play.Do("button Tutorial Undo", "wait 1.1");
+        Assert.False(sb.undoArrow.activeSelf);
+        Assert.Equal("Blow right", sb.textToChange.text);
+        Play.Do("select SmallBomb", Play.At(right + side), "key B", "wait 2");
+        Assert.True(sb.triggerScript2.good);
+        Assert.False(PointSystem.instance.won);
+        Play.Do("wait 1");
+        Assert.True(PointSystem.instance.won);
+        Assert.False(sb.radiustoBlow2.activeSelf);
+        Assert.Equal(3, Sounds().Count(c => c == sb.successSFX));
+        Assert.Empty(Host.Exceptions);
+    }
 }
