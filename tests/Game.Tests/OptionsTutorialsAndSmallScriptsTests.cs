@@ -248,4 +248,98 @@ public class OptionsTutorialsAndSmallScriptsTests
         Assert.Equal(3, Sounds().Count(c => c == sb.successSFX));
         Assert.Empty(Host.Exceptions);
     }
+
+    static TutorialBox Box(string name)
+    {
+        TutorialBox box = Go(name, Vector3.zero, true, typeof(CanvasGroup), typeof(Image), typeof(Animator)).AddComponent<TutorialBox>();
+        GameObject panel = Go(name + " panel", Vector3.zero);
+        panel.transform.SetParent(box.transform);
+        Host.Set(box, "tutorialBox", panel);
+        Host.Set(box, "titleUi", Go(name + " title", Vector3.zero, true, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+        Host.Set(box, "descriptionUi", Go(name + " text", Vector3.zero, true, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+        Host.Set(box, "bkg", box.GetComponent<Image>());
+        Host.Set(box, "animator", box.GetComponent<Animator>());
+        Host.Set(box, "titles", new[] { "Move", "Place", "Blow" });
+        Host.Set(box, "descriptions", new[] { "m", "p", "b" });
+        return box;
+    }
+
+    static string Page(TutorialBox b) => b.transform.GetChild(0).gameObject.activeSelf
+        ? Text(b.name + " title") + Text(b.name + " text") : "minimized";
+
+    static string Text(string name) => GameObject.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
+
+    static bool Unread(TutorialBox b) => b.GetComponent<Image>().color.a == 1 && b.GetComponent<Animator>().GetBool("unread");
+
+    [Fact]
+    public void TheTutorialBoxPagesMinimizesAndSavesDontShowAgain()
+    {
+        Play.Level();
+        Options.isTutorialsOn = true;
+        TutorialBox box = null;
+        Toggle dontShow = null;
+        Host.Build(() =>
+        {
+            box = Box("Tutorial Box");
+            dontShow = Go("Dont show again", Vector3.zero, true, typeof(Toggle)).GetComponent<Toggle>();
+            dontShow.isOn = false;
+            dontShow.onValueChanged.AddListener(box.DontShowAgain);
+        });
+        Host.Frame();
+        var pages = new List<string> { Page(box) };
+        foreach (var press in new System.Action[] { box.NextButton, box.NextButton, box.BackButton, box.NextButton })
+        {
+            press();
+            pages.Add(Page(box));
+        }
+        Assert.Equal(new[] { "Movem", "Placep", "Blowb", "Placep", "Blowb" }, pages);
+        Host.Frame();
+        Assert.True(Unread(box));
+        box.NextButton();
+        Host.Frame();
+        Assert.Equal("minimized", Page(box));
+        Assert.False(Unread(box));
+        box.BackButton();
+        Assert.Equal("Place", Text("Tutorial Box title"));
+
+        dontShow.isOn = true;
+        Assert.Equal((0, false), (PlayerPrefs.GetInt("tutorialsToggle"), Options.isTutorialsOn));
+        TutorialBox later = null;
+        Host.Build(() => later = Box("Later box"));
+        Host.Frame();
+        Assert.Equal("minimized", Page(later));
+        Assert.True(Unread(later));
+        later.ShowTutorial();
+        Host.Frame();
+        Assert.True(later.transform.GetChild(0).gameObject.activeSelf);
+        Assert.False(Unread(later));
+        dontShow.isOn = false;
+        Assert.Equal((1, true), (PlayerPrefs.GetInt("tutorialsToggle"), Options.isTutorialsOn));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void DemoTutorialAndKillCanvasPlayOnInputAndTheirEndDestroysTheRoot()
+    {
+        Host.Reset();
+        DemoTutorial demo = null;
+        KillCanvasWhenClick kill = null;
+        Host.Build(() =>
+        {
+            demo = Go("Demo", Vector3.zero, true, typeof(Animator)).AddComponent<DemoTutorial>();
+            demo.transform.SetParent(Go("Demo Canvas", Vector3.zero).transform);
+            kill = Go("Intro", Vector3.zero, true, typeof(Animator)).AddComponent<KillCanvasWhenClick>();
+            kill.transform.SetParent(Go("Intro Canvas", Vector3.zero).transform);
+        });
+        Play.Do("key Space", "click 0 0 0");
+        Assert.Equal(new[] { "clicked" }, kill.GetComponent<Animator>().Triggers);
+        Assert.Empty(demo.GetComponent<Animator>().Triggers);
+        Play.Do("wait 2", "key Space");
+        Assert.Equal(new[] { "play" }, demo.GetComponent<Animator>().Triggers);
+        demo.AnimationOvere();
+        kill.KillMe();
+        Host.Frame();
+        Assert.Null(GameObject.Find("Demo Canvas"));
+        Assert.Null(GameObject.Find("Intro Canvas"));
+    }
 }
