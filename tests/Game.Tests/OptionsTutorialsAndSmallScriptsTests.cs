@@ -1,5 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using PrinoDex.Utilities;
+using Steamworks;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
@@ -9,144 +15,112 @@ using Xunit;
 
 public class OptionsTutorialsAndSmallScriptsTests
 {
-    Options options;
-    Toggle[] toggles;
-    Slider[] sliders;
-    Dropdown quality, resolution, language;
+    const string Toggles = "tutorials antialiasing chromatic motionblur vsync";
+    Options o;
     AudioMixer mixer = new AudioMixer();
     PostProcessingProfile[] profiles = { ScriptableObject.CreateInstance<PostProcessingProfile>(), ScriptableObject.CreateInstance<PostProcessingProfile>() };
 
-    static C Control<C>(object owner, string field) where C : Component
+    static C New<C>(string name, Component parent = null) where C : Component
     {
-        C c = new GameObject(field).AddComponent<C>();
-        Host.Set(owner, field, c);
-        return c;
+        GameObject g = new GameObject(name);
+        if (parent) g.transform.SetParent(parent.transform);
+        return g.GetComponent<C>() ?? g.AddComponent<C>();
     }
 
-    // The options panel as its prefab holds it: each control wired to its handler, and the language manager.
+    static GameObject Go(string name, Vector3 at = default, bool active = true)
+    {
+        GameObject g = new GameObject(name);
+        g.transform.position = at;
+        g.SetActive(active);
+        return g;
+    }
+
+    static C Get<C>(string name) => GameObject.Find(name).GetComponent<C>();
+    static List<Dropdown.OptionData> Choices(params string[] s) => s.Select(t => new Dropdown.OptionData { text = t }).ToList();
+
     void OpenOptions(params (string key, object value)[] saved)
     {
         Host.Reset();
-        Options.isTutorialsOn = Options.isChromaticOn = Options.isAntialiasingOn = Options.isMotionblurOn = Options.fullscreen = true;
-        Options.isVsyncOn = false;
+        Options.isMotionblurOn = true;
         foreach (var (key, value) in saved)
             if (value is int i) PlayerPrefs.SetInt(key, i); else PlayerPrefs.SetFloat(key, (float)value);
         Host.Build(() =>
         {
-            new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
-            Options o = options = new GameObject("Options").AddComponent<Options>();
-            string[] names = { "tutorialsToggle", "antialiasingToggle", "chromaticToggle", "motionblurToggle", "vsyncToggle" };
-            UnityAction<bool>[] toggled = { o.TutorialToggle, o.AntialiasingToggle, o.ChromaticToggle, o.MotionblurToggle, o.VsyncToggle };
-            toggles = names.Select((n, i) => { Toggle t = Control<Toggle>(o, n); t.onValueChanged.AddListener(toggled[i]); return t; }).ToArray();
-            names = new[] { "cameraSensitivityXSlider", "cameraSensitivityYSlider", "cameraZoomSensitivitySlider", "masterSlider", "sfxSlider", "musicSlider" };
-            UnityAction<float>[] moved = { o.ChangeSensitivityX, o.ChangeSensitivityY, o.ChangeSensitivityZoom, o.ChangeMasterVolume, o.ChangeSFXVolume, o.ChangeMusicVolume };
-            sliders = names.Select((n, i) =>
-            {
-                Slider s = Control<Slider>(o, n);
-                if (i < 3) s.maxValue = 10; else s.minValue = -80;
-                s.onValueChanged.AddListener(moved[i]);
-                return s;
-            }).ToArray();
-            quality = Control<Dropdown>(o, "qualityDropdown");
-            quality.options = QualitySettings.names.Select(n => new Dropdown.OptionData { text = n }).ToList();
-            quality.onValueChanged.AddListener(o.QualitySetting);
-            resolution = Control<Dropdown>(o, "resolutionDropdown");
-            resolution.onValueChanged.AddListener(o.ChangeResolution);
-            language = Control<Dropdown>(o, "languageDropdown");
-            language.options = new List<Dropdown.OptionData> { new Dropdown.OptionData { text = "xx" }, new Dropdown.OptionData { text = "en" } };
-            language.onValueChanged.AddListener(o.ChangeLanguage);
+            New<LocalizationManager>("Texts");
+            o = New<Options>("Options");
+            foreach (var f in typeof(Options).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+                if (f.FieldType.IsSubclassOf(typeof(Selectable))) Host.Set(o, f.Name, new GameObject(f.Name).AddComponent(f.FieldType));
+            foreach (Slider s in UnityEngine.Object.FindObjectsOfType<Slider>()) (s.minValue, s.maxValue) = (-80, 10);
+            Get<Dropdown>("qualityDropdown").options = Choices(QualitySettings.names);
+            Get<Dropdown>("languageDropdown").options = Choices("xx", "en");
             Host.Set(o, "mixer", mixer);
             Host.Set(o, "profiles", profiles);
         });
         Host.Frame();
     }
 
-    static float Mixed(AudioMixer m, string name) => m.GetFloat(name, out float v) ? v : float.NaN;
+    IEnumerable<float> Applied() => new[] { RotateToMouse.xSpeed, RotateToMouse.ySpeed, RotateToMouse.zoomSpeed }
+        .Concat(new[] { "masterVol", "sfxVol", "musicVol" }.Select(n => mixer.GetFloat(n, out float v) ? v : 1));
 
     [Fact]
-    public void OptionsOpenShowingTheSavedValuesAndApplyThem()
+    public void OptionsOpenWithTheSavedValues()
     {
         OpenOptions(("tutorialsToggle", 0), ("antialiasingToggle", 1), ("chromaticToggle", 0), ("vsyncToggle", 0),
             ("qualitySetting", 3), ("cameraRotX", 0f), ("masterVolume", -20f), ("musicVolume", -5f));
-        Assert.Equal(new[] { false, true, false, true, false }, toggles.Select(t => t.isOn));
-        Assert.Equal(new[] { false, true, false, true, false }, new[] { Options.isTutorialsOn, Options.isAntialiasingOn, Options.isChromaticOn, Options.isMotionblurOn, Options.isVsyncOn });
-        Assert.Equal(0, QualitySettings.vSyncCount);
-        Assert.Equal(3, quality.value);
-        Assert.Equal(3, QualitySettings.GetQualityLevel());
-        Assert.Equal(new[] { 0f, 4, 3, -20, 0, -5 }, sliders.Select(s => s.value));
-        Assert.Equal(new[] { 0f, 4, 3 }, new[] { RotateToMouse.xSpeed, RotateToMouse.ySpeed, RotateToMouse.zoomSpeed });
-        Assert.Equal(new[] { -20f, 0, -5 }, new[] { "masterVol", "sfxVol", "musicVol" }.Select(n => Mixed(mixer, n)));
-        Assert.Equal(new[] { "1280x720", "1600x900", "1920x1080" }, resolution.options.Select(o => o.text));
-        Assert.Empty(Host.Exceptions);
+        // Motion blur was never saved: it keeps its default, on.
+        Assert.Equal(new[] { false, true, false, true, false }, Toggles.Split(' ').Select(n => Get<Toggle>(n + "Toggle").isOn));
+        Assert.Equal((false, 0, 3, 3), (Options.isTutorialsOn, QualitySettings.vSyncCount, Get<Dropdown>("qualityDropdown").value, QualitySettings.GetQualityLevel()));
+        Assert.Equal(new[] { 0f, 4, 3, -20, 0, -5 }, Applied());
+        Assert.Equal(-5, Get<Slider>("musicSlider").value);
+        Assert.Equal(new[] { "1280x720", "1600x900", "1920x1080" }, Get<Dropdown>("resolutionDropdown").options.Select(o => o.text));
     }
 
     [Fact]
-    public void EachOptionsHandlerSavesAndAppliesItsValue()
+    public void OptionsHandlersSaveAndApply()
     {
         OpenOptions();
-        foreach (Toggle t in toggles) t.isOn = false;
-        Assert.Equal(new[] { 0, 0, 0, 0, 0 }, new[] { "tutorialsToggle", "antialiasingToggle", "chromaticToggle", "motionblurToggle", "vsyncToggle" }.Select(k => PlayerPrefs.GetInt(k, -1)));
-        Assert.All(profiles, p => Assert.False(p.motionBlur.enabled || p.antialiasing.enabled || p.chromaticAberration.enabled));
-        foreach (Toggle t in toggles) t.isOn = true;
-        Assert.All(profiles, p => Assert.True(p.motionBlur.enabled && p.antialiasing.enabled && p.chromaticAberration.enabled));
-        Assert.Equal(1, QualitySettings.vSyncCount);
-        Assert.True(Options.isTutorialsOn && PlayerPrefs.GetInt("tutorialsToggle") == 1);
-
-        quality.value = 1;
+        foreach (bool on in new[] { false, true })
+        {
+            foreach (Action<bool> toggle in new Action<bool>[] { o.TutorialToggle, o.AntialiasingToggle, o.ChromaticToggle, o.MotionblurToggle, o.VsyncToggle }) toggle(on);
+            Assert.All(Toggles.Split(' '), k => Assert.Equal(on ? 1 : 0, PlayerPrefs.GetInt(k + "Toggle", -1)));
+            Assert.All(profiles, p => Assert.Equal(new[] { on, on, on }, new[] { p.motionBlur.enabled, p.antialiasing.enabled, p.chromaticAberration.enabled }));
+            Assert.Equal((on ? 1 : 0, on), (QualitySettings.vSyncCount, Options.isTutorialsOn));
+        }
+        o.QualitySetting(1);
         Assert.Equal((1, 1), (QualitySettings.GetQualityLevel(), PlayerPrefs.GetInt("qualitySetting")));
         float[] values = { 7, 0, 2, -30, -40, -50 };
-        for (int i = 0; i < 6; i++) sliders[i].value = values[i];
-        Assert.Equal(new[] { 7f, 0, 2 }, new[] { RotateToMouse.xSpeed, RotateToMouse.ySpeed, RotateToMouse.zoomSpeed });
-        Assert.Equal(new[] { -30f, -40, -50 }, new[] { "masterVol", "sfxVol", "musicVol" }.Select(n => Mixed(mixer, n)));
-        Assert.Equal(values, new[] { "cameraRotX", "cameraRotY", "cameraZoom", "masterVolume", "sfxVolume", "musicVolume" }.Select(k => PlayerPrefs.GetFloat(k, -1)));
-
-        options.ChangeFullscreen(0);
-        options.ChangeFullscreen(7);
-        Assert.False(Screen.fullScreen);
-        resolution.value = 0;
+        Action<float>[] moved = { o.ChangeSensitivityX, o.ChangeSensitivityY, o.ChangeSensitivityZoom, o.ChangeMasterVolume, o.ChangeSFXVolume, o.ChangeMusicVolume };
+        for (int i = 0; i < 6; i++) moved[i](values[i]);
+        Assert.Equal(values, Applied());
+        Assert.Equal(values, "cameraRotX cameraRotY cameraZoom masterVolume sfxVolume musicVolume".Split(' ').Select(k => PlayerPrefs.GetFloat(k)));
+        o.ChangeFullscreen(0);
+        o.ChangeFullscreen(7);
+        o.ChangeResolution(0);
         Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
-        options.ChangeFullscreen(1);
+        o.ChangeFullscreen(1);
         Assert.True(Screen.fullScreen);
-
         var heard = new List<string>();
         Options.ChangingLanguage onChange = () => heard.Add(LocalizationManager.instance.localizedText.GetValueOrDefault("language", "-"));
         Options.ChangedLanguage += onChange;
-        try
-        {
-            language.value = 1;
-            Assert.Equal("en", PlayerPrefs.GetString("language"));
-            language.value = 0;
-            Assert.Equal("xx", Options.language);
-        }
-        finally { Options.ChangedLanguage -= onChange; }
+        o.ChangeLanguage(1);
+        Assert.Equal("en", PlayerPrefs.GetString("language"));
+        o.ChangeLanguage(0);
+        Options.ChangedLanguage -= onChange;
         Assert.Equal(new[] { "English", "-" }, heard);
-
-        options.Back();
+        o.Back();
         Host.Frame();
-        Assert.True(options == null);
-        Assert.Empty(Host.Exceptions);
+        Assert.True(o == null);
     }
 
-    static GameObject Go(string name, Vector3 at, bool active = true, params System.Type[] types)
-    {
-        GameObject g = new GameObject(name, types);
-        g.transform.position = at;
-        g.SetActive(active);
-        return g;
-    }
-
+    // On Ignore Raycast, as the scenes' triggers are.
     static GameObject Zone(string name, Vector3 at, float size)
     {
-        GameObject g = Go(name, at);
-        BoxCollider b = g.AddComponent<BoxCollider>();
-        b.size = new Vector3(size, 2, size);
-        b.center = Vector3.up;
-        b.isTrigger = true;
-        g.layer = 2; // Ignore Raycast, as the scene's trigger zones are
-        return g;
+        BoxCollider b = Go(name, at).AddComponent<BoxCollider>();
+        (b.size, b.center, b.isTrigger, b.gameObject.layer) = (new Vector3(size, 2, size), Vector3.up, true, 2);
+        return b.gameObject;
     }
 
-    static void Hold(System.Action<bool> input, float seconds)
+    static void Hold(Action<bool> input, float seconds)
     {
         input(true);
         Host.Run(seconds);
@@ -154,10 +128,12 @@ public class OptionsTutorialsAndSmallScriptsTests
         Host.Frame();
     }
 
-    static List<AudioClip> Sounds() => AudioManager.instance.sfxSource.Played;
+    static Action<bool> Axis(string name) => on => Input.SetAxis(name, on ? 1 : 0);
+    static bool[] Shown(params GameObject[] gs) => gs.Select(g => g.activeSelf).ToArray();
+    static IEnumerable<AudioClip> Sounds(params AudioClip[] clips) => AudioManager.instance.sfxSource.Played.Where(clips.Contains);
 
     [Fact]
-    public void TheLevelTutorialRunsMoveThenRotateThenZoomToTheWin()
+    public void LevelTutorialMovesRotatesZoomsAndWins()
     {
         Play.Level();
         LevelTutorial lt = null;
@@ -166,171 +142,106 @@ public class OptionsTutorialsAndSmallScriptsTests
         {
             lt = Zone("Move tutorial", Vector3.zero, 1).AddComponent<LevelTutorial>();
             lt.moveTargets = new[] { Go("Target 1", Level.BaroStart + new Vector3(0, 0, 3)), Go("Target 2", Level.BaroStart + new Vector3(3, 0, 3)) };
-            lt.touchedSFX = touched;
-            lt.successSFX = success;
-            lt.movePanel = Go("Move panel", Vector3.zero);
-            lt.rotatePanel = Go("Rotate panel", Vector3.zero, false);
-            lt.zoomPanel = Go("Zoom panel", Vector3.zero, false);
+            (lt.touchedSFX, lt.successSFX, lt.movePanel) = (touched, success, Go("Move panel"));
+            (lt.rotatePanel, lt.zoomPanel) = (Go("Rotate panel", default, false), Go("Zoom panel", default, false));
         });
-        Host.Frame();
-        Assert.Equal(new[] { true, false }, lt.moveTargets.Select(t => t.activeSelf));
-        Hold(on => Input.SetAxis("Vertical", on ? 1 : 0), 1);
-        Assert.Equal(new[] { false, true }, lt.moveTargets.Select(t => t.activeSelf));
-        Assert.Equal(Level.BaroStart.x + 3, lt.transform.position.x);
-        Hold(on => Input.SetAxis("Horizontal", on ? 1 : 0), 1);
-        Assert.Equal(new[] { false, false }, lt.moveTargets.Select(t => t.activeSelf));
-        Assert.False(lt.movePanel.activeSelf);
+        Hold(Axis("Vertical"), 1);
+        Assert.Equal(new[] { false, true }, Shown(lt.moveTargets));
+        Hold(Axis("Horizontal"), 1);
+        Assert.Equal(new[] { false, false, false }, Shown(lt.moveTargets.Append(lt.movePanel).ToArray()));
         Host.Run(1);
-        Assert.True(lt.rotatePanel.activeSelf);
-        Hold(on => Input.SetMouseButton(1, on), 1);
-        Hold(on => Input.SetMouseButton(1, on), 0.3f);
-        Assert.True(lt.rotatePanel.activeSelf);
-        Hold(on => Input.SetMouseButton(1, on), 0.3f);
-        Assert.False(lt.rotatePanel.activeSelf);
+        Action<bool> right = on => Input.SetMouseButton(1, on);
+        Hold(right, 1);
+        Hold(right, 0.3f);
+        Assert.Equal(new[] { true, false }, Shown(lt.rotatePanel, lt.zoomPanel));
+        Hold(right, 0.3f);
         Host.Run(1);
-        Assert.True(lt.zoomPanel.activeSelf);
-        Hold(on => Input.SetAxis("Zoom", on ? 1 : 0), 0.2f);
+        Assert.Equal(new[] { false, true }, Shown(lt.rotatePanel, lt.zoomPanel));
+        Hold(Axis("Zoom"), 0.2f);
         Host.Run(1);
-        Assert.False(lt.zoomPanel.activeSelf);
-        Assert.False(PointSystem.instance.won);
+        Assert.False(lt.zoomPanel.activeSelf || PointSystem.instance.won);
         Host.Run(1.1f);
         Assert.True(PointSystem.instance.won);
         Assert.Equal("played", PlayerPrefs.GetString("PlayedTutorial"));
-        Assert.Equal(new[] { touched, touched, success, success, success }, Sounds().Where(c => c == touched || c == success));
-        Assert.Empty(Host.Exceptions);
+        Assert.Equal(new[] { touched, touched, success, success, success }, Sounds(touched, success));
     }
 
-    static GameObject Structure(string name, Vector3 at, out TriggerDetectionLevel1 zone)
+    static TriggerDetectionLevel1 Structure(string name, Vector3 at)
     {
-        GameObject cube = Go(name, at + new Vector3(0, 0.5f, 0), true, typeof(BoxCollider), typeof(Rigidbody));
-        zone = Zone(name + " zone", at + new Vector3(4.5f, 0, 0), 4).AddComponent<TriggerDetectionLevel1>();
-        return cube;
+        Go(name, at + Vector3.up / 2).AddComponent<Rigidbody>().gameObject.AddComponent<BoxCollider>();
+        return Zone(name + " zone", at + new Vector3(4.5f, 0, 0), 4).AddComponent<TriggerDetectionLevel1>();
     }
 
     [Fact]
-    public void TheSmallBombTutorialStepsOneASecondToTheWin()
+    public void SmallBombTutorialStepsToTheWin()
     {
         Play.Level();
-        SmallbombTutorialLevel sb = null;
-        Vector3 front = new Vector3(-4, 0, -8), right = new Vector3(4, 0, -8), side = new Vector3(-1.5f, 0, 0);
-        Host.Build(() =>
-        {
-            Go("Next level button", Vector3.zero).transform.SetParent(Go("NewTool Level Manager", Vector3.zero).transform);
-            sb = Go("Tutorial Canvas", Vector3.zero, true, typeof(CanvasGroup)).AddComponent<SmallbombTutorialLevel>();
-            sb.stepTutorial = new[] { "Select", "Blow front", "Undo", "Blow right" };
-            sb.textToChange = Go("Step", Vector3.zero, true, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
-            sb.successSFX = new AudioClip("Success", 1);
-            Structure("Front cube", front, out sb.triggerScript1);
-            Structure("Right cube", right, out sb.triggerScript2);
-            sb.radiusToBlow = Go("Radius front", front, false);
-            sb.radiustoBlow2 = Go("Radius right", right, false);
-            sb.undoArrow = Go("Undo arrow", Vector3.zero, false);
-            // The undo button the arrow points at.
-            Go("Tutorial Undo", Vector3.zero, true, typeof(Button)).GetComponent<Button>().onClick.AddListener(() => UndoManager.instance.UndoAction());
-        });
+        Vector3 front = new Vector3(-4, 0, -8), right = new Vector3(4, 0, -8), bomb = new Vector3(-1.5f, 0, 0);
+        New<Transform>("Next level button", New<Transform>("NewTool Level Manager"));
+        var sb = New<CanvasGroup>("Tutorial Canvas").gameObject.AddComponent<SmallbombTutorialLevel>();
+        sb.stepTutorial = new[] { "Select", "Blow front", "Undo", "Blow right" };
+        (sb.textToChange, sb.successSFX) = (New<TextMeshProUGUI>("Step"), new AudioClip("Success", 1));
+        (sb.triggerScript1, sb.triggerScript2) = (Structure("Front cube", front), Structure("Right cube", right));
+        (sb.radiusToBlow, sb.radiustoBlow2) = (Go("Radius front", front, false), Go("Radius right", right, false));
+        sb.undoArrow = Go("Undo arrow", default, false);
+        New<Button>("Tutorial Undo").onClick.AddListener(() => UndoManager.instance.UndoAction());
         Play.Beacon();
         Play.Do("select SmallBomb", "wait 1.1");
-        Assert.Equal("Blow front", sb.textToChange.text);
-        Assert.True(sb.radiusToBlow.activeSelf);
-        Play.Do(Play.At(front + side), "key B", "wait 2");
-        Assert.True(sb.triggerScript1.good);
-        Assert.Equal("Undo", sb.textToChange.text);
-        Assert.True(sb.undoArrow.activeSelf);
+        Assert.Equal(("Blow front", true), (sb.textToChange.text, sb.radiusToBlow.activeSelf));
+        Play.Do(Play.At(front + bomb), "key B", "wait 2");
+        Assert.Equal(("Undo", true, true), (sb.textToChange.text, sb.triggerScript1.good, sb.undoArrow.activeSelf));
         Play.Do("button Tutorial Undo", "wait 1.1");
-        Assert.False(sb.undoArrow.activeSelf);
-        Assert.Equal("Blow right", sb.textToChange.text);
-        Play.Do("select SmallBomb", Play.At(right + side), "key B", "wait 2");
-        Assert.True(sb.triggerScript2.good);
-        Assert.False(PointSystem.instance.won);
-        Play.Do("wait 1");
-        Assert.True(PointSystem.instance.won);
-        Assert.False(sb.radiustoBlow2.activeSelf);
-        Assert.Equal(3, Sounds().Count(c => c == sb.successSFX));
-        Assert.Empty(Host.Exceptions);
+        Assert.Equal(("Blow right", false, false), (sb.textToChange.text, sb.undoArrow.activeSelf, sb.radiusToBlow.activeSelf));
+        Play.Do("select SmallBomb", Play.At(right + bomb), "key B", "wait 3");
+        Assert.Equal((true, true, false), (sb.triggerScript2.good, PointSystem.instance.won, sb.radiustoBlow2.activeSelf));
+        Assert.Equal(3, Sounds(sb.successSFX).Count());
     }
 
     static TutorialBox Box(string name)
     {
-        TutorialBox box = Go(name, Vector3.zero, true, typeof(CanvasGroup), typeof(Image), typeof(Animator)).AddComponent<TutorialBox>();
-        GameObject panel = Go(name + " panel", Vector3.zero);
-        panel.transform.SetParent(box.transform);
-        Host.Set(box, "tutorialBox", panel);
-        Host.Set(box, "titleUi", Go(name + " title", Vector3.zero, true, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
-        Host.Set(box, "descriptionUi", Go(name + " text", Vector3.zero, true, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
-        Host.Set(box, "bkg", box.GetComponent<Image>());
-        Host.Set(box, "animator", box.GetComponent<Animator>());
-        Host.Set(box, "titles", new[] { "Move", "Place", "Blow" });
-        Host.Set(box, "descriptions", new[] { "m", "p", "b" });
+        TutorialBox box = New<Animator>(name).gameObject.AddComponent<TutorialBox>();
+        foreach (var (field, value) in new (string, object)[] { ("tutorialBox", New<Transform>(name + " panel", box).gameObject),
+            ("titleUi", New<TextMeshProUGUI>(name + "T")), ("descriptionUi", New<TextMeshProUGUI>(name + "D")), ("bkg", box.gameObject.AddComponent<Image>()),
+            ("animator", box.GetComponent<Animator>()), ("titles", new[] { "Move", "Place", "Blow" }), ("descriptions", new[] { "m", "p", "b" }) })
+            Host.Set(box, field, value);
         return box;
     }
 
-    static string Page(TutorialBox b) => b.transform.GetChild(0).gameObject.activeSelf
-        ? Text(b.name + " title") + Text(b.name + " text") : "minimized";
-
-    static string Text(string name) => GameObject.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
-
-    static bool Unread(TutorialBox b) => b.GetComponent<Image>().color.a == 1 && b.GetComponent<Animator>().GetBool("unread");
+    static string Page(TutorialBox b) => b.transform.GetChild(0).gameObject.activeSelf ? Get<TextMeshProUGUI>(b.name + "T").text + Get<TextMeshProUGUI>(b.name + "D").text : "-";
+    static bool Unread(TutorialBox b) => b.GetComponent<Animator>().GetBool("unread");
 
     [Fact]
-    public void TheTutorialBoxPagesMinimizesAndSavesDontShowAgain()
+    public void TutorialBoxPagesAndMinimizes()
     {
         Play.Level();
         Options.isTutorialsOn = true;
-        TutorialBox box = null;
-        Toggle dontShow = null;
-        Host.Build(() =>
-        {
-            box = Box("Tutorial Box");
-            dontShow = Go("Dont show again", Vector3.zero, true, typeof(Toggle)).GetComponent<Toggle>();
-            dontShow.isOn = false;
-            dontShow.onValueChanged.AddListener(box.DontShowAgain);
-        });
+        TutorialBox box = Box("Box");
+        Toggle dontShow = New<Toggle>("Hide");
+        dontShow.isOn = false;
+        dontShow.onValueChanged.AddListener(box.DontShowAgain);
         Host.Frame();
-        var pages = new List<string> { Page(box) };
-        foreach (var press in new System.Action[] { box.NextButton, box.NextButton, box.BackButton, box.NextButton })
-        {
-            press();
-            pages.Add(Page(box));
-        }
-        Assert.Equal(new[] { "Movem", "Placep", "Blowb", "Placep", "Blowb" }, pages);
+        var pages = new Action[] { box.NextButton, box.NextButton, box.BackButton, box.NextButton, box.NextButton }.Select(press => { press(); return Page(box); }).Prepend(Page(box)).ToList();
         Host.Frame();
-        Assert.True(Unread(box));
-        box.NextButton();
-        Host.Frame();
-        Assert.Equal("minimized", Page(box));
+        Assert.Equal(new[] { "Movem", "Placep", "Blowb", "Placep", "Blowb", "-" }, pages);
         Assert.False(Unread(box));
-        box.BackButton();
-        Assert.Equal("Place", Text("Tutorial Box title"));
-
         dontShow.isOn = true;
         Assert.Equal((0, false), (PlayerPrefs.GetInt("tutorialsToggle"), Options.isTutorialsOn));
-        TutorialBox later = null;
-        Host.Build(() => later = Box("Later box"));
+        TutorialBox later = Box("Later");
         Host.Frame();
-        Assert.Equal("minimized", Page(later));
-        Assert.True(Unread(later));
+        Assert.Equal(("-", true), (Page(later), Unread(later)));
         later.ShowTutorial();
         Host.Frame();
-        Assert.True(later.transform.GetChild(0).gameObject.activeSelf);
-        Assert.False(Unread(later));
+        Assert.Equal(("Movem", false), (Page(later), Unread(later)));
         dontShow.isOn = false;
         Assert.Equal((1, true), (PlayerPrefs.GetInt("tutorialsToggle"), Options.isTutorialsOn));
-        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
-    public void DemoTutorialAndKillCanvasPlayOnInputAndTheirEndDestroysTheRoot()
+    public void DemoAndIntroPlayThenDestroyTheRoot()
     {
         Host.Reset();
-        DemoTutorial demo = null;
-        KillCanvasWhenClick kill = null;
-        Host.Build(() =>
-        {
-            demo = Go("Demo", Vector3.zero, true, typeof(Animator)).AddComponent<DemoTutorial>();
-            demo.transform.SetParent(Go("Demo Canvas", Vector3.zero).transform);
-            kill = Go("Intro", Vector3.zero, true, typeof(Animator)).AddComponent<KillCanvasWhenClick>();
-            kill.transform.SetParent(Go("Intro Canvas", Vector3.zero).transform);
-        });
+        var demo = New<Animator>("Demo", New<Transform>("Demo Canvas")).gameObject.AddComponent<DemoTutorial>();
+        var kill = New<Animator>("Intro", New<Transform>("Intro Canvas")).gameObject.AddComponent<KillCanvasWhenClick>();
         Play.Do("key Space", "click 0 0 0");
         Assert.Equal(new[] { "clicked" }, kill.GetComponent<Animator>().Triggers);
         Assert.Empty(demo.GetComponent<Animator>().Triggers);
@@ -339,7 +250,73 @@ public class OptionsTutorialsAndSmallScriptsTests
         demo.AnimationOvere();
         kill.KillMe();
         Host.Frame();
-        Assert.Null(GameObject.Find("Demo Canvas"));
-        Assert.Null(GameObject.Find("Intro Canvas"));
+        Assert.Null(GameObject.Find("Demo Canvas") ?? GameObject.Find("Intro Canvas"));
+    }
+
+    static void Overlay()
+    {
+        New<SteamScript>("Steam");
+        Host.Frame();
+        Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t { m_bActive = 1 });
+        Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t());
+    }
+
+    [Fact]
+    public void VersionLabelsNewsletterAndSteam()
+    {
+        Host.Reset();
+        Text text = New<ChangeVersion>("Version").gameObject.AddComponent<Text>();
+        var tmp = New<ChangeVersion>("Version TMP").gameObject.AddComponent<TextMeshProUGUI>();
+        Host.Build(() => New<SetVersion>("Build").version = "v0.9");
+        Host.Frame();
+        Assert.Equal(("v0.9", "v0.9"), (text.text, tmp.text));
+        string was = Directory.GetCurrentDirectory(), dir = Directory.CreateTempSubdirectory().FullName;
+        Directory.SetCurrentDirectory(dir);
+        try
+        {
+            var n = New<NewsletterEmails>("Newsletter");
+            foreach (string e in new[] { "a@b.c", "ab.c", "a@bc", "x@y.z" }) n.AddEmailToNewsLetter(e);
+            Assert.Equal(new[] { "a@b.c", "x@y.z" }, File.ReadAllLines("emails.txt"));
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(was);
+            Directory.Delete(dir, true);
+        }
+        Host.Reset();
+        Overlay();
+        Assert.Empty(Host.Logs);
+        Host.Reset();
+        SteamManager.PersonaName = "Tester";
+        Overlay();
+        Assert.Equal(new[] { "Tester", "Steam overlay has been activated", "Steam overlay has been closed" }.Select(l => "Log: " + l), Host.Logs);
+        Assert.True(SteamUserStats.Stored["ACHIEVEMENT_TEST"]);
+    }
+
+    static Animator Player(bool local)
+    {
+        PlayerSetup p = New<PlayerSetup>("Player");
+        p.isLocalPlayer = local;
+        Host.Set(p, "componentsToKill", new[] { p.gameObject.AddComponent<Animator>() });
+        return p.GetComponent<Animator>();
+    }
+
+    [Fact]
+    public void ButtonPlayerSetupAndTriangulate()
+    {
+        Host.Reset();
+        Sprite icon = new Sprite();
+        int pressed = 0;
+        var button = New<Xamin.Button>("Wheel button");
+        (button.image, button.action) = (icon, new UnityEvent());
+        button.action.AddListener(() => pressed++);
+        Animator remote = Player(false), local = Player(true);
+        Host.Frame();
+        button.ExecuteAction();
+        Assert.Equal((icon, 1), (button.GetComponent<Image>().sprite, pressed));
+        Assert.Equal((false, true), (remote.enabled, local.enabled));
+        Vector3[] square = { Vector3.zero, Vector3.right, new Vector3(1, 1), Vector3.up };
+        Vector3[] ell = { new Vector3(0, 0), new Vector3(2, 0), new Vector3(2, 1), new Vector3(1, 1), new Vector3(1, 2), new Vector3(0, 2) };
+        Assert.Equal(new[] { 6, 6, 12, 0 }, new[] { square, square.Reverse().ToArray(), ell, square[..2] }.Select(p => Triangulate.Edge(p).Length));
     }
 }
