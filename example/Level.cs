@@ -136,6 +136,7 @@ public static class Level
         b.Get<Image>().sprite = t.sprite;
         ToolsButton tb = b.Get<ToolsButton>();
         tb.toolAsset = t;
+        tb.amount = 99; // the prefab's stored amount: tools that PointSystem does not count stay unlimited ("-")
         if (t.type == T.Beacon) tb.toolAmount = amount;
         b.Get<Button>().onClick.AddListener(tb.OnPointerDown);
         return root;
@@ -198,6 +199,8 @@ public static class Level
                 g = Prefab("Grapple", typeof(Rigidbody), typeof(FixedJoint), typeof(Animator), typeof(AudioSource), typeof(GrappleBase), typeof(UndoSystem_Grapple)).Box(0.15f, 0.3f, 0.3f, 0.3f);
                 GameObject model = Go("Model", g, typeof(SkinnedMeshRenderer));
                 GrappleBase gb = g.Get<GrappleBase>();
+                g.Get<AudioSource>().clip = Clip("Reeling");
+                g.Get<AudioSource>().loop = true;
                 gb.grappleHook = Go("Hook", g, typeof(MeshRenderer), typeof(Rigidbody), typeof(FixedJoint)).Box(0, 0.2f, 0.2f, 0.2f).Off();
                 gb.rope = Go("Rope", g, typeof(LineRenderer)).Off();
                 Host.Set(gb, "baseSocket", model.transform);
