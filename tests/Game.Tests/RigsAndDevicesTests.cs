@@ -136,4 +136,147 @@ public class RigsAndDevicesTests
             Assert.Equal(3000, j[1].breakTorque);
         }
     }
+
+    [Fact]
+    public void WarpZoneLinksUpToTwoCubesAndLetsThemGo()
+    {
+        Level("warpZone");
+        GameObject a = Find("Data cube A"), b = Find("Data cube B"), c = Find("Corrupted cube");
+        string Mat(GameObject cube) => cube.GetComponent<MeshRenderer>().sharedMaterial.name;
+        Play.Do("select WarpZone", "click -7 1 0", "wait 0.1");
+        WarpZone wz = Find("WarpZone(Clone)").GetComponent<WarpZone>();
+        Assert.Same(c.GetComponent<Rigidbody>(), wz.GetComponent<FixedJoint>().connectedBody);
+        Play.Do("click -7 1.1 0");
+        Assert.True(wz.transform.Find("Radius").GetComponent<MeshRenderer>().enabled);
+        Assert.Equal("preselected", Mat(b));
+        Play.Do("click 0 0.5 -0.5");
+        Assert.True(a.transform.GetChild(2).gameObject.activeSelf);
+        Assert.NotNull(a.GetComponent<WarpedObject>());
+        Assert.Null(a.GetComponent<FixedJoint>());
+        Play.Do("click 1.2 0.5 -0.5");
+        Assert.Same(b.GetComponent<Rigidbody>(), a.GetComponent<FixedJoint>().connectedBody);
+        Play.Do("click -7 0.5 -0.5");
+        Assert.Equal("You can only attach 2 objects", Warning());
+        Assert.Equal(2, wz.attachedObj.Count);
+        Play.Do("click 1.2 0.5 -0.5");
+        Assert.Equal(new[] { a }, wz.attachedObj);
+        Assert.Null(a.GetComponent<FixedJoint>());
+        Assert.False(b.transform.GetChild(2).gameObject.activeSelf);
+        Play.Do("click 1.2 0.5 -0.5", "click -7 1.1 0");
+        Assert.Null(GameManager.instance.currentClickedObj);
+        Assert.Equal("data cube b (Instance)", Mat(b));
+        Assert.Equal("corrupted cube (Instance)", Mat(c));
+
+        b.transform.position = new Vector3(3, 0.5f, 0);
+        Play.Do("wait 0.1");
+        Assert.Equal(new[] { a }, wz.attachedObj);
+        wz.JamTool();
+        Play.Do("click -7 1.1 0");
+        Assert.Equal("This tool is jammed", Warning());
+        Assert.Null(GameManager.instance.currentClickedObj);
+        wz.UnJamTool();
+        Play.Do("rclick -7 1.1 0", "wait 0.1");
+        Assert.Null(a.GetComponent<WarpedObject>());
+        Assert.False(a.transform.GetChild(2).gameObject.activeSelf);
+        Assert.Equal(1, PointSystem.instance.warpAmount);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void DroneFliesWhilePilotedCarriesTheBodyUnderItAndFallsWhenItsBatteryIsEmpty()
+    {
+        Level("flyingDrone");
+        GameObject a = Find("Data cube A");
+        Play.Do("select FlyingDrone", "click 0 1 0", "wait 0.1");
+        FlyingDrone d = Find("FlyingDrone(Clone)").GetComponent<FlyingDrone>();
+        Rigidbody rb = d.GetComponent<Rigidbody>();
+        Assert.False(GameManager.instance.baro.frozen);
+        Play.Do("click 0 1.2 0");
+        Assert.True(GameManager.instance.baro.frozen);
+        Press("Action");
+        Assert.Same(a.GetComponent<Rigidbody>(), d.GetComponent<FixedJoint>().connectedBody);
+        Input.SetAxis("Drone Lift", 1);
+        Host.Run(1);
+        Input.SetAxis("Drone Lift", 0);
+        Assert.True(a.transform.position.y > 2);
+        Assert.Equal(90, d.battery, 1);
+        Assert.Equal(0.9f, d.bar.fillAmount, 2);
+        Input.SetAxis("Horizontal", 1);
+        Host.Run(0.5f);
+        Input.SetAxis("Horizontal", 0);
+        Assert.True(rb.velocity.x > 0 && Mathf.Abs(rb.velocity.z) < 0.01f);
+        Press("Action");
+        Assert.Null(d.GetComponent<FixedJoint>());
+        Input.SetAxis("Vertical", 1);
+        Host.Run(8.6f);
+        Assert.True(d.battery <= 0);
+        Assert.True(d.done);
+        Assert.Null(GameManager.instance.currentClickedObj);
+        Assert.False(GameManager.instance.baro.frozen);
+        Assert.True(rb.useGravity);
+        Assert.False(d.GetComponentInChildren<Canvas>().enabled);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void AJammedDroneLetsGoOfItsLoadAndIsDone()
+    {
+        Level("flyingDrone");
+        Play.Do("select FlyingDrone", "click 0 1 0", "wait 0.1", "click 0 1.2 0");
+        FlyingDrone d = Find("FlyingDrone(Clone)").GetComponent<FlyingDrone>();
+        Press("Action");
+        Assert.True(d.attached);
+        d.JamTool();
+        Host.Run(0.1f);
+        Assert.Null(d.GetComponent<FixedJoint>());
+        Assert.True(d.done);
+        Assert.Null(GameManager.instance.currentClickedObj);
+        Assert.False(GameManager.instance.baro.frozen);
+        Assert.True(d.GetComponent<Rigidbody>().useGravity);
+    }
+
+    [Fact]
+    public void ForcefieldWallHidesWhileJammedAndDeletedAndComesBackOnUndo()
+    {
+        Level("forcefieldWall");
+        Play.Do("select ForcefieldWall", "click 0 1 0");
+        GameObject g = Find("ForcefieldWall(Clone)");
+        ForcefieldWall f = g.GetComponent<ForcefieldWall>();
+        Transform wall = g.transform.GetChild(0);
+        Assert.Same(Find("Data cube A").transform, g.transform.parent);
+        Near(Vector3.one, g.transform.lossyScale);
+        f.JamTool();
+        Host.Frame();
+        Assert.False(wall.GetComponent<MeshRenderer>().enabled);
+        Assert.False(wall.GetComponent<BoxCollider>().enabled);
+        f.UnJamTool();
+        Host.Frame();
+        Assert.True(wall.GetComponent<MeshRenderer>().enabled && wall.GetComponent<BoxCollider>().enabled);
+        Play.Do("wait 1", "rclick 0 2 0");
+        Assert.False(wall.gameObject.activeSelf);
+        Assert.False(g.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal("+1", Object.FindObjectOfType<SpendingUI>().GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Empty(GameManager.instance.forcefieldWalls);
+        UndoManager.instance.UndoAction();
+        Host.Frame();
+        Assert.True(wall.gameObject.activeSelf);
+        Assert.True(g.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal(new[] { g }, GameManager.instance.forcefieldWalls);
+    }
+
+    [Fact]
+    public void ObjectScalerIsRefundedOnDeleteAndChargedAgainOnUndo()
+    {
+        Level("objectScaler");
+        Play.Do("select ObjectScaler", OnB);
+        GameObject g = Find("ObjectScaler(Clone)");
+        Assert.Equal(0, PointSystem.instance.scalerAmount);
+        Play.Do("rclick 1.2 1.2 0");
+        Assert.Equal(1, PointSystem.instance.scalerAmount);
+        Assert.False(g.GetComponent<MeshRenderer>().enabled || g.GetComponent<Collider>().enabled);
+        UndoManager.instance.UndoAction();
+        Host.Frame();
+        Assert.Equal(0, PointSystem.instance.scalerAmount);
+        Assert.True(g.GetComponent<MeshRenderer>().enabled && g.GetComponent<Collider>().enabled);
+    }
 }
