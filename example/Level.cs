@@ -159,11 +159,12 @@ public static class Level
             case T.MediumBomb:
             case T.LargeBomb:
                 int size = t.type - T.SmallBomb;
-                g = Prefab(t.name, typeof(MeshRenderer), typeof(AudioSource), typeof(BombBase), typeof(UndoSystem_Bombs)).Box(0.2f, 0.4f, 0.4f, 0.4f);
+                g = Prefab(t.name, typeof(MeshRenderer), typeof(AudioSource), typeof(Rigidbody), typeof(BombBase), typeof(UndoSystem_Bombs)).Box(0.2f, 0.4f, 0.4f, 0.4f);
                 Go("Model", g, typeof(MeshRenderer));
                 GameObject radius = Go("Radius", g, typeof(MeshRenderer));
                 radius.Get<MeshRenderer>().enabled = false;
                 BombBase bomb = g.Get<BombBase>();
+                g.Get<Rigidbody>().isKinematic = true; // its own body: clicks on it reach it when it sits on a cube
                 bomb.explosionPower = 500 + 300 * size;
                 bomb.radius = 4 + size;
                 bomb.explosionSocket = Go("Socket", g).At(0, 0.25f, 0).transform;
