@@ -120,7 +120,7 @@ public class GameManager : MonoBehaviour
                 }
             }
             // A click on a placed tool selects or deselects it (OnMouseDown, before Update): it places nothing.
-            else if (placing && selectedTool && Stock(selectedTool.type) > 0 && !hit.collider.GetComponentInParent<ToolBase>())
+            else if (placing && selectedTool && !hit.collider.GetComponentInParent<ToolBase>())
             {
                 selectedTool.prefab.GetComponentInChildren<ToolBase>().Spawn(selectedTool.prefab, hit.collider.gameObject, hit.point, rotation);
                 if (selectedTool.type == Tool.ToolTypes.Beacon)
@@ -128,35 +128,6 @@ public class GameManager : MonoBehaviour
                     isBeaconActive = true;
                 }
             }
-        }
-    }
-
-    /// <summary>
-    /// Tools without a counter in PointSystem are not limited.
-    /// </summary>
-    int Stock(Tool.ToolTypes type)
-    {
-        PointSystem p = PointSystem.instance;
-        switch (type)
-        {
-            case Tool.ToolTypes.Beacon:
-                return p.beaconAmount;
-            case Tool.ToolTypes.SmallBomb:
-            case Tool.ToolTypes.MediumBomb:
-            case Tool.ToolTypes.LargeBomb:
-                return p.bombsAmount;
-            case Tool.ToolTypes.HotAirBalloon:
-                return p.habAmount;
-            case Tool.ToolTypes.Grapple:
-                return p.grappleAmount;
-            case Tool.ToolTypes.SupportPole:
-                return p.supportAmount;
-            case Tool.ToolTypes.ObjectScaler:
-                return p.scalerAmount;
-            case Tool.ToolTypes.WarpZone:
-                return p.warpAmount;
-            default:
-                return 1;
         }
     }
 
