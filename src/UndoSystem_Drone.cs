@@ -59,8 +59,8 @@ public class UndoSystem_Drone : UndoSystem
                 {
                     gameObject.AddComponent<FixedJoint>().connectedBody = attachedObject;
                     GetComponent<FlyingDrone>().rbAttached = attachedObject;
-                    // The carried body loses gravity while attached.
-                    attachedObject.useGravity = false;
+                    // As in GrabObject, the carried body loses gravity only if its weight is ignored.
+                    attachedObject.useGravity = GetComponent<FlyingDrone>().affectedByWeight;
                 }
                 // isKinematic always ends false after an undo, whatever it was before.
                 GetComponent<Rigidbody>().isKinematic = false;

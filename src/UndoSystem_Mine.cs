@@ -3,11 +3,13 @@ using UnityEngine;
 public class UndoSystem_Mine : UndoSystem
 {
     private bool exploded;
+    private string mineTag = "Mine";
 
     public override void SaveUndo()
     {
         base.SaveUndo();
         exploded = GetComponent<Mine>().exploded;
+        mineTag = tag;
     }
 
     public override void Undo()
@@ -20,5 +22,7 @@ public class UndoSystem_Mine : UndoSystem
             exploded = false;
         }
         GetComponent<Mine>().exploded = exploded;
+        // Explode retags the mine "Exploded"; its saved tag lets other mines' blasts find it again.
+        tag = mineTag;
     }
 }

@@ -46,8 +46,10 @@ public class UndoSystem_Rocket : UndoSystem
                 else
                 {
                     // Otherwise the Rigidbody is removed and children 0 and 1 are hidden.
-                    // WaitPhysics adds a new body.
+                    // WaitPhysics adds a new body. A burning rocket gets its timers reset too.
                     Destroy(GetComponent<Rigidbody>());
+                    GetComponent<Rocket>().time = 0.0f;
+                    GetComponent<Rocket>().time_r = 0.0f;
 
                     transform.GetChild(0).gameObject.SetActive(false);
                     transform.GetChild(1).gameObject.SetActive(false);

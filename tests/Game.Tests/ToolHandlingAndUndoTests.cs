@@ -1,8 +1,10 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
+using static Level;
+using static Play;
+using static Xunit.Assert;
 
 public class ToolHandlingAndUndoTests
 {
@@ -12,10 +14,10 @@ public class ToolHandlingAndUndoTests
     static void Load(params string[] unlocked)
     {
         Host.Reset();
-        global::Level.Register();
+        Register();
         foreach (string key in unlocked) PlayerPrefs.SetInt(key, 1);
         Host.LoadFirstScene(2);
-        Mouse(global::Level.BeaconSpot);
+        Mouse(BeaconSpot);
         Play.Beacon();
     }
 
@@ -23,8 +25,8 @@ public class ToolHandlingAndUndoTests
     static GameObject Bomb(params string[] unlocked)
     {
         Load(unlocked);
-        Play.Do("select SmallBomb", Play.At(global::Level.BombSpot));
-        return GameManager.instance.bombs.Last();
+        Do("select SmallBomb", At(BombSpot));
+        return Gm.bombs.Last();
     }
 
     static void Mouse(Vector3 p)
@@ -33,97 +35,119 @@ public class ToolHandlingAndUndoTests
         Host.Frame();
     }
 
+    static GameManager Gm => GameManager.instance;
+    static PointSystem Ps => PointSystem.instance;
+    static void Undo() => UndoManager.instance.UndoAction();
+    static void NoErrors() => Empty(Host.Exceptions);
+
+    static void KeyB() { Input.SetKey(KeyCode.B, true); Host.Frame(); Input.SetKey(KeyCode.B, false); }
+
+    static GameObject Go(string n, Transform p, Vector3 at = default, params System.Type[] t)
+    {
+        var g = new GameObject(n, t);
+        g.transform.SetParent(p, false);
+        g.transform.localPosition = at;
+        return g;
+    }
+
+    // Its renderer and collider on, or its child i active.
+    static bool Shown(Component c) => c.GetComponent<MeshRenderer>().enabled && c.GetComponent<Collider>().enabled;
+    static bool Shown(Component c, int i) => c.transform.GetChild(i).gameObject.activeSelf;
+    static Rigidbody Rb(GameObject g) => g.GetComponent<Rigidbody>();
+    static Rigidbody Rb(Component c) => Rb(c.gameObject);
+    static Rigidbody Body(string cube) => Rb(Cube(cube));
+
+    static void Walk(float h, float v) { Input.SetAxis("Horizontal", h); Input.SetAxis("Vertical", v); }
+
     static GameObject Panel() => GameObject.Find("Tool Settings(Clone)");
 
     [Fact]
     public void HoveringAPlacedToolShowsItsCanvasAndStopsPlacingUntilTheMouseLeaves()
     {
-        GameObject bomb = Bomb();
+        var bomb = Bomb();
         Host.Frame();
-        Assert.Equal(9, bomb.layer);
-        Assert.NotNull(bomb.transform.Find("Canvas_Tool_UX(Clone)"));
-        Assert.False(GameManager.instance.placing);
+        Equal(9, bomb.layer);
+        NotNull(bomb.transform.Find("Canvas_Tool_UX(Clone)"));
+        False(Gm.placing);
         Mouse(Away);
         Host.Frame();
-        Assert.True(GameManager.instance.placing);
-        Assert.NotEqual(9, bomb.layer);
-        Assert.Null(bomb.transform.Find("Canvas_Tool_UX(Clone)"));
-        Assert.Empty(Host.Exceptions);
+        True(Gm.placing);
+        NotEqual(9, bomb.layer);
+        Null(bomb.transform.Find("Canvas_Tool_UX(Clone)"));
+        NoErrors();
     }
 
     [Fact]
     public void ClickingAToolOpensItsSettingsAndDoneASecondClickOrAClickElsewhereCloseThem()
     {
-        GameObject bomb = Bomb();
-        GameManager gm = GameManager.instance;
-        Play.Do(Play.At(global::Level.BombSpot));
-        Assert.True(gm.clicked);
-        Assert.Same(bomb, gm.currentClickedObj);
-        ToolsSetting ts = Panel().GetComponent<ToolsSetting>();
-        Assert.Equal("SmallBomb", ts.textName.text);
-        Assert.Equal(500, ts.powerSlider.value);
-        Assert.True(ts.delaySlider.interactable);
-        Assert.Equal("Power: 500.0", ts.powertext.text);
+        var bomb = Bomb();
+        Do(At(BombSpot));
+        True(Gm.clicked);
+        Same(bomb, Gm.currentClickedObj);
+        var ts = Panel().GetComponent<ToolsSetting>();
+        Equal("SmallBomb", ts.textName.text);
+        Equal(500, ts.powerSlider.value);
+        True(ts.delaySlider.interactable);
+        Equal("Power: 500.0", ts.powertext.text);
 
         ts.Exit();
         Host.Run(1);
-        float faded = ts.GetComponent<CanvasGroup>().alpha;
-        Assert.InRange(faded, 0.2f, 0.5f);
+        InRange(ts.GetComponent<CanvasGroup>().alpha, 0.2f, 0.5f);
         ts.Hover();
-        Assert.Equal(1, ts.GetComponent<CanvasGroup>().alpha);
+        Equal(1, ts.GetComponent<CanvasGroup>().alpha);
 
-        Play.Do("button Done");
-        Assert.False(gm.clicked);
-        Assert.Null(gm.currentClickedObj);
-        Assert.Null(Panel());
+        Do("button Done");
+        False(Gm.clicked);
+        Null(Gm.currentClickedObj);
+        Null(Panel());
 
-        Play.Do(Play.At(global::Level.BombSpot), "wait 0.2", Play.At(global::Level.BombSpot));
-        Assert.False(gm.clicked);
-        Assert.Null(Panel());
+        Do(At(BombSpot), "wait 0.2", At(BombSpot));
+        False(Gm.clicked);
+        Null(Panel());
 
-        Play.Do(Play.At(global::Level.BombSpot), "wait 0.2");
+        Do(At(BombSpot), "wait 0.2");
         EventSystem.PointerOverUI = true;
-        Play.Do(Play.At(Away));
-        Assert.True(gm.clicked);
+        Do(At(Away));
+        True(Gm.clicked);
         EventSystem.PointerOverUI = false;
-        Play.Do(Play.At(Away));
-        Assert.False(gm.clicked);
-        Assert.Null(Panel());
-        Assert.Single(gm.bombs);
-        Assert.Equal(2, PointSystem.instance.bombsAmount);
+        Do(At(Away));
+        False(Gm.clicked);
+        Null(Panel());
+        Single(Gm.bombs);
+        Equal(2, Ps.bombsAmount);
 
-        Play.Do(Play.At(global::Level.BombSpot), "button Delete");
-        Assert.False(bomb.GetComponent<BombBase>().enabled);
-        Assert.Equal(3, PointSystem.instance.bombsAmount);
-        Assert.Empty(Host.Exceptions);
+        Do(At(BombSpot), "button Delete");
+        False(bomb.GetComponent<BombBase>().enabled);
+        Equal(3, Ps.bombsAmount);
+        NoErrors();
     }
 
     [Fact]
     public void ARightClickOnAToolDeletesItRefundsItAndKeepsItForUndo()
     {
-        GameObject bomb = Bomb();
-        // Pressed elsewhere and released over it, or pressed over it and released after leaving it: kept.
-        foreach (Vector3 p in new[] { Away, global::Level.BombSpot })
+        var bomb = Bomb();
+        // Pressed elsewhere and released over it, or pressed over it and released elsewhere: kept.
+        foreach (Vector3 p in new[] { Away, BombSpot })
         {
             Mouse(p);
             Input.SetMouseButton(1, true);
             Host.Frame();
-            Mouse(Away + global::Level.BombSpot - p);
-            Mouse(global::Level.BombSpot);
+            Mouse(Away + BombSpot - p);
+            Mouse(BombSpot);
             Input.SetMouseButton(1, false);
             Host.Frame();
         }
-        Assert.True(bomb.GetComponent<BombBase>().enabled);
-        Play.Do("wait 2", Play.At(global::Level.BombSpot, "rclick"));
-        Assert.Equal(3, PointSystem.instance.bombsAmount);
-        Assert.Contains(Object.FindObjectsOfType<SpendingUI>(), s => s.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == "+1");
-        Assert.Equal("Delete", AudioManager.instance.sfxSource.Played.Last().name);
-        Assert.True(bomb != null);
-        Assert.False(bomb.GetComponent<MeshRenderer>().enabled);
-        Assert.Same(bomb.GetComponent<UndoSystem_Bombs>(), UndoManager.instance.scriptToUndo);
-        Play.Do(Play.At(Away));
-        Assert.NotSame(bomb, Assert.Single(GameManager.instance.bombs));
-        Assert.Empty(Host.Exceptions);
+        True(bomb.GetComponent<BombBase>().enabled);
+        Do("wait 2", At(BombSpot, "rclick"));
+        Equal(3, Ps.bombsAmount);
+        Contains(Object.FindObjectsOfType<SpendingUI>(), s => s.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == "+1");
+        Equal("Delete", AudioManager.instance.sfxSource.Played.Last().name);
+        True(bomb != null);
+        False(bomb.GetComponent<MeshRenderer>().enabled);
+        Same(bomb.GetComponent<UndoSystem_Bombs>(), UndoManager.instance.scriptToUndo);
+        Do(At(Away));
+        NotSame(bomb, Single(Gm.bombs));
+        NoErrors();
     }
 
     static GameObject Cube(string name) => GameObject.Find(name);
@@ -132,150 +156,250 @@ public class ToolHandlingAndUndoTests
     [Fact]
     public void TrashAllRefundsUnusedToolsAndDestroysThemTheBalloonWholeAndTheWarpZoneUnlinked()
     {
-        GameObject bomb = Bomb("hotAirBalloon", "warpZone");
-        PointSystem ps = PointSystem.instance;
-        Play.Do("select HotAirBalloon", Play.At(Bad), "hold H 0.1", "select WarpZone", Play.At(Away), Play.At(Away), Play.At(CubeA), Play.At(CubeB));
-        HotAirBalloon hab = Object.FindObjectOfType<HotAirBalloon>();
-        WarpZone wz = Object.FindObjectOfType<WarpZone>();
-        Assert.Equal(2, wz.attachedObj.Count);
-        Assert.Equal(0, ps.warpAmount);
+        var bomb = Bomb("hotAirBalloon", "warpZone");
+        Do("select HotAirBalloon", At(Bad), "hold H 0.1", "select WarpZone", At(Away), At(Away), At(CubeA), At(CubeB));
+        var hab = Object.FindObjectOfType<HotAirBalloon>();
+        var wz = Object.FindObjectOfType<WarpZone>();
+        Equal(2, wz.attachedObj.Count);
+        Equal(0, Ps.warpAmount);
         foreach (ToolBase t in new ToolBase[] { bomb.GetComponent<BombBase>(), hab, wz }) t.TrashAll();
         Host.Frame();
-        Assert.Equal(3, ps.bombsAmount);
-        Assert.Equal(0, ps.habAmount);
-        Assert.Equal(1, ps.warpAmount);
-        Assert.True(bomb == null && wz == null && hab == null);
-        Assert.Null(GameObject.Find("HotAirBalloon(Clone)"));
-        Assert.Null(Cube("Data cube A").GetComponent<FixedJoint>());
-        Assert.Null(Cube("Data cube A").GetComponent<WarpedObject>());
-        Assert.False(Cube("Data cube A").transform.GetChild(2).gameObject.activeSelf);
-        Assert.Empty(Host.Exceptions);
+        Equal(3, Ps.bombsAmount);
+        Equal(0, Ps.habAmount);
+        Equal(1, Ps.warpAmount);
+        True(bomb == null && wz == null && hab == null);
+        Null(GameObject.Find("HotAirBalloon(Clone)"));
+        var a = Cube("Data cube A");
+        Null(a.GetComponent<FixedJoint>());
+        Null(a.GetComponent<WarpedObject>());
+        False(Shown(a.transform, 2));
+        NoErrors();
     }
 
     [Fact]
     public void EachEnabledPlacedToolCountsOncePerType()
     {
-        GameObject bomb = Bomb("hotAirBalloon");
-        Play.Do(Play.At(Away), "select HotAirBalloon", Play.At(Bad));
-        ToolAmountTracker t = ToolAmountTracker.instance;
-        Assert.Equal(2, t.smallBombAmount);
-        Assert.Equal(1, t.habAmount);
-        Play.Do(Play.At(global::Level.BombSpot, "rclick"));
-        Assert.Equal(1, t.smallBombAmount);
-        UndoManager.instance.UndoAction();
-        Assert.Equal(2, t.smallBombAmount);
-        Assert.Empty(Host.Exceptions);
+        var bomb = Bomb("hotAirBalloon");
+        Do(At(Away), "select HotAirBalloon", At(Bad));
+        var t = ToolAmountTracker.instance;
+        Equal(2, t.smallBombAmount);
+        Equal(1, t.habAmount);
+        Do(At(BombSpot, "rclick"));
+        Equal(1, t.smallBombAmount);
+        Undo();
+        Equal(2, t.smallBombAmount);
+        NoErrors();
     }
 
     [Fact]
     public void UndoAfterTheWinBringsBackBodiesTheBombScoreAndCubes()
     {
-        GameObject bomb = Bomb();
-        GameObject a = Cube("Data cube A");
+        var bomb = Bomb();
+        var a = Cube("Data cube A");
         Vector3 at = a.transform.position;
-        Play.Do("key B", "wait 3");
-        Assert.True(PointSystem.instance.won);
+        Do("key B", "wait 3");
+        True(Ps.won);
         a.GetComponent<Light>().enabled = false;
-        UndoManager.instance.UndoAction();
-        Assert.Equal(at, a.transform.position);
-        Assert.Equal(Vector3.zero, a.GetComponent<Rigidbody>().velocity);
-        Assert.Equal("Good", a.tag);
-        Assert.True(a.GetComponent<Light>().enabled);
-        BombBase b = bomb.GetComponent<BombBase>();
-        Assert.False(b.done || b.play);
-        Assert.True(bomb.GetComponent<MeshRenderer>().enabled && bomb.GetComponent<BoxCollider>().enabled);
-        Assert.Equal(0, PointSystem.instance.score);
-        Assert.False(PointSystem.instance.won);
-        Play.Do("wait 1", "key B", "wait 3");
-        Assert.Equal(2, PointSystem.instance.score);
-        Assert.Empty(Host.Exceptions);
+        Undo();
+        Equal(at, a.transform.position);
+        Equal(Vector3.zero, Rb(a).velocity);
+        Equal("Good", a.tag);
+        True(a.GetComponent<Light>().enabled);
+        var b = bomb.GetComponent<BombBase>();
+        False(b.done || b.play);
+        True(Shown(b));
+        Equal(0, Ps.score);
+        False(Ps.won);
+        Do("wait 1", "key B", "wait 3");
+        Equal(2, Ps.score);
+        NoErrors();
     }
 
     [Fact]
     public void UndoAfterBarosDeathRevivesHimWithHisFuel()
     {
-        Play.Level();
-        Play.Beacon();
-        Play.Do("select SmallBomb", Play.At(global::Level.BaroStart + new Vector3(1.5f, 0, 0)));
-        Baro baro = GameManager.instance.baro;
-        Input.SetKey(KeyCode.B, true);
-        Host.Frame();
-        Input.SetKey(KeyCode.B, false);
+        Load();
+        Do("select SmallBomb", At(BaroStart + new Vector3(1.5f, 0, 0)));
+        var baro = Gm.baro;
+        KeyB();
         float fuel = baro.energy;
-        Play.Do("wait 2");
-        Assert.True(PointSystem.instance.baroDied);
-        Assert.NotEqual(fuel, baro.energy, 0.5f);
-        Play.Do("button Undo Button");
-        Assert.False(PointSystem.instance.baroDied);
-        Assert.Equal(fuel, baro.energy, 0.5f);
-        Assert.True(baro.GetComponent<CapsuleCollider>().enabled && baro.GetComponent<Animator>().enabled);
-        Assert.False(baro.GetComponent<Rigidbody>().isKinematic);
-        Assert.Empty(Host.Exceptions);
+        Do("wait 2");
+        True(Ps.baroDied);
+        NotEqual(fuel, baro.energy, 0.5f);
+        Do("button Undo Button");
+        False(Ps.baroDied);
+        Equal(fuel, baro.energy, 0.5f);
+        True(baro.GetComponent<CapsuleCollider>().enabled && baro.GetComponent<Animator>().enabled);
+        False(Rb(baro).isKinematic);
+        NoErrors();
     }
 
     [Fact]
     public void UndoBringsBackTheLastDeletedToolChargedWithItsLinksAndDestroysTheOthers()
     {
-        GameObject bomb = Bomb("warpZone");
-        PointSystem ps = PointSystem.instance;
-        Play.Do("select WarpZone", Play.At(Away), Play.At(Away), Play.At(CubeA), Play.At(CubeB), "button Done");
-        WarpZone wz = Object.FindObjectOfType<WarpZone>();
-        Play.Do(Play.At(global::Level.BombSpot, "rclick"), Play.At(Away, "rclick"));
-        Assert.Equal(1, ps.warpAmount);
-        Assert.Null(Cube("Data cube B").GetComponent<FixedJoint>());
-        UndoManager.instance.UndoAction();
+        var bomb = Bomb("warpZone");
+        Do("select WarpZone", At(Away), At(Away), At(CubeA), At(CubeB), "button Done");
+        var wz = Object.FindObjectOfType<WarpZone>();
+        Do(At(BombSpot, "rclick"), At(Away, "rclick"));
+        Equal(1, Ps.warpAmount);
+        Null(Cube("Data cube B").GetComponent<FixedJoint>());
+        Undo();
         Host.Frame();
-        Assert.True(bomb == null);
-        Assert.Equal(0, ps.warpAmount);
-        Assert.True(wz.enabled && wz.GetComponent<MeshRenderer>().enabled);
-        Assert.Equal(2, wz.attachedObj.Count);
-        Assert.NotNull(wz.attachedObj[0].GetComponent<FixedJoint>());
-        Assert.Empty(Host.Exceptions);
+        True(bomb == null);
+        Equal(0, Ps.warpAmount);
+        True(wz.enabled && wz.GetComponent<MeshRenderer>().enabled);
+        Equal(2, wz.attachedObj.Count);
+        NotNull(wz.attachedObj[0].GetComponent<FixedJoint>());
+        NoErrors();
     }
 
     [Fact]
     public void WithoutABeaconUndoDoesNothing()
     {
         Play.Level();
-        GameObject a = Cube("Data cube A");
-        GameManager.instance.Save();
+        var a = Cube("Data cube A");
+        Gm.Save();
         a.transform.position = Away;
-        UndoManager.instance.UndoAction();
-        Assert.Equal(Away, a.transform.position);
-        Assert.Empty(Host.Exceptions);
+        Undo();
+        Equal(Away, a.transform.position);
+        NoErrors();
     }
 
     [Fact]
     public void UndoRebuildsGrappleSupportPoleAndBalloonJointsAfterAPhysicsStep()
     {
         Load("grapple", "supportPole", "hotAirBalloon");
-        Host.Build(() => { var c = new GameObject("Crate"); c.AddComponent<BoxCollider>(); c.AddComponent<Rigidbody>().isKinematic = true; c.transform.position = new Vector3(0, 2.5f, -2); });
-        Play.Do("select SmallBomb", Play.At(new Vector3(-8, 0, -6)), "select HotAirBalloon", Play.At(Bad), "select SupportPole", Play.At(new Vector3(-2, 0, -3)),
-            Play.At(new Vector3(-2, 0, -1.5f)), "select Grapple", Play.At(CubeA), Play.At(new Vector3(0, 2, -2)));
-        GameManager gm = GameManager.instance;
-        Transform g = gm.grapples[0].transform, hab = gm.hotAirBallons[0].transform, sp = gm.supportPoles[0].transform;
+        Host.Build(() => Rb(Go("Crate", null, new Vector3(0, 2.5f, -2), typeof(BoxCollider), typeof(Rigidbody))).isKinematic = true);
+        Do("select SmallBomb", At(new Vector3(-8, 0, -6)), "select HotAirBalloon", At(Bad), "select SupportPole", At(new Vector3(-2, 0, -3)),
+            At(new Vector3(-2, 0, -1.5f)), "select Grapple", At(CubeA), At(new Vector3(0, 2, -2)));
+        Transform g = Gm.grapples[0].transform, hab = Gm.hotAirBallons[0].transform, sp = Gm.supportPoles[0].transform;
         float reel = g.GetComponent<SpringJoint>().minDistance;
-        Play.Do("key B", "hold G 0.5", "hold H 0.5");
-        Assert.True(g.GetComponent<SpringJoint>().minDistance < reel);
-        UndoManager.instance.UndoAction();
-        Assert.Equal(reel, g.GetComponent<SpringJoint>().minDistance);
-        Assert.True(hab.GetChild(0).GetComponent<Rigidbody>().isKinematic);
+        Do("key B", "hold G 0.5", "hold H 0.5");
+        True(g.GetComponent<SpringJoint>().minDistance < reel);
+        Undo();
+        Equal(reel, g.GetComponent<SpringJoint>().minDistance);
+        True(Rb(hab.GetChild(0)).isKinematic);
         Host.Frame();
-        Assert.False(hab.GetChild(0).GetComponent<Rigidbody>().isKinematic);
-        Assert.Same(Cube("Corrupted cube").GetComponent<Rigidbody>(), hab.GetChild(1).GetComponent<FixedJoint>().connectedBody);
-        Assert.Same(GameObject.Find("Crate").GetComponent<Rigidbody>(), g.GetChild(1).GetComponents<FixedJoint>().Last().connectedBody);
-        Assert.Same(Cube("Data cube A").GetComponent<Rigidbody>(), g.GetComponents<FixedJoint>().Last().connectedBody);
-        Assert.Equal(2, sp.GetChild(0).GetComponents<FixedJoint>().Length);
-        Assert.Empty(Host.Exceptions);
+        False(Rb(hab.GetChild(0)).isKinematic);
+        Same(Body("Corrupted cube"), hab.GetChild(1).GetComponent<FixedJoint>().connectedBody);
+        Same(Body("Crate"), g.GetChild(1).GetComponents<FixedJoint>().Last().connectedBody);
+        Same(Body("Data cube A"), g.GetComponents<FixedJoint>().Last().connectedBody);
+        Equal(2, sp.GetChild(0).GetComponents<FixedJoint>().Length);
+        NoErrors();
 
         // A grapple with its base only (no spring yet) is undone with the rest.
         Load("grapple");
-        Play.Do("select Grapple", Play.At(CubeA));
-        GameManager.instance.Save();
+        Do("select Grapple", At(CubeA));
+        Gm.Save();
         Cube("Data cube B").transform.position = Away;
-        UndoManager.instance.UndoAction();
+        Undo();
         Host.Frame();
-        Assert.NotEqual(Away, Cube("Data cube B").transform.position);
-        Assert.Empty(Host.Exceptions);
+        NotEqual(Away, Cube("Data cube B").transform.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void UndoMakesAFracturedStructureAndAMineWholeAndPutsAPlatformBack()
+    {
+        Load();
+        var a = Body("Data cube A");
+        var q = Go("Quai", null, new Vector3(-1.5f, 0.5f, -1.5f), typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(FractureObject), typeof(UndoSystem_Quai));
+        q.AddComponent<ConfigurableJoint>().connectedBody = a;
+        Go("Piece", Go("Pieces", q.transform).transform, default, typeof(BoxCollider), typeof(Rigidbody)).tag = "Fracture";
+        q.transform.GetChild(0).gameObject.SetActive(false);
+        var m = Go("Mine", null, Away + Vector3.up / 2, typeof(MeshRenderer), typeof(SphereCollider), typeof(AudioSource), typeof(Mine), typeof(UndoSystem_Mine));
+        m.tag = "Mine";
+        m.GetComponent<SphereCollider>().isTrigger = true;
+        Go("Light", m.transform, default, typeof(Animator));
+        var mi = m.GetComponent<Mine>();
+        mi.explosionPrefab = Host.Prefab("Boom");
+        var c = new[] { new AudioClip("Boom", 1) };
+        Host.Set(mi, "mineAlerts", c);
+        Host.Set(mi, "explosions", c);
+        // On autopilot, from target 0 (its start) to targets 1 and 2, 2 s apart.
+        var r = Go("Platform", null, new Vector3(6, 0, -6), typeof(Animator));
+        var main = Go("Main", r.transform, default, typeof(Rigidbody), typeof(AudioSource), typeof(UndoSystem_ModularPlatform)).transform;
+        Rb(main).isKinematic = true;
+        Go("UX Arrows", main);
+        Go("UX", r.transform, default, typeof(CanvasGroup));
+        Go("console", r.transform);
+        for (int i = 0; i < 3; i++) Go("Target", r.transform, new Vector3(4 * i, 0, 0));
+        r.SetActive(false);
+        var mp = r.AddComponent<ModularPlatform>();
+        Host.Set(mp, "mainPlatform", main);
+        Host.Set(mp, "autoPilot", true);
+        Host.Set(mp, "target", new Transform[0]);
+        r.SetActive(true);
+        Do("select SmallBomb", At(BombSpot), "wait 1");
+        KeyB();
+        Vector3 at = main.position;
+        Do("wait 2");
+        var f = q.GetComponent<FractureObject>();
+        True(f.fractured && !Shown(m.transform));
+        Equal(2, mp.currentTarget);
+        Undo();
+        Equal(at, main.position);
+        Equal(1, mp.currentTarget);
+        False(f.fractured || mi.exploded || Shown(q.transform, 0));
+        True(Shown(m.transform) && Shown(m.transform, 0) && Shown(q.transform) && Rb(q).isKinematic);
+        Equal("Mine", m.tag);
+        Host.Frame();
+        False(Rb(q).isKinematic);
+        Same(a, Single(q.GetComponents<ConfigurableJoint>()).connectedBody);
+        NoErrors();
+    }
+
+    [Fact]
+    public void UndoRestoresRocketDronePlankJointsCollectedCubesAndTheLastDeletedOfAWallAndAScaler()
+    {
+        Load("rocket", "woodPlank", "flyingDrone", "forcefieldWall", "objectScaler");
+        Vector3 w = new Vector3(-4, 1, -3), s = new Vector3(-2, 0.2f, -5);
+        Do("select SmallBomb", At(new Vector3(-8, 0, -6)), "select Rocket", At(new Vector3(1.2f, 0.5f, -0.5f)), "select Plank_Wood", At(CubeA),
+            "select FlyingDrone", At(Bad), "select ForcefieldWall", At(w), "select ObjectScaler", At(s), "wait 0.5", At(Bad + Vector3.up / 5));
+        var r = Gm.rockets[0].GetComponent<Rocket>();
+        var pl = Gm.planks[0].transform;
+        var d = Gm.drones[0].GetComponent<FlyingDrone>();
+        var wall = Gm.forcefieldWalls[0];
+        Rigidbody b = Body("Data cube B"), c = Body("Corrupted cube");
+        Input.SetButton("Action", true);
+        Host.Frame();
+        Input.SetButton("Action", false);
+        Do("key B");
+        Input.SetAxis("Drone Lift", 1);
+        Do("wait 10.5");
+        True(r.done && d.done && c.useGravity);
+        Undo();
+        True(Shown(r));
+        False(r.done || r.play || d.done || Rb(d).useGravity);
+        Equal(0, r.time_r);
+        Equal(100, d.battery);
+        True(d.GetComponentInChildren<Canvas>().enabled && d.attached && c.useGravity);
+        Same(c, d.GetComponent<FixedJoint>().connectedBody);
+        True(Rb(pl).isKinematic);
+        Host.Frame();
+        Same(Rb(r), r.rb);
+        Same(b, r.GetComponent<FixedJoint>().connectedBody);
+        False(Rb(pl).isKinematic);
+        Equal(2, pl.GetComponents<FixedJoint>().Length);
+        Same(b, pl.GetChild(1).GetComponent<PlankInteract>().joint.connectedBody);
+
+        // Undone while burning, the rocket's timers are 0 too; a cube Baro collected is whole again.
+        Walk(0.5f, -1);
+        Do("key B", "wait 3.5");
+        Walk(0, 0);
+        var cc = Cube("Data cube A").GetComponent<CollectCubes>();
+        True(cc.collected);
+        Undo();
+        Equal(0, r.time_r);
+        False(cc.collected);
+        True(cc.enabled && Shown(cc) && Rb(cc) && Shown(cc, 0) && Shown(cc, 3));
+
+        // The last deleted (the scaler) comes back charged; the wall deleted before it is destroyed.
+        Do("wait 2", At(w, "rclick"), At(s, "rclick"));
+        Undo();
+        Host.Frame();
+        True(wall == null);
+        Equal(0, Ps.scalerAmount);
+        NoErrors();
     }
 }
