@@ -13,7 +13,6 @@ namespace UnityEngine.Events
         // The listeners, in the order added; Instantiate rebinds those aimed inside a copied hierarchy.
         protected List<Delegate> listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() => listeners.Clear();
     }
 
     [Serializable]

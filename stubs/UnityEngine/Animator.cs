@@ -20,7 +20,6 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { Triggers.Add(name); Set(name, true); }
-        public void ResetTrigger(string name) => Set(name, false);
         public void SetBool(string name, bool value) => Set(name, value);
         public bool GetBool(string name) => Get(name) is bool b && b;
         public void SetFloat(string name, float value) => Set(name, value);

@@ -7,8 +7,7 @@ namespace UnityEngine
     {
         internal bool awoken, started, enabledCalled, startQueued, pending;
 
-        public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.AddInvoke(this, methodName, time, repeatRate);
+        public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time);
         public void CancelInvoke() => Host.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
         public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
         public bool IsInvoking() => Host.invokes.Exists(i => ReferenceEquals(i.owner, this));

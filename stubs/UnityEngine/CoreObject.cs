@@ -7,19 +7,15 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int nextId;
-        internal int id = ++nextId;
         internal bool destroyed;
         string objectName = "";
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         internal Object Copy()
         {
             var o = (Object)MemberwiseClone();
-            o.id = ++nextId;
             o.destroyed = false;
             return o;
         }
@@ -165,7 +161,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Host.objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
         public static GameObject FindWithTag(string tag) => Host.objects.Find(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 
     public class Component : Object

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -50,7 +49,6 @@ namespace UnityEngine
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public void SetParent(Transform p) => SetParent(p, true);
@@ -73,7 +71,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { var t = this; while ((object)t.parentT != null) t = t.parentT; return t; } }
-        public int childCount => children.Count;
         public Transform GetChild(int index) =>
             index >= 0 && index < children.Count ? children[index] : throw new UnityException("Transform child out of bounds");
         // By path of child names; a leading "/" starts at the scene roots.
@@ -89,11 +86,6 @@ namespace UnityEngine
                 if ((object)t == null) return null;
             }
             return t;
-        }
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; (object)t != null; t = t.parentT) if (ReferenceEquals(t, p)) return true;
-            return false;
         }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -114,8 +106,6 @@ namespace UnityEngine
             if (s == Space.Self) lr = lr * q;
             else rotation = q * rotation;
         }
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
     }
 
     public class UnityException : System.Exception

@@ -75,7 +75,6 @@ namespace UnityEngine
         public static float GetAxis(string name) => axesNow.TryGetValue(name, out var v) ? v : 0;
         public static float GetAxisRaw(string name) => GetAxis(name);
 
-        public static bool anyKey => keysNow.Count > 0 || buttonsNow.Count > 0;
         public static bool anyKeyDown => keysNow.Any(k => !keysBefore.Contains(k)) || buttonsNow.Any(b => !buttonsBefore.Contains(b));
 
         static bool Keyboard(KeyCode k) => k != KeyCode.None && k < KeyCode.Mouse0;

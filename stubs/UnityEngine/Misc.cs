@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double now, unscaledNow, fixedNow, levelStart;
+        internal static double now, unscaledNow, fixedNow;
         internal static float frameDelta = 0.02f;
         internal static bool inFixed;
 
@@ -16,17 +16,13 @@ namespace UnityEngine
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
         public static float smoothDeltaTime => frameDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => (float)fixedNow;
         public static float timeScale { get; set; } = 1;
         public static float unscaledDeltaTime { get; internal set; } = 0.02f;
-        public static float unscaledTime => (float)unscaledNow;
-        public static float realtimeSinceStartup => (float)unscaledNow;
-        public static float timeSinceLevelLoad => (float)(now - levelStart);
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            now = unscaledNow = fixedNow = levelStart = 0;
+            now = unscaledNow = fixedNow = 0;
             frameDelta = unscaledDeltaTime = fixedDeltaTime = 0.02f;
             timeScale = 1;
             frameCount = 0;
@@ -70,7 +66,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => prefs[key] = value;
         public static void SetFloat(string key, float value) => prefs[key] = value;
         public static void SetString(string key, string value) => prefs[key] = value;
-        public static void DeleteKey(string key) => prefs.Remove(key);
         public static void DeleteAll() => prefs.Clear();
         public static void Save() { }
     }
@@ -93,14 +88,6 @@ namespace UnityEngine
     public static class Application
     {
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath => AppContext.BaseDirectory;
-        /// <summary>Host-settable; a folder under the system temp folder by default.</summary>
-        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "standin-persistent-data");
-        public static string version { get; set; } = "1.0";
-        public static bool isPlaying => true;
-        public static int targetFrameRate { get; set; } = -1;
-        public static void Quit() => Host.QuitRequested = true;
-        public static void OpenURL(string url) => Host.OpenedURLs.Add(url);
     }
 
     public struct Resolution
@@ -166,22 +153,11 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
-
-    public static class Cursor
-    {
-        public static bool visible = true;
-        public static CursorLockMode lockState;
-    }
-
     public static class JsonUtility
     {
         static readonly JsonSerializerOptions plain = new JsonSerializerOptions { IncludeFields = true };
-        static readonly JsonSerializerOptions pretty = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, plain);
         public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, plain);
-        public static string ToJson(object obj, bool prettyPrint = false) =>
-            obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : plain);
     }
 
     // Attributes the scripts carry; they only mark members.
@@ -201,7 +177,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
+    public sealed class CreateAssetMenuAttribute : Attribute { }
     // Honoured by AddComponent: the named components are added first when missing.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

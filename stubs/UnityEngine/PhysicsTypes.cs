@@ -90,7 +90,6 @@ namespace UnityEngine
     // Host side: the mesh is taken as the box (center, size) it fills.
     public class MeshCollider : Collider
     {
-        public bool convex;
         public Vector3 center, size = Vector3.one;
         public override Bounds bounds => Box(center, size);
     }

@@ -12,8 +12,6 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         public int buildIndex { get; internal set; }
         public string name { get; internal set; }
-        public bool isLoaded { get { int h = handle; return h == -1 || SceneManager.loaded.Exists(s => s.handle == h); } }
-        public bool IsValid() => handle != 0;
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
@@ -73,7 +71,6 @@ namespace UnityEngine.SceneManagement
                     if ((object)g.transform.parentT == null && !g.keep) Host.DestroyNow(g);
                 loaded.Clear();
                 active = scene;
-                Time.levelStart = Time.now;
             }
             loaded.Add(scene);
             Host.Build(() =>
