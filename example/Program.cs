@@ -12,6 +12,7 @@ using UnityEngine.UI;
 public static class Program
 {
     static string lastScene, lastScore, lastTitle, lastWarning;
+    static int logsShown;
 
     static readonly string[] DefaultRun =
     {
@@ -111,7 +112,7 @@ public static class Program
     {
         Host.Frame();
         try { return b.Press(); }
-        catch (Exception e) { Console.WriteLine("error in a button handler: " + e.Message); return true; }
+        catch (Exception e) { Debug.LogException(e); return true; }
     }
 
     static bool Numbers(string[] w, int count, out float[] values)
@@ -126,9 +127,13 @@ public static class Program
         return true;
     }
 
-    // Prints what changed on screen: the scene, the score line, the winning canvas, a new warning.
+    // Prints what changed on screen: the scene, the score line, the winning canvas, a new warning;
+    // and, as a console would, each new error and exception (with the line it came from).
     static void Report(bool all)
     {
+        foreach (string entry in Host.Logs.Skip(logsShown).Where(l => l.StartsWith("Error: ") || l.StartsWith("Exception: ")))
+            Console.WriteLine(string.Join(" ", entry.Split('\n').Take(2).Select(l => l.Trim())));
+        logsShown = Host.Logs.Count;
         string scene = SceneManager.GetActiveScene().name;
         if (all || scene != lastScene) Console.WriteLine("scene: " + scene);
         lastScene = scene;

@@ -17,6 +17,21 @@ namespace UnityEngine
         static Vector3 lastMouse;
         static bool mouseMoved;
 
+        // The Input Manager's table (host data): each key or joystick button that drives an axis the scripts
+        // read, and the value it adds while held (an axis off zero is its button held too).
+        static readonly (KeyCode key, string axis, float value)[] inputManager =
+        {
+            (KeyCode.A, "Horizontal", -1), (KeyCode.LeftArrow, "Horizontal", -1), (KeyCode.D, "Horizontal", 1), (KeyCode.RightArrow, "Horizontal", 1),
+            (KeyCode.S, "Vertical", -1), (KeyCode.DownArrow, "Vertical", -1), (KeyCode.W, "Vertical", 1), (KeyCode.UpArrow, "Vertical", 1),
+            (KeyCode.J, "HorizontalRightJoystick", -1), (KeyCode.L, "HorizontalRightJoystick", 1),
+            (KeyCode.K, "VerticalRightJoystick", -1), (KeyCode.I, "VerticalRightJoystick", 1),
+            (KeyCode.Space, "Lift", 1), (KeyCode.JoystickButton0, "Lift", 1),
+            (KeyCode.Space, "Drone Lift", 1), (KeyCode.JoystickButton0, "Drone Lift", 1), (KeyCode.LeftControl, "Drone Lift", -1),
+            (KeyCode.PageUp, "Zoom", 1), (KeyCode.PageDown, "Zoom", -1),
+            (KeyCode.E, "Action", 1), (KeyCode.JoystickButton2, "Action", 1),
+            (KeyCode.JoystickButton1, "RemoveTool", 1), (KeyCode.JoystickButton3, "ToolJoystick", 1), (KeyCode.JoystickButton5, "ActivateTools", 1),
+        };
+
         /// <summary>Host-settable, in pixels from the bottom left.</summary>
         public static Vector3 mousePosition { get; set; }
 
@@ -31,6 +46,11 @@ namespace UnityEngine
             keysBefore = keysNow; keysNow = new HashSet<KeyCode>(keys);
             buttonsBefore = buttonsNow; buttonsNow = new HashSet<string>(buttons);
             axesBefore = axesNow; axesNow = new Dictionary<string, float>(axes);
+            foreach (var (key, axis, value) in inputManager)
+                if (keysNow.Contains(key)) axesNow[axis] = Math.Clamp(axesNow.GetValueOrDefault(axis) + value, -1, 1);
+            // Mouse X and Y: the mouse's movement, 0.1 a pixel.
+            axesNow["Mouse X"] = axesNow.GetValueOrDefault("Mouse X") + (mousePosition.x - lastMouse.x) * 0.1f;
+            axesNow["Mouse Y"] = axesNow.GetValueOrDefault("Mouse Y") + (mousePosition.y - lastMouse.y) * 0.1f;
             mouseMoved = mousePosition != lastMouse;
             lastMouse = mousePosition;
         }

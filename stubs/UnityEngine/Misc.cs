@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): Time, Debug, PlayerPrefs, Resources, Application, Screen, settings, attributes, JsonUtility. Not the real engine.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -30,44 +32,51 @@ namespace UnityEngine
         }
     }
 
+    // Kept in Host.Logs (and exceptions in Host.Exceptions) for the host to show.
     public static class Debug
     {
-        static void Write(string kind, object message)
-        {
-            Host.Logs.Add(kind + ": " + message);
-            if (Host.Verbose) Console.Error.WriteLine(kind + ": " + message);
-        }
-        public static void Log(object message) => Write("Log", message);
-        public static void Log(object message, Object context) => Write("Log", message);
-        public static void LogWarning(object message) => Write("Warning", message);
-        public static void LogWarning(object message, Object context) => Write("Warning", message);
-        public static void LogError(object message) => Write("Error", message);
-        public static void LogError(object message, Object context) => Write("Error", message);
-        // Exceptions are always printed (one line, or in full when Host.Verbose).
+        public static void Log(object message) => Host.Logs.Add("Log: " + message);
+        public static void Log(object message, Object context) => Log(message);
+        public static void LogError(object message) => Host.Logs.Add("Error: " + message);
+        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception)
         {
             Host.Exceptions.Add(exception);
             Host.Logs.Add("Exception: " + exception);
-            var at = exception.StackTrace?.Split('\n')[0].Trim();
-            Console.Error.WriteLine(Host.Verbose ? exception.ToString() : exception.GetType().Name + ": " + exception.Message + " " + at);
         }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
     }
 
-    // Kept in memory only.
+    // Kept in one file in the program's folder ("type key value" a line), read at first use and written on each change.
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
-        public static bool HasKey(string key) => prefs.ContainsKey(key);
-        public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static void SetInt(string key, int value) => prefs[key] = value;
-        public static void SetFloat(string key, float value) => prefs[key] = value;
-        public static void SetString(string key, string value) => prefs[key] = value;
-        public static void DeleteAll() => prefs.Clear();
-        public static void Save() { }
+        static readonly string file = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt");
+        static Dictionary<string, object> prefs;
+        static Dictionary<string, object> Prefs => prefs ??= Read();
+        static Dictionary<string, object> Read()
+        {
+            var d = new Dictionary<string, object>();
+            if (File.Exists(file))
+                foreach (var w in File.ReadAllLines(file).Select(l => l.Split(' ', 3)))
+                    d[w[1]] = w[0] == "int" ? int.Parse(w[2]) : w[0] == "float" ? float.Parse(w[2], CultureInfo.InvariantCulture) : w[2];
+            return d;
+        }
+        static void Set(string key, object value)
+        {
+            Prefs[key] = value;
+            File.WriteAllLines(file, prefs.Select(p => (p.Value is int ? "int " : p.Value is float ? "float " : "string ") + p.Key + " " + Convert.ToString(p.Value, CultureInfo.InvariantCulture)));
+        }
+        /// <summary>Host side: forgets what is in memory, so the next use reads the file again, as a new start does.</summary>
+        public static void Reload() => prefs = null;
+        public static bool HasKey(string key) => Prefs.ContainsKey(key);
+        public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static void SetString(string key, string value) => Set(key, value);
+        public static void DeleteAll() { prefs = new Dictionary<string, object>(); File.Delete(file); }
     }
 
     public static class Resources

@@ -37,7 +37,7 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = Global) =>
             Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 
-        // Nearest box hit; a collider the ray starts inside is not hit, as in Unity.
+        // Nearest box hit; a collider the ray starts inside or on is not hit, as in Unity.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = Global)
         {
             hitInfo = default;
@@ -47,7 +47,7 @@ namespace UnityEngine
             foreach (Collider c in Colliders())
             {
                 if (!Query(c, layerMask, queryTriggerInteraction) || !c.bounds.Slab(ray, out float t, out Vector3 n)) continue;
-                if (t < 0 || t > maxDistance || any && t >= hitInfo.distance) continue;
+                if (t < Eps || t > maxDistance || any && t >= hitInfo.distance) continue;
                 hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = c };
                 any = true;
             }
@@ -194,6 +194,7 @@ namespace UnityEngine
                     group[b].kv = (b.p - old) / dt;
                     if (b.movePos.HasValue || b.moveRot.HasValue) Write(group[b]);
                     b.movePos = null; b.moveRot = null;
+                    b.acc = b.dv = b.angAcc = b.dw = Vector3.zero;
                     continue;
                 }
                 Vector3 v = b.v + b.acc * dt + b.dv;

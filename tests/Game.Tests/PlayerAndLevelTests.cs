@@ -84,6 +84,22 @@ public class PlayerAndLevelTests
     }
 
     [Fact]
+    public void HeldKeysDriveTheInputManagersAxesForBaroAndAPilotedDrone()
+    {
+        Play.Level();
+        PlayerPrefs.SetInt("flyingDrone", 1);
+        ToolManager.instance.InitTools();
+        Play.Beacon();
+        Play.Do("hold D 1", "wait 4");
+        True(B.transform.position.x > -1);
+        Play.Do("hold Space 3");
+        True(B.transform.position.y > 1 && B.energy < 100);
+        Play.Do("select FlyingDrone", "click 0 1 0", "wait 0.1", "click 0 1.2 0", "hold Space 0.5", "hold D 0.5");
+        Rigidbody drone = Object.FindObjectOfType<FlyingDrone>().GetComponent<Rigidbody>();
+        True(drone.position.y > 2 && drone.velocity.x > 0);
+    }
+
+    [Fact]
     public void AHardHitButByTheGroundKillsBaro()
     {
         Play.Level();
@@ -166,7 +182,8 @@ public class PlayerAndLevelTests
         Play.Do("button Undo Button");
         True(B.GetComponent<Animator>().enabled && B.bones[0].GetComponent<Rigidbody>().isKinematic);
         Equal("Hand", B.remote.transform.parent.name);
-        Play.Do("select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3");
+        // The undo put the first bomb back beside him: it is taken back, or B would blow him up again.
+        Play.Do(Play.At(Level.BaroStart + V(0, 0.4f, -1.5f), "rclick"), "select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3");
         Equal("COMPLETED", Title());
         Equal(30, PlayerPrefs.GetInt("MetaData"));
     }

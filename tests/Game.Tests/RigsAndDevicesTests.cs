@@ -162,6 +162,15 @@ public class RigsAndDevicesTests
     }
 
     [Fact]
+    public void SupportPoleFromACubesTopToTheCorruptedCubesSideIsNotStoppedByTheCubeItStartsOn()
+    {
+        Level("supportPole");
+        Play.Do("select SupportPole", "click -0.4 1 0", OnC);
+        Assert.True(Get<SupportPole>("SupportPole(Clone)").placed);
+        Assert.Equal("", Warning());
+    }
+
+    [Fact]
     public void WarpZoneLinksUpToTwoCubesAndLetsThemGo()
     {
         Level("warpZone");

@@ -41,14 +41,19 @@ public class StartTests
     }
 
     [Fact]
-    public void ContinueAfterTheWinReachesTheBufferWithTheMediumBombUnlocked()
+    public void ContinueAfterTheWinReachesTheBufferWithTheMediumBombUnlockedAndSavedInThePrefsFile()
     {
         Play.Level();
         Play.Beacon();
         Play.Do("select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3", "button Continue_Button", "wait 0.1");
         Assert.Equal("Buffer", SceneManager.GetActiveScene().name);
+        PlayerPrefs.Reload();
         Assert.Equal(1, PlayerPrefs.GetInt("mediumBomb"));
         Assert.True(ToolManager.instance.mediumBomb);
         Assert.Equal(3, PlayerPrefs.GetInt("FarthestLevel"));
+        Assert.Equal(35, PlayerPrefs.GetInt("MetaData"));
+        Host.Reset();
+        PlayerPrefs.Reload();
+        Assert.False(PlayerPrefs.HasKey("FarthestLevel"));
     }
 }

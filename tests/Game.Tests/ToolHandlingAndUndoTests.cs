@@ -216,7 +216,7 @@ public class ToolHandlingAndUndoTests
     }
 
     [Fact]
-    public void UndoAfterBarosDeathRevivesHimWithHisFuel()
+    public void UndoAfterBarosDeathRevivesHimWhereHeWasWithHisFuel()
     {
         Load();
         Do("select SmallBomb", At(BaroStart + new Vector3(1.5f, 0, 0)));
@@ -231,6 +231,8 @@ public class ToolHandlingAndUndoTests
         Equal(fuel, baro.energy, 0.5f);
         True(baro.GetComponent<CapsuleCollider>().enabled && baro.GetComponent<Animator>().enabled);
         False(Rb(baro).isKinematic);
+        Do("wait 1");
+        True(Vector3.Distance(BaroStart, baro.transform.position) < 0.01f, "he stands where he was saved");
         NoErrors();
     }
 
@@ -269,9 +271,9 @@ public class ToolHandlingAndUndoTests
     public void UndoRebuildsGrappleSupportPoleAndBalloonJointsAfterAPhysicsStep()
     {
         Load("grapple", "supportPole", "hotAirBalloon");
-        Host.Build(() => Rb(Go("Crate", null, new Vector3(0, 2.5f, -2), typeof(BoxCollider), typeof(Rigidbody))).isKinematic = true);
+        Host.Build(() => Rb(Go("Crate", null, new Vector3(0, 2.5f, 2), typeof(BoxCollider), typeof(Rigidbody))).isKinematic = true);
         Do("select SmallBomb", At(new Vector3(-8, 0, -6)), "select HotAirBalloon", At(Bad), "select SupportPole", At(new Vector3(-2, 0, -3)),
-            At(new Vector3(-2, 0, -1.5f)), "select Grapple", At(CubeA), At(new Vector3(0, 2, -2)));
+            At(new Vector3(-2, 0, -1.5f)), "select Grapple", At(CubeA), At(new Vector3(0, 2.5f, 1.5f)));
         Transform g = Gm.grapples[0].transform, hab = Gm.hotAirBallons[0].transform, sp = Gm.supportPoles[0].transform;
         float reel = g.GetComponent<SpringJoint>().minDistance;
         Do("key B", "hold G 0.5", "hold H 0.5");
