@@ -3,18 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, AnalyticsDisabled }
-
     public static class Analytics
     {
         // Host side: every custom event, in order.
         public static List<KeyValuePair<string, IDictionary<string, object>>> Events = new List<KeyValuePair<string, IDictionary<string, object>>>();
         static Analytics() => Host.OnReset += () => Events.Clear();
 
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
-        {
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData) =>
             Events.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
-            return AnalyticsResult.Ok;
-        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Rendering): the ambient lighting modes. Not the real engine.
 namespace UnityEngine.Rendering
 {
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+    public enum AmbientMode { Skybox = 0, Flat = 3 }
 }

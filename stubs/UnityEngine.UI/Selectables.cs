@@ -15,7 +15,7 @@ namespace UnityEngine.UI
         {
             get
             {
-                if (!isActiveAndEnabled || !interactable) return false;
+                if (!enabled || !gameObject.activeInHierarchy || !interactable) return false;
                 for (Transform t = transform; t != null; t = t.parent)
                 {
                     CanvasGroup g = t.GetComponent<CanvasGroup>();
@@ -81,32 +81,19 @@ namespace UnityEngine.UI
             public string text;
         }
 
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        public DropdownEvent onValueChanged = new DropdownEvent();
         public List<OptionData> options = new List<OptionData>();
-        public Text captionText;
         int v;
 
         // Kept to an index of the options; without options it stays as it is.
         public int value
         {
             get => v;
-            set
-            {
-                if (options.Count == 0) return;
-                value = Mathf.Clamp(value, 0, options.Count - 1);
-                if (value == v) return;
-                v = value;
-                RefreshShownValue();
-                onValueChanged.Invoke(v);
-            }
+            set { if (options.Count > 0) v = Mathf.Clamp(value, 0, options.Count - 1); }
         }
 
-        public void ClearOptions() { options.Clear(); v = 0; RefreshShownValue(); }
+        public void ClearOptions() { options.Clear(); v = 0; }
 
-        public void RefreshShownValue()
-        {
-            if (captionText != null) captionText.text = v < options.Count ? options[v].text : "";
-        }
+        // No caption is shown.
+        public void RefreshShownValue() { }
     }
 }

@@ -5,8 +5,7 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        // Host side: the name of the state the animator is in; every trigger set, in order.
-        public string CurrentState = "";
+        // Host side: every trigger set, in order.
         public List<string> Triggers = new List<string>();
         // Lists rather than a dictionary, so that a copied Animator gets its own parameters.
         List<string> names = new List<string>();
@@ -23,15 +22,13 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => Set(name, value);
         public bool GetBool(string name) => Get(name) is bool b && b;
         public void SetFloat(string name, float value) => Set(name, value);
-        public float GetFloat(string name) => Get(name) is float f ? f : 0;
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(CurrentState);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
     }
 
+    // No animation plays, so the animator is in no named state.
     public struct AnimatorStateInfo
     {
-        readonly string state;
-        public AnimatorStateInfo(string state) { this.state = state; }
-        public bool IsName(string name) => state == name;
+        public bool IsName(string name) => false;
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
         internal bool awoken, started, enabledCalled, startQueued, pending;
 
         public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time);
-        public void CancelInvoke() => Host.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
         public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
         public bool IsInvoking() => Host.invokes.Exists(i => ReferenceEquals(i.owner, this));
         public bool IsInvoking(string methodName) => Host.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
@@ -17,12 +16,11 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
             var m = Host.Find(GetType(), methodName);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            if (m == null) { Debug.LogError("StartCoroutine: " + GetType().Name + " has no method " + methodName); return null; }
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             return Host.StartRoutine(this, e, methodName);
         }
         public void StopCoroutine(IEnumerator routine) => Host.StopRoutines(c => ReferenceEquals(c.owner, this) && ReferenceEquals(c.routine, routine));
-        public void StopCoroutine(Coroutine routine) => Host.StopRoutines(c => ReferenceEquals(c, routine));
         public void StopCoroutine(string methodName) => Host.StopRoutines(c => ReferenceEquals(c.owner, this) && c.method == methodName);
         public void StopAllCoroutines() => Host.StopRoutines(c => ReferenceEquals(c.owner, this));
 
@@ -46,12 +44,6 @@ namespace UnityEngine
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }

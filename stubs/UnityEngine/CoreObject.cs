@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): object model (Object, GameObject, Component, Behaviour, ScriptableObject). Not the real engine.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -11,7 +10,7 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public override string ToString() => name + " (" + GetType().FullName + ")";
+        public override string ToString() => GetType().Name + " '" + name + "'";
 
         internal Object Copy()
         {
@@ -31,8 +30,6 @@ namespace UnityEngine
             (T)Host.Clone(original, parent, worldPositionStays, null, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Host.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Host.Clone(original, parent, false, position, rotation);
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t) { if (obj) Host.doomed.Add((obj, Time.now + t)); }
@@ -42,9 +39,7 @@ namespace UnityEngine
         {
             var g = target as GameObject ?? (target as Component)?.gameObject;
             if (g == null) return;
-            g = g.transform.root.gameObject;
-            g.keep = true;
-            g.sceneHandle = SceneManager.keepScene.handle;
+            g.transform.root.gameObject.keep = true;
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -67,7 +62,6 @@ namespace UnityEngine
     {
         internal List<Component> comps = new List<Component>();
         internal bool active = true, asset, keep;
-        internal int sceneHandle;
         public string tag = "Untagged";
         public int layer;
 
@@ -80,7 +74,6 @@ namespace UnityEngine
             asset = isAsset;
             if (!isAsset) Host.Register(this);
         }
-        public GameObject() : this("New Game Object", false) { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, false)
         {
@@ -91,8 +84,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && ((object)transform.parentT == null || transform.parentT.go.activeInHierarchy);
-        public Scene scene => SceneManager.Find(transform.root.go.sceneHandle);
-        public bool CompareTag(string t) => tag == t;
         public void SetActive(bool value) => Host.ChangeHierarchy(this, () => active = value);
 
         public T AddComponent<T>() where T : Component => (T)Host.Add(this, typeof(T));
@@ -133,15 +124,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             if (Host.Message(this, methodName, value, true) == 0 && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var tree = new List<GameObject>();
-            Walk(tree, false);
-            int n = 0;
-            foreach (var g in tree) n += Host.Message(g, methodName, value, true);
-            if (n == 0 && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+                Debug.LogError("no script on '" + name + "' has " + methodName + " for SendMessage");
         }
 
         // By name among active scene objects; "A/B/C" matches a path upwards, a leading "/" requires A to be a root.
@@ -160,7 +143,6 @@ namespace UnityEngine
         }
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Host.objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
-        public static GameObject FindWithTag(string tag) => Host.objects.Find(g => g.tag == tag && g.activeInHierarchy);
     }
 
     public class Component : Object
@@ -170,10 +152,8 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
@@ -181,10 +161,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) => go.SendMessage(methodName);
         public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.SendMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.BroadcastMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -195,7 +171,6 @@ namespace UnityEngine
             get => on;
             set { if (on == value) return; on = value; if (this is MonoBehaviour m) Host.EnabledChanged(m); }
         }
-        public bool isActiveAndEnabled => on && go.activeInHierarchy;
     }
 
     public class ScriptableObject : Object

@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): Transform hierarchy and poses. Not the real engine.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform parentT;
@@ -34,7 +33,6 @@ namespace UnityEngine
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -72,7 +70,7 @@ namespace UnityEngine
 
         public Transform root { get { var t = this; while ((object)t.parentT != null) t = t.parentT; return t; } }
         public Transform GetChild(int index) =>
-            index >= 0 && index < children.Count ? children[index] : throw new UnityException("Transform child out of bounds");
+            index >= 0 && index < children.Count ? children[index] : throw new ArgumentOutOfRangeException(nameof(index), "'" + name + "' has no child " + index);
         // By path of child names; a leading "/" starts at the scene roots.
         public Transform Find(string path)
         {
@@ -89,27 +87,13 @@ namespace UnityEngine
         }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Transform target)
         {
-            var d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
+            var d = target.position - position;
+            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, Vector3.up);
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) => Turn(Quaternion.Euler(eulers), relativeTo);
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Turn(Quaternion.Euler(x, y, z), relativeTo);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Turn(Quaternion.AngleAxis(angle, axis), relativeTo);
-        void Turn(Quaternion q, Space s)
-        {
-            if (s == Space.Self) lr = lr * q;
-            else rotation = q * rotation;
-        }
-    }
-
-    public class UnityException : System.Exception
-    {
-        public UnityException(string message) : base(message) { }
+        // About its own axes.
+        public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
     }
 }

@@ -64,22 +64,10 @@ namespace UnityEngine
 
         static KeyCode Norm(KeyCode k) =>
             k >= KeyCode.Joystick1Button0 && k <= KeyCode.Joystick1Button19 ? KeyCode.JoystickButton0 + (k - KeyCode.Joystick1Button0) : k;
-        static KeyCode Parse(string name)
-        {
-            var s = name.Replace(" ", "").ToLowerInvariant();
-            if (s.Length == 1 && char.IsDigit(s[0])) return KeyCode.Alpha0 + (s[0] - '0');
-            if (s == "enter") return KeyCode.Return;
-            if (s == "up" || s == "down" || s == "left" || s == "right") s += "arrow";
-            if (Enum.TryParse(s, true, out KeyCode k)) return k;
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
-        }
 
         public static bool GetKey(KeyCode key) => keysNow.Contains(Norm(key));
         public static bool GetKeyDown(KeyCode key) => keysNow.Contains(Norm(key)) && !keysBefore.Contains(Norm(key));
         public static bool GetKeyUp(KeyCode key) => !keysNow.Contains(Norm(key)) && keysBefore.Contains(Norm(key));
-        public static bool GetKey(string name) => GetKey(Parse(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
@@ -102,40 +90,27 @@ namespace UnityEngine
         // The one GUI event of this frame: a mouse press or release, else a key press or release, else a move, else Repaint.
         internal static Event MakeEvent()
         {
-            var e = new Event
-            {
-                type = EventType.Repaint,
-                mousePosition = new Vector2(mousePosition.x, Screen.height - mousePosition.y),
-                shift = GetKey(KeyCode.LeftShift) || GetKey(KeyCode.RightShift),
-                control = GetKey(KeyCode.LeftControl) || GetKey(KeyCode.RightControl),
-                alt = GetKey(KeyCode.LeftAlt) || GetKey(KeyCode.RightAlt),
-            };
+            var e = new Event { type = EventType.Repaint };
             for (int b = 0; b < 3 && e.type == EventType.Repaint; b++)
             {
-                if (GetMouseButtonDown(b)) { e.type = EventType.MouseDown; e.button = b; }
-                else if (GetMouseButtonUp(b)) { e.type = EventType.MouseUp; e.button = b; }
+                if (GetMouseButtonDown(b)) e.type = EventType.MouseDown;
+                else if (GetMouseButtonUp(b)) e.type = EventType.MouseUp;
             }
             if (e.type != EventType.Repaint) return e;
-            var down = keysNow.Where(k => Keyboard(k) && !keysBefore.Contains(k)).ToList();
-            var up = keysBefore.Where(k => Keyboard(k) && !keysNow.Contains(k)).ToList();
-            if (down.Count > 0) { e.type = EventType.KeyDown; e.keyCode = down[0]; }
-            else if (up.Count > 0) { e.type = EventType.KeyUp; e.keyCode = up[0]; }
+            if (keysNow.Any(k => Keyboard(k) && !keysBefore.Contains(k))) e.type = EventType.KeyDown;
+            else if (keysBefore.Any(k => Keyboard(k) && !keysNow.Contains(k))) e.type = EventType.KeyUp;
             else if (mouseMoved) e.type = GetMouseButton(0) ? EventType.MouseDrag : EventType.MouseMove;
             return e;
         }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7 }
 
     public class Event
     {
         /// <summary>Set only while OnGUI runs.</summary>
         public static Event current { get; set; }
         public EventType type;
-        public KeyCode keyCode;
-        public int button;
-        public Vector2 mousePosition;
-        public bool shift, control, alt;
         public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
         public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag;
     }

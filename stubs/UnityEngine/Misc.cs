@@ -14,7 +14,6 @@ namespace UnityEngine
         internal static float frameDelta = 0.02f;
         internal static bool inFixed;
 
-        public static float time => (float)(inFixed ? fixedNow : now);
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
         public static float smoothDeltaTime => frameDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -36,16 +35,13 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Host.Logs.Add("Log: " + message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogError(object message) => Host.Logs.Add("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception)
         {
             Host.Exceptions.Add(exception);
             Host.Logs.Add("Exception: " + exception);
         }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
     }
 
     // Kept in one file in the program's folder ("type key value" a line), read at first use and written on each change.
@@ -85,13 +81,6 @@ namespace UnityEngine
         /// <summary>Host side: makes an asset loadable by its path.</summary>
         public static void Register(string path, Object asset) => registry[path] = asset;
         public static Object Load(string path) => registry.TryGetValue(path, out var o) ? o : null;
-        public static Object Load(string path, Type type)
-        {
-            var o = Load(path);
-            if (o is GameObject g && typeof(Component).IsAssignableFrom(type)) return g.GetComponent(type);
-            return type.IsInstanceOfType(o) ? o : null;
-        }
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
     }
 
     public static class Application
@@ -101,8 +90,8 @@ namespace UnityEngine
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+        public int width, height;
+        public override string ToString() => width + " by " + height;
     }
 
     public static class Screen
@@ -112,7 +101,7 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         /// <summary>Host-settable.</summary>
         public static Resolution[] resolutions { get; set; }
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
@@ -127,7 +116,7 @@ namespace UnityEngine
             fullScreen = true;
             resolutions = new[] { R(1280, 720), R(1600, 900), R(1920, 1080) };
         }
-        static Resolution R(int w, int h) => new Resolution { width = w, height = h, refreshRate = 60 };
+        static Resolution R(int w, int h) => new Resolution { width = w, height = h };
     }
 
     public static class QualitySettings
@@ -140,14 +129,11 @@ namespace UnityEngine
         internal static void Reset() { level = 5; vSyncCount = 1; }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
-
     public static class RenderSettings
     {
         public static bool fog;
         public static Color fogColor;
         public static float fogDensity;
-        public static FogMode fogMode;
         public static Color ambientLight;
         public static UnityEngine.Rendering.AmbientMode ambientMode;
         static RenderSettings() => Reset();
@@ -156,7 +142,6 @@ namespace UnityEngine
             fog = false;
             fogColor = new Color(0.5f, 0.5f, 0.5f, 1);
             fogDensity = 0.01f;
-            fogMode = FogMode.ExponentialSquared;
             ambientLight = new Color(0.2f, 0.2f, 0.2f, 1);
             ambientMode = default;
         }
@@ -166,34 +151,22 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions plain = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, plain);
-        public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, plain);
     }
 
     // Attributes the scripts carry; they only mark members.
     public sealed class SerializeField : Attribute { }
     public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TextAreaAttribute : Attribute
-    {
-        public readonly int minLines = 3, maxLines = 3;
-        public TextAreaAttribute() { }
-        public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
-    }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute { }
     // Honoured by AddComponent: the named components are added first when missing.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }

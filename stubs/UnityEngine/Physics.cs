@@ -7,9 +7,8 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~4, AllLayers = ~0;
+        public const int DefaultRaycastLayers = ~4, AllLayers = ~0;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers = true;
         const float Eps = 1e-4f, Skin = 0.01f;
         const QueryTriggerInteraction Global = QueryTriggerInteraction.UseGlobal;
 
@@ -28,12 +27,10 @@ namespace UnityEngine
 
         static bool Query(Collider c, int mask, QueryTriggerInteraction q) =>
             (mask & (1 << c.gameObject.layer)) != 0 &&
-            (!c.isTrigger || (q == Global ? queriesHitTriggers : q == QueryTriggerInteraction.Collide));
+            (!c.isTrigger || q != QueryTriggerInteraction.Ignore);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = Global) =>
             Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = Global) =>
-            Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = Global) =>
             Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 
@@ -118,7 +115,6 @@ namespace UnityEngine
             triggers.Clear();
             contacts.Clear();
             gravity = new Vector3(0, -9.81f, 0);
-            queriesHitTriggers = true;
         }
 
         // One fixed step: forces, motion blocked by static colliders, bodies pushed apart, then
@@ -190,10 +186,9 @@ namespace UnityEngine
                 {
                     Vector3 old = b.p;
                     if (b.movePos.HasValue) b.p = b.movePos.Value;
-                    if (b.moveRot.HasValue) b.r = b.moveRot.Value;
                     group[b].kv = (b.p - old) / dt;
-                    if (b.movePos.HasValue || b.moveRot.HasValue) Write(group[b]);
-                    b.movePos = null; b.moveRot = null;
+                    if (b.movePos.HasValue) Write(group[b]);
+                    b.movePos = null;
                     b.acc = b.dv = b.angAcc = b.dw = Vector3.zero;
                     continue;
                 }
@@ -216,7 +211,7 @@ namespace UnityEngine
                 if (g.m[0].isKinematic) continue;
                 if (!g.dyn)
                 {
-                    foreach (Rigidbody b in g.m) { b.v = b.w = Vector3.zero; b.movePos = null; b.moveRot = null; }
+                    foreach (Rigidbody b in g.m) { b.v = b.w = Vector3.zero; b.movePos = null; }
                     continue;
                 }
                 Vector3 gv = Vector3.zero;
@@ -229,10 +224,9 @@ namespace UnityEngine
                     else
                     {
                         if (b.movePos.HasValue) delta += b.movePos.Value - b.p;
-                        if (b.moveRot.HasValue) b.r = b.moveRot.Value;
-                        else if (b.w.sqrMagnitude > 0) b.r = Quaternion.AngleAxis(b.w.magnitude * dt * Mathf.Rad2Deg, b.w) * b.r;
+                        if (b.w.sqrMagnitude > 0) b.r = Quaternion.AngleAxis(b.w.magnitude * dt * Mathf.Rad2Deg, b.w) * b.r;
                     }
-                    b.movePos = null; b.moveRot = null;
+                    b.movePos = null;
                 }
                 Write(g);
                 MoveAxis(g, 1, delta.y);
@@ -437,20 +431,8 @@ namespace UnityEngine
                 if (oldC.Contains(p)) continue;
                 Rigidbody oa = owner[p.a], ob = owner[p.b];
                 Vector3 rel = PairVel(oa) - PairVel(ob);
-                Send(p, "OnCollisionEnter", Hit(p.a, p.b, rel), Hit(p.b, p.a, -rel));
+                Send(p, "OnCollisionEnter", new Collision { collider = p.b, relativeVelocity = rel }, new Collision { collider = p.a, relativeVelocity = -rel });
             }
-        }
-
-        // The collision as seen from `self`: one contact at the middle of the overlap.
-        static Collision Hit(Collider self, Collider other, Vector3 rel)
-        {
-            Bounds x = self.bounds, y = other.bounds, o = new Bounds();
-            o.SetMinMax(Vector3.Max(x.min, y.min), Vector3.Min(x.max, y.max));
-            Vector3 s = o.size, n = Vector3.zero;
-            int axis = s.x <= s.y && s.x <= s.z ? 0 : s.y <= s.z ? 1 : 2;
-            n[axis] = x.center[axis] >= y.center[axis] ? 1 : -1;
-            var cp = new ContactPoint { point = o.center, normal = n, thisCollider = self, otherCollider = other, separation = -Math.Max(s[axis], 0) };
-            return new Collision { collider = other, relativeVelocity = rel, contacts = new[] { cp } };
         }
 
         static void Send(Pair p, string msg, object toA, object toB)

@@ -5,19 +5,14 @@ namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    // Bits 1-3 freeze the position's x, y, z; bits 4-6 the rotation's.
     [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
-    public enum ConfigurableJointMotion { Locked, Limited, Free }
+    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112 }
+    public enum ConfigurableJointMotion { Locked, Free }
 
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-        public PhysicMaterial() { }
+        public float dynamicFriction = 0.6f;
         public PhysicMaterial(string name) { this.name = name; }
     }
 
@@ -87,22 +82,14 @@ namespace UnityEngine
         }
     }
 
-    // Host side: the mesh is taken as the box (center, size) it fills.
-    public class MeshCollider : Collider
-    {
-        public Vector3 center, size = Vector3.one;
-        public override Bounds bounds => Box(center, size);
-    }
-
     // A flat ground at the transform's height over the terrain's size (10 deep so nothing falls through).
     public class TerrainCollider : Collider
     {
-        public TerrainData terrainData;
         public override Bounds bounds
         {
             get
             {
-                TerrainData d = terrainData ?? GetComponent<Terrain>()?.terrainData;
+                TerrainData d = GetComponent<Terrain>()?.terrainData;
                 Vector3 size = d != null ? d.size : new Vector3(1000, 0, 1000), p = transform.position;
                 Bounds b = new Bounds();
                 b.SetMinMax(p - new Vector3(0, 10, 0), p + new Vector3(size.x, 0, size.z));
@@ -119,15 +106,12 @@ namespace UnityEngine
         internal Vector3 v, w, acc, dv, angAcc, dw, p;
         internal Quaternion r;
         internal Vector3? movePos;
-        internal Quaternion? moveRot;
         internal float still;
 
         public Vector3 velocity { get => v; set { v = value; still = 0; } }
         public Vector3 angularVelocity { get => w; set { w = value; still = 0; } }
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 position) { movePos = position; still = 0; }
-        public void MoveRotation(Quaternion rotation) { moveRot = rotation; still = 0; }
         public void WakeUp() { still = 0; }
         // Asleep once it has been nearly still for half a second.
         public bool IsSleeping() => still >= 0.5f;
@@ -200,7 +184,7 @@ namespace UnityEngine
     // maxDistance (or minDistance, whichever is larger), pushes them apart inside minDistance.
     public class SpringJoint : Joint
     {
-        public float spring = 10, damper = 0.2f, minDistance, maxDistance, tolerance = 0.025f;
+        public float spring = 10, damper = 0.2f, minDistance, maxDistance;
     }
 
     // Holds its settings only.
@@ -226,20 +210,11 @@ namespace UnityEngine
         }
     }
 
-    public struct ContactPoint
-    {
-        public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
-        public float separation;
-    }
-
     public class Collision
     {
         public Vector3 relativeVelocity;
         public Collider collider;
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider?.transform;
-        public GameObject gameObject => transform?.gameObject;
-        public ContactPoint[] contacts = new ContactPoint[0];
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
 
-    public enum MotionVectorGenerationMode { Camera, Object, ForceNoMotion }
+    public enum MotionVectorGenerationMode { Camera, Object }
 
     public class ParticleSystemRenderer : Renderer
     {
@@ -57,21 +57,15 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
         internal Renderer owner;
-        public Shader shader;
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader != null ? shader.name : "";
             colors["_Color"] = Color.white;
         }
@@ -79,25 +73,20 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             colors = new Dictionary<string, Color>(source.colors);
-            floats = new Dictionary<string, float>(source.floats);
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string property, Color value) => colors[property] = value;
         public Color GetColor(string property) => colors.TryGetValue(property, out Color c) ? c : Color.clear;
-        public void SetFloat(string property, float value) => floats[property] = value;
-        public float GetFloat(string property) => floats.TryGetValue(property, out float f) ? f : 0;
+        // No script reads a float back.
+        public void SetFloat(string property, float value) { }
     }
 
     public class Mesh : Object { }
-    public class Texture : Object { }
-
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
-        public int width, height;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object { }

@@ -9,26 +9,15 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        internal int handle;
         public int buildIndex { get; internal set; }
         public string name { get; internal set; }
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
-        public override bool Equals(object o) => o is Scene s && s.handle == handle;
-        public override int GetHashCode() => handle;
     }
 
     public static class SceneManager
     {
         static readonly Dictionary<int, (string name, Action build)> registry = new Dictionary<int, (string, Action)>();
         static readonly List<(int index, LoadSceneMode mode)> queue = new List<(int, LoadSceneMode)>();
-        internal static readonly List<Scene> loaded = new List<Scene>();
-        internal static readonly Scene keepScene = new Scene { handle = -1, buildIndex = -1, name = "DontDestroyOnLoad" };
         static Scene active;
-        internal static int target; // the scene new objects join
-        static int nextHandle;
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         /// <summary>Host side: build creates the scene's objects (use Host.Set for serialized fields).</summary>
         public static void Register(int buildIndex, string name, Action build) => registry[buildIndex] = (name, build);
@@ -40,16 +29,13 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
             if (registry.ContainsKey(sceneBuildIndex)) queue.Add((sceneBuildIndex, mode));
-            else Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded: it is not registered.");
+            else Debug.LogError("no scene " + sceneBuildIndex + " is registered, so none is loaded");
         }
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             foreach (var r in registry) if (r.Value.name == sceneName) { LoadScene(r.Key, mode); return; }
-            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded: it is not registered.");
+            Debug.LogError("no scene named '" + sceneName + "' is registered, so none is loaded");
         }
-
-        internal static Scene Find(int handle) => handle == -1 ? keepScene : loaded.Find(s => s.handle == handle);
 
         internal static void RunQueue()
         {
@@ -64,33 +50,20 @@ namespace UnityEngine.SceneManagement
         internal static void Load(int index, LoadSceneMode mode)
         {
             var (name, build) = registry[index];
-            var scene = new Scene { handle = ++nextHandle, buildIndex = index, name = name };
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var g in Host.objects.ToArray())
                     if ((object)g.transform.parentT == null && !g.keep) Host.DestroyNow(g);
-                loaded.Clear();
-                active = scene;
+                active = new Scene { buildIndex = index, name = name };
             }
-            loaded.Add(scene);
-            Host.Build(() =>
-            {
-                target = scene.handle;
-                try { build(); }
-                finally { target = active.handle; }
-            });
-            sceneLoaded?.Invoke(scene, mode);
+            Host.Build(build);
         }
 
         internal static void Reset()
         {
             registry.Clear();
             queue.Clear();
-            loaded.Clear();
-            sceneLoaded = null;
-            active = new Scene { handle = ++nextHandle, buildIndex = -1, name = "" };
-            loaded.Add(active);
-            target = active.handle;
+            active = new Scene { buildIndex = -1, name = "" };
         }
 
         static SceneManager() => Reset();

@@ -15,8 +15,6 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        public Vector3 GetPosition() => transform.position;
     }
 
     public class TerrainData : Object
