@@ -186,6 +186,7 @@ public class PlayerAndLevelTests
         Play.Do(Play.At(Level.BaroStart + V(0, 0.4f, -1.5f), "rclick"), "select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3");
         Equal("COMPLETED", Title());
         Equal(30, PlayerPrefs.GetInt("MetaData"));
+        True(Vector3.Distance(Level.BaroStart, B.transform.position) < 0.01f, "revived, he stands where he was saved");
     }
 
     [Fact]

@@ -162,15 +162,6 @@ public class RigsAndDevicesTests
     }
 
     [Fact]
-    public void SupportPoleFromACubesTopToTheCorruptedCubesSideIsNotStoppedByTheCubeItStartsOn()
-    {
-        Level("supportPole");
-        Play.Do("select SupportPole", "click -0.4 1 0", OnC);
-        Assert.True(Get<SupportPole>("SupportPole(Clone)").placed);
-        Assert.Equal("", Warning());
-    }
-
-    [Fact]
     public void WarpZoneLinksUpToTwoCubesAndLetsThemGo()
     {
         Level("warpZone");
@@ -257,6 +248,15 @@ public class RigsAndDevicesTests
         UndoManager.instance.UndoAction();
         Host.Frame();
         Assert.True(wall.gameObject.activeSelf && Shows(f, true));
+    }
+
+    [Fact]
+    public void SupportPoleFromACubesTopToTheCorruptedCubesSideIsNotStoppedByTheCubeItStartsOn()
+    {
+        Level("supportPole");
+        Play.Do("select SupportPole", "click -0.4 1 0", OnC);
+        Assert.True(Get<SupportPole>("SupportPole(Clone)").placed);
+        Assert.Equal("", Warning());
     }
 
     [Fact]

@@ -8,7 +8,7 @@ public class StartTests
     static string Title() => PointSystem.instance.winningCanvasPrefab.GetComponentInChildren<Text>().text;
 
     [Fact]
-    public void TheDefaultRunBlowsBothGoodCubesIntoTheZoneAndWins()
+    public void TheDefaultRunBlowsBothGoodCubesIntoTheZoneAndWinsMetaDataKeptInThePrefsFile()
     {
         Play.Level();
         Assert.Equal("DATA: 0/2", PointSystem.instance.scoreText.text);
@@ -16,8 +16,12 @@ public class StartTests
         Play.Do("select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3");
         Assert.Equal("DATA: 2/2", PointSystem.instance.scoreText.text);
         Assert.Equal("COMPLETED", Title());
+        PlayerPrefs.Reload();
         Assert.Equal(35, PlayerPrefs.GetInt("MetaData"));
         Assert.Empty(Host.Exceptions);
+        Host.Reset();
+        PlayerPrefs.Reload();
+        Assert.False(PlayerPrefs.HasKey("MetaData"));
     }
 
     [Fact]
@@ -41,19 +45,14 @@ public class StartTests
     }
 
     [Fact]
-    public void ContinueAfterTheWinReachesTheBufferWithTheMediumBombUnlockedAndSavedInThePrefsFile()
+    public void ContinueAfterTheWinReachesTheBufferWithTheMediumBombUnlocked()
     {
         Play.Level();
         Play.Beacon();
         Play.Do("select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3", "button Continue_Button", "wait 0.1");
         Assert.Equal("Buffer", SceneManager.GetActiveScene().name);
-        PlayerPrefs.Reload();
         Assert.Equal(1, PlayerPrefs.GetInt("mediumBomb"));
         Assert.True(ToolManager.instance.mediumBomb);
         Assert.Equal(3, PlayerPrefs.GetInt("FarthestLevel"));
-        Assert.Equal(35, PlayerPrefs.GetInt("MetaData"));
-        Host.Reset();
-        PlayerPrefs.Reload();
-        Assert.False(PlayerPrefs.HasKey("FarthestLevel"));
     }
 }

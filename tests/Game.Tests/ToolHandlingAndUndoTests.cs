@@ -216,7 +216,7 @@ public class ToolHandlingAndUndoTests
     }
 
     [Fact]
-    public void UndoAfterBarosDeathRevivesHimWhereHeWasWithHisFuel()
+    public void UndoAfterBarosDeathRevivesHimWithHisFuel()
     {
         Load();
         Do("select SmallBomb", At(BaroStart + new Vector3(1.5f, 0, 0)));
@@ -231,8 +231,6 @@ public class ToolHandlingAndUndoTests
         Equal(fuel, baro.energy, 0.5f);
         True(baro.GetComponent<CapsuleCollider>().enabled && baro.GetComponent<Animator>().enabled);
         False(Rb(baro).isKinematic);
-        Do("wait 1");
-        True(Vector3.Distance(BaroStart, baro.transform.position) < 0.01f, "he stands where he was saved");
         NoErrors();
     }
 
