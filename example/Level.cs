@@ -180,6 +180,8 @@ public static class Level
                 Go("Ropes", balloon, typeof(LineRenderer));
                 GameObject hook = Go("Hook", g, typeof(MeshRenderer), typeof(Rigidbody), typeof(FixedJoint)).Box(0, 0.2f, 0.2f, 0.2f).At(0, 0.1f, 0);
                 balloon.Get<HotAirBalloon>().hook = hook;
+                SpringJoint rope = balloon.AddComponent<SpringJoint>(); // the ropes: the hook and what it holds hang from the balloon
+                rope.connectedBody = hook.Get<Rigidbody>(); rope.spring = 1000; rope.damper = 50; rope.maxDistance = 2.4f;
                 Host.Set(balloon.Get<HotAirBalloon>(), "oneShotHab", Clip("Burner"));
                 balloon.Get<AudioSource>().clip = Clip("Burner loop");
                 balloon.Get<AudioSource>().loop = true;
@@ -222,7 +224,8 @@ public static class Level
                 g.Get<FlyingDrone>().bar = Go("Bar", Go("Battery Canvas", g, typeof(Canvas)).At(0, 0.6f, 0), typeof(Image)).Get<Image>();
                 break;
             case T.SupportPole:
-                g = Prefab("SupportPole", typeof(SupportPole), typeof(Undosystem_Support));
+                // The mouse reaches the body hit, and each part has its own: SupportPole gets it through a trigger around the first support.
+                g = Prefab("SupportPole", typeof(SupportPole), typeof(Undosystem_Support)).Box(0.2f, 0.5f, 0.5f, 0.5f, true);
                 SupportPole sp = g.Get<SupportPole>();
                 sp.support1 = Go("Support 1", g, typeof(MeshRenderer), typeof(Rigidbody), typeof(FixedJoint)).Box(0.1f, 0.3f, 0.2f, 0.3f);
                 GameObject pole = Go("Pole", g, typeof(MeshRenderer), typeof(Rigidbody)).Box(0, 1, 1, 1).Off();
@@ -319,6 +322,7 @@ public static class Level
         Text score = Go("Score", ui, typeof(Text)).Get<Text>();
         GameObject tools = Go("Panel Tools", ui, typeof(RectTransform), typeof(Animator), typeof(PopulateToolsUI), typeof(SelectToolsWithController));
         Host.Set(tools.Get<PopulateToolsUI>(), "beacon", Tools[T.Beacon]);
+        Button("Trash", ui, () => GameManager.instance.TrashAll());
         GameObject info = Go("Panel_Tool_Info", Go("Canvas Tool Info", null, typeof(Canvas), typeof(CanvasGroup)), typeof(RectTransform)).At(0, 200, 0);
         foreach (string n in new[] { "_Tool Name", "_Tool Info", "_Tool Inputs" }) Tmp(n, info);
         Go("_Tool function", info, typeof(Image));

@@ -280,6 +280,7 @@ public class Baro : MonoBehaviour
 		}
 
 		falling = false;
+		walkingSpeed = ogWalkingSpeed;
 	}
 
 	void JetPack ()

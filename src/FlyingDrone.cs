@@ -61,6 +61,15 @@ public class FlyingDrone : ToolBase
         base.Start();
     }
 
+    public override void DeselectTool()
+    {
+        if (piloting)
+        {
+            GameManager.instance.UnFreezeBaro();
+        }
+        base.DeselectTool();
+    }
+
     public override void ClickOnTool()
     {
         if (!jammed)
@@ -100,8 +109,8 @@ public class FlyingDrone : ToolBase
             stabilizationSpeed = 2;
         }
 
-        // Runs every frame, not only when the selection changes. This drone calls UnFreezeBaro on
-        // every frame it is not selected.
+        // Runs every frame: the piloted drone freezes Baro, and DeselectTool unfreezes him when its
+        // piloting ends.
         if (GameManager.instance.currentClickedObj == gameObject) //  Handle voice and control by the player
         {
             piloting = true;
@@ -115,7 +124,6 @@ public class FlyingDrone : ToolBase
         else
         {
             piloting = false;
-            GameManager.instance.UnFreezeBaro();
 
             if (droneSource.isPlaying)
             {

@@ -140,15 +140,37 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Snapshots the level, then starts every placed tool.
+    /// Snapshots the level when the play starts (a tool not playing yet: the other bombs that see
+    /// the same B find every tool playing), then starts every placed tool.
     /// </summary>
     public void Simulate()
     {
-        Save();
-        foreach (ToolBase tool in FindObjectsOfType<ToolBase>())
+        ToolBase[] tools = FindObjectsOfType<ToolBase>();
+        if (System.Array.Exists(tools, tool => !tool.play))
+        {
+            Save();
+        }
+        foreach (ToolBase tool in tools)
         {
             tool.play = true;
         }
+    }
+
+    /// <summary>
+    /// Trashes every placed tool but the beacon (refunded unless used; a deleted one is disabled
+    /// and left to the undo) and empties the lists of placed tools.
+    /// </summary>
+    public void TrashAll()
+    {
+        foreach (ToolBase tool in FindObjectsOfType<ToolBase>())
+        {
+            if (tool.enabled && tool.tooltype.type != Tool.ToolTypes.Beacon)
+            {
+                tool.TrashAll();
+            }
+        }
+        firstPlacement = true;
+        ClearTools();
     }
 
     /// <summary>
@@ -247,6 +269,14 @@ public class GameManager : MonoBehaviour
         firstPlacement = true;
         clicked = false;
         currentClickedObj = null;
+        ClearTools();
+    }
+
+    /// <summary>
+    /// PointSystem walks these lists of placed tools.
+    /// </summary>
+    void ClearTools()
+    {
         bombs.Clear();
         planks.Clear();
         hotAirBallons.Clear();

@@ -97,6 +97,8 @@ public class HotAirBalloon : ToolBase
         {
             Idle();
         }
+        // The body stands at height: it rises with it while H is held and holds it after.
+        rb.velocity = new Vector3(rb.velocity.x, (height - transform.position.y) / Time.deltaTime, rb.velocity.z);
     }
 
     private void GoUp()

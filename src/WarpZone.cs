@@ -81,17 +81,18 @@ public class WarpZone : ToolBase {
     public override void DeselectTool() {
         base.DeselectTool();
         lr.enabled = false;
+        // Gives the cube under the cursor back the material it had before, then every cube in the
+        // radius its own.
+        if (obj != null) {
+            objRenderer.material = oldMtl;
+            obj = null;
+        }
         ResetShaderOfAllCubesWithinRadius();
         visualRadius.GetComponent<Animator>().SetTrigger("idle");
         gameObject.layer = LayerMask.NameToLayer("Default");
         visualRadius.enabled = false;
 
         selected = false;
-        // Gives the cube under the cursor back its own material.
-        if (obj != null) {
-            objRenderer.material = oldMtl;
-            obj = null;
-        }
     }
 
     public override void OnMouseExit() {

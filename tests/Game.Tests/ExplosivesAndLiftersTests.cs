@@ -175,6 +175,23 @@ public class ExplosivesAndLiftersTests
     }
 
     [Fact]
+    public void HoldingHLiftsTheBalloonAndItsCubeAndUndoPutsThemBack()
+    {
+        Unlocked("hotAirBalloon");
+        Play.Do("select HotAirBalloon", Play.At(OnCubeA), "select SmallBomb", "click -8 0 -6", "key B");
+        Transform balloon = Find("HotAirBalloon(Clone)/Balloon").transform, cube = Find("Data cube A").transform;
+        float b = balloon.position.y, c = cube.position.y;
+        Play.Do("hold H 2", "wait 1");
+        Assert.InRange(balloon.position.y - b, 1.95f, 2.1f);
+        Assert.InRange(cube.position.y - c, 1.95f, 2.1f);
+        UndoManager.instance.UndoAction();
+        Play.Do("wait 1");
+        Assert.Equal(b, balloon.position.y, 2);
+        Assert.Equal(c, cube.position.y, 2);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void AnUnusedBalloonIsRefundedAndOneThatLosesItsBodyGoesAway()
     {
         Unlocked("hotAirBalloon");

@@ -55,7 +55,7 @@ public class PlayerAndLevelTests
     }
 
     [Fact]
-    public void BaroWalksJumpsHoversAndLands()
+    public void BaroWalksJumpsHoversAndLandsToWalkAtHisOwnSpeed()
     {
         Play.Level();
         Baro b = B;
@@ -76,6 +76,9 @@ public class PlayerAndLevelTests
         b.GetComponent<Animator>().Triggers.Clear();
         Host.Run(4);
         Contains("land", b.GetComponent<Animator>().Triggers);
+        float x = t.position.x;
+        Hold("Horizontal", 1, 1);
+        Equal(x + 3, t.position.x, 1);
         Gm.FreezeBaro();
         Input.SetAxis("Vertical", 1);
         Vector3 at = t.position;
@@ -153,18 +156,27 @@ public class PlayerAndLevelTests
     [Fact]
     public void BaroBlownUpDiesOnceAndCostsFive()
     {
-        Play.Level();
+        Load(() => new GameObject("AlienFX").AddComponent<AlienFXBehavior>());
         Play.Beacon();
-        Play.Do("select SmallBomb", Play.At(Level.BaroStart + V(0, 0, -1.5f)), "key B", "wait 0.6");
+        Play.Do("select SmallBomb", Play.At(Level.BaroStart + V(0, 0, -1.5f)), "key B");
+        float fuel = B.energy;
+        Play.Do("wait 0.6");
         True(Ps.baroDied);
         False(B.GetComponent<Animator>().enabled || B.remote.transform.parent);
+        Equal(0xFFFF0000, AlienFXWrapperMap.Committed); // the lights turn red, the beacon does not
+        NotEqual(new Color(7.04f, 0.72f, 0.31f), Get<MeshRenderer>("Beacon(Clone)").sharedMaterial.GetColor("_EmissionColor"));
         NotEqual("YOU DIED", Title());
         Play.Do("wait 2");
         Equal("YOU DIED", Title());
         Equal(1, Gm.deathCount);
         Equal("Lose", Sounds());
+        NotEqual(fuel, B.energy, 0.5f);
         Play.Do("button Undo Button");
+        False(Ps.baroDied);
+        Equal(fuel, B.energy, 0.5f);
+        Equal(0xFF00D8FF, AlienFXWrapperMap.Committed);
         True(B.GetComponent<Animator>().enabled && B.bones[0].GetComponent<Rigidbody>().isKinematic);
+        True(B.GetComponent<CapsuleCollider>().enabled && !B.GetComponent<Rigidbody>().isKinematic);
         Equal("Hand", B.remote.transform.parent.name);
         Play.Do("select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3");
         Equal("COMPLETED", Title());
@@ -194,6 +206,7 @@ public class PlayerAndLevelTests
         Play.Level();
         Play.Do("click -11 0 0", "select SmallBomb", "click -5.5 0 0", "key B", "wait 3");
         Equal(1, Ps.redOnGround);
+        True(Red() && !Ps.won);
         UndoManager.instance.UndoAction(); // the cube is back out, "Bad"
         Host.Run(0.6f);
         Equal(0, Ps.redOnGround);
@@ -265,13 +278,6 @@ public class PlayerAndLevelTests
         True(light.enabled && light.color == r);
         Equal(red, AlienFXWrapperMap.Committed);
         Put("Corrupted cube", -7, 0);
-        Equal(blue, AlienFXWrapperMap.Committed);
-        B.HitByExplosion();
-        Host.Frame();
-        Equal(red, AlienFXWrapperMap.Committed);
-        NotEqual(r, mat.GetColor("_EmissionColor"));
-        UndoManager.instance.UndoAction();
-        Host.Frame();
         Equal(blue, AlienFXWrapperMap.Committed);
     }
 

@@ -79,6 +79,8 @@ public class ProgressionAndShopTests
         Win();
         Assert.True(PS.unlocking);
         Play.Do("button Continue_Button", "wait 0.1");
+        Assert.Equal(("Buffer", 1, 3), (Scene.name, PlayerPrefs.GetInt("mediumBomb"), PlayerPrefs.GetInt("FarthestLevel")));
+        Assert.True(ToolManager.instance.mediumBomb);
         Assert.NotNull(Find("Tutorial cube 1"));
         Assert.Equal((0f, false), (PS.uiCanvas.GetComponent<CanvasGroup>().alpha, AudioManager.instance.musicSource.isPlaying));
         Assert.Null(Find("Unlock Canvas(Clone)"));

@@ -141,7 +141,7 @@ public class RigsAndDevicesTests
     }
 
     [Fact]
-    public void SupportPoleSpansItsSupportsWithJointsThatBreakAt3000()
+    public void SupportPoleSpansItsSupportsAndJoinsThemToThePoleWithABreakForceOf3000()
     {
         Level("supportPole");
         Play.Do("select SupportPole", OnA, OnB);
@@ -159,6 +159,18 @@ public class RigsAndDevicesTests
             Assert.Same(sp.pole.GetComponent<Rigidbody>(), j[1].connectedBody);
             Assert.True(j[1].breakForce == 3000 && j[1].breakTorque == 3000);
         }
+    }
+
+    [Fact]
+    public void APlacedSupportPoleIsHoveredSelectedAndDeletedAtItsFirstSupport()
+    {
+        Level("supportPole");
+        Play.Do("select SupportPole", "click -2 0 -3", "click -2 0 -1.5", "wait 0.2", "click -2 0 -3");
+        SupportPole sp = Get<SupportPole>("SupportPole(Clone)");
+        Assert.Same(sp.gameObject, Gm.currentClickedObj);
+        Assert.NotNull(sp.transform.Find("Canvas_Tool_UX(Clone)"));
+        Play.Do("button Done", "rclick -2 0 -3");
+        Assert.True(!sp.enabled && PointSystem.instance.supportAmount == 1);
     }
 
     [Fact]
@@ -199,6 +211,14 @@ public class RigsAndDevicesTests
     }
 
     [Fact]
+    public void DoneOnAWarpZoneWithTheMouseOnACubeLeavesNoCubePreselected()
+    {
+        Level("warpZone");
+        Play.Do("select WarpZone", "click -7 1 0", "wait 0.1", "click -7 1.1 0", "click 0 0.5 -0.5", "button Done");
+        Assert.Equal("data cube a (Instance)", Get<MeshRenderer>("Data cube A").sharedMaterial.name);
+    }
+
+    [Fact]
     public void PilotedDroneCarriesTheBodyUnderItAndDropsItWhenItsBatteryIsEmpty()
     {
         Level("flyingDrone");
@@ -225,6 +245,16 @@ public class RigsAndDevicesTests
         Assert.Null(Gm.currentClickedObj);
         Assert.False(Gm.baro.frozen);
         Assert.True(rb.useGravity);
+    }
+
+    [Fact]
+    public void ASecondDroneLeavesBaroFrozenUntilThePilotedOneIsDone()
+    {
+        Level("flyingDrone");
+        Play.Do("select FlyingDrone", "click 0 1 0", OnB, "wait 0.1", "click 0 1.2 0", "wait 0.5");
+        Assert.True(Gm.baro.frozen);
+        Play.Do("button Done");
+        Assert.False(Gm.baro.frozen);
     }
 
     [Fact]

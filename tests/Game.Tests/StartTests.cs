@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StartTests
@@ -28,27 +27,5 @@ public class StartTests
         Assert.False(GameManager.instance.isBeaconActive);
         Assert.Equal(1, PointSystem.instance.beaconAmount);
         Assert.Null(GameObject.Find("Beacon(Clone)"));
-    }
-
-    [Fact]
-    public void TheBadCubeInTheZoneFailsTheLevel()
-    {
-        Play.Level();
-        Play.Do("click -11 0 0", "select SmallBomb", "click -5.5 0 0", "key B", "wait 3");
-        Assert.Equal(1, PointSystem.instance.redOnGround);
-        Assert.True(PointSystem.instance.scoreText.color.g < 0.1f, "the score shows red");
-        Assert.False(PointSystem.instance.won);
-    }
-
-    [Fact]
-    public void ContinueAfterTheWinReachesTheBufferWithTheMediumBombUnlocked()
-    {
-        Play.Level();
-        Play.Beacon();
-        Play.Do("select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3", "button Continue_Button", "wait 0.1");
-        Assert.Equal("Buffer", SceneManager.GetActiveScene().name);
-        Assert.Equal(1, PlayerPrefs.GetInt("mediumBomb"));
-        Assert.True(ToolManager.instance.mediumBomb);
-        Assert.Equal(3, PlayerPrefs.GetInt("FarthestLevel"));
     }
 }

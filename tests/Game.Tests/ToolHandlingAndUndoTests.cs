@@ -154,7 +154,7 @@ public class ToolHandlingAndUndoTests
     static readonly Vector3 CubeA = new Vector3(0, 1, 0), CubeB = new Vector3(1.2f, 1, 0), Bad = new Vector3(-7, 1, 0);
 
     [Fact]
-    public void TrashAllRefundsUnusedToolsAndDestroysThemTheBalloonWholeAndTheWarpZoneUnlinked()
+    public void TheTrashButtonRefundsUnusedToolsEmptiesTheirListsAndDestroysThemTheBalloonWholeAndTheWarpZoneUnlinked()
     {
         var bomb = Bomb("hotAirBalloon", "warpZone");
         Do("select HotAirBalloon", At(Bad), "hold H 0.1", "select WarpZone", At(Away), At(Away), At(CubeA), At(CubeB));
@@ -162,12 +162,13 @@ public class ToolHandlingAndUndoTests
         var wz = Object.FindObjectOfType<WarpZone>();
         Equal(2, wz.attachedObj.Count);
         Equal(0, Ps.warpAmount);
-        foreach (ToolBase t in new ToolBase[] { bomb.GetComponent<BombBase>(), hab, wz }) t.TrashAll();
-        Host.Frame();
+        Do("button Trash");
         Equal(3, Ps.bombsAmount);
         Equal(0, Ps.habAmount);
         Equal(1, Ps.warpAmount);
         True(bomb == null && wz == null && hab == null);
+        Empty(Gm.bombs.Concat(Gm.hotAirBallons).Concat(Gm.warpZones));
+        NotNull(GameObject.Find("Beacon(Clone)"));
         Null(GameObject.Find("HotAirBalloon(Clone)"));
         var a = Cube("Data cube A");
         Null(a.GetComponent<FixedJoint>());
@@ -216,21 +217,12 @@ public class ToolHandlingAndUndoTests
     }
 
     [Fact]
-    public void UndoAfterBarosDeathRevivesHimWithHisFuel()
+    public void UndoAfterTwoBombsBringsBackBoth()
     {
-        Load();
-        Do("select SmallBomb", At(BaroStart + new Vector3(1.5f, 0, 0)));
-        var baro = Gm.baro;
-        KeyB();
-        float fuel = baro.energy;
-        Do("wait 2");
-        True(Ps.baroDied);
-        NotEqual(fuel, baro.energy, 0.5f);
-        Do("button Undo Button");
-        False(Ps.baroDied);
-        Equal(fuel, baro.energy, 0.5f);
-        True(baro.GetComponent<CapsuleCollider>().enabled && baro.GetComponent<Animator>().enabled);
-        False(Rb(baro).isKinematic);
+        Bomb();
+        Do(At(Away), "key B", "wait 3");
+        Undo();
+        Equal(2, Gm.bombs.Count(b => !b.GetComponent<BombBase>().done && Shown(b.transform)));
         NoErrors();
     }
 
