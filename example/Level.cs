@@ -418,6 +418,7 @@ public static class Level
         body.radius = 0.3f;
         body.height = 1;
         Baro b = g.Get<Baro>();
+        b.jumpForce = 30; // the scene's value: a held Lift takes him off the ground at once
         GameObject hand = Go("Hand", g).At(0.3f, 0.6f, 0);
         b.remote = Go("Remote", hand, typeof(MeshRenderer), typeof(Rigidbody)).Box(0, 0.1f, 0.2f, 0.1f);
         b.remote.Get<Rigidbody>().isKinematic = true;

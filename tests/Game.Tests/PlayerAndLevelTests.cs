@@ -67,8 +67,6 @@ public class PlayerAndLevelTests
         Host.Run(4.5f);
         Equal("100%", fuel.text);
         Input.SetButton("Lift", true);
-        Host.Run(1.5f);
-        Equal(100, b.energy);
         Host.Run(1);
         True(t.position.y > 1);
         InRange(b.energy, 95, 99.5f);
@@ -95,7 +93,7 @@ public class PlayerAndLevelTests
         Play.Beacon();
         Play.Do("hold D 1", "wait 4");
         True(B.transform.position.x > -1);
-        Play.Do("hold Space 3");
+        Play.Do("hold Space 0.5");
         True(B.transform.position.y > 1 && B.energy < 100);
         Play.Do("select FlyingDrone", "click 0 1 0", "wait 0.1", "click 0 1.2 0", "hold Space 0.5", "hold D 0.5");
         Rigidbody drone = Object.FindObjectOfType<FlyingDrone>().GetComponent<Rigidbody>();
