@@ -414,7 +414,7 @@ public static class Level
         g.transform.position = BaroStart;
         g.Get<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         CapsuleCollider body = g.Get<CapsuleCollider>();
-        body.center = new Vector3(0, 0.5f, 0);
+        body.center = new Vector3(0, 0.48f, 0); // the scene's capsule reaches a little below his feet: rays cast from them start above the floor
         body.radius = 0.3f;
         body.height = 1;
         Baro b = g.Get<Baro>();

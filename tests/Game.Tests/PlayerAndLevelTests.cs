@@ -142,6 +142,12 @@ public class PlayerAndLevelTests
             Hold("Vertical", 1, 0.5f);
             Equal("Step " + step, steps.clip.name);
         }
+        // From the bridge onto a rock slab at the same height, with no fall between.
+        Make("rock slab", V(180, -0.5f, 20), typeof(BoxCollider)).transform.localScale = V(20, 1, 20);
+        Put("Baro", 180, 8);
+        Hold("Vertical", 1, 1.5f);
+        True(B.transform.position.z > 10.5f);
+        Equal("Step Stone", steps.clip.name);
     }
 
     [Fact]
@@ -196,7 +202,7 @@ public class PlayerAndLevelTests
         Play.Do(Play.At(Level.BaroStart + V(0, 0.4f, -1.5f), "rclick"), "select SmallBomb", Play.At(Level.BombSpot), "key B", "wait 3");
         Equal("COMPLETED", Title());
         Equal(30, PlayerPrefs.GetInt("MetaData"));
-        True(Vector3.Distance(Level.BaroStart, B.transform.position) < 0.01f, "revived, he stands where he was saved");
+        True(Vector3.Distance(Level.BaroStart + V(0, 0.02f, 0), B.transform.position) < 0.01f, "revived, he stands where he was saved");
     }
 
     [Fact]

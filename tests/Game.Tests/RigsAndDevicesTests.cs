@@ -388,7 +388,7 @@ public class RigsAndDevicesTests
         Assert.Equal(new[] { "open" }, anim);
         Action(0.5f);
         Assert.True(mp.isBeingUsed && Gm.baro.frozen && Gm.interracting && arrows.activeSelf);
-        Near(mp.transform.GetChild(0).position, Gm.baro.transform.position);
+        Near(mp.transform.GetChild(0).position + Vector3.up * 0.02f, Gm.baro.transform.position); // he rests on his capsule's bottom, 0.02 below his feet
         Assert.Same(p, Camera.main.GetComponent<RotateToMouse>().target);
         Assert.Equal("Press <sprite=7> to leave the console", Warning("Feedback"));
         Axis("Vertical", 1, 3);
