@@ -74,7 +74,9 @@ public class LevelTutorial : MonoBehaviour
         else
         {
             movePanel.SetActive(false);
-            // The rotate phase starts 1 s after the last target is touched.
+            // The rotate phase starts 1 s after the last target is touched; touches until then
+            // are ignored.
+            moveTutoInitiated = false;
             Invoke("FinishMoveSequence", 1);
         }
     }

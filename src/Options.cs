@@ -53,6 +53,7 @@ public class Options : MonoBehaviour {
         LoadMotionblurToggle();
         LoadQualitySetting();
         LoadSensitivities();
+        LoadLanguage();
         SetResolution();
     }
     /// <summary>
@@ -170,7 +171,8 @@ public class Options : MonoBehaviour {
     }
 
     private void LoadLanguage () {
-        string loadKey = SaveLoad.LoadString("language");
+        // Nothing saved keeps the static default, "en".
+        string loadKey = PlayerPrefs.HasKey("language") ? SaveLoad.LoadString("language") : language;
         language = loadKey;
     }
 

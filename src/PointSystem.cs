@@ -561,7 +561,7 @@ public class PointSystem : MonoBehaviour
         // Each call advances the panel fade by one frame's deltaTime.
         alpha += Time.deltaTime;
 
-        Mathf.Clamp(alpha, 0, 1);
+        alpha = Mathf.Clamp(alpha, 0, 1);
 
         winningCanvasPrefab.GetComponent<CanvasGroup>().alpha = alpha;
         winningCanvasPrefab.GetComponent<CanvasGroup>().blocksRaycasts = true;
@@ -638,7 +638,7 @@ public class PointSystem : MonoBehaviour
     /// </summary>
     public void HideGameUI()
     {
-        StopCoroutine(FadeValue());
+        StopCoroutine("FadeValue");
 
         uiCanvas.GetComponent<CanvasGroup>().alpha = 0;
         uiCanvas.GetComponent<CanvasGroup>().interactable = false;
@@ -662,7 +662,7 @@ public class PointSystem : MonoBehaviour
             // Clearing onlyOnce lets a later failure count another death.
             onlyOnce = false;
 
-            StartCoroutine(FadeValue());
+            StartCoroutine("FadeValue");
 
             uiCanvas.GetComponent<CanvasGroup>().interactable = true;
             uiCanvas.GetComponent<CanvasGroup>().blocksRaycasts = true;
@@ -684,7 +684,7 @@ public class PointSystem : MonoBehaviour
 
             onlyOnce = false;
 
-            StartCoroutine(FadeValue());
+            StartCoroutine("FadeValue");
 
             uiCanvas.GetComponent<CanvasGroup>().interactable = true;
             uiCanvas.GetComponent<CanvasGroup>().blocksRaycasts = true;

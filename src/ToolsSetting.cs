@@ -99,13 +99,13 @@ public class ToolsSetting : MonoBehaviour
     public void Hover()
     {
         // Hovering cancels any running fade and shows the panel at full opacity.
-        StopAllCoroutines();
+        StopCoroutine("FadeAlpha");
         GetComponent<CanvasGroup>().alpha = 1;
     }
 
     public void Exit()
     {
-        StartCoroutine(FadeAlpha());
+        StartCoroutine("FadeAlpha");
     }
 
     IEnumerator FadeAlpha()
