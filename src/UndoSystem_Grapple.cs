@@ -91,18 +91,26 @@ public class UndoSystem_Grapple : UndoSystem
     }
 
     /// <summary>
-    /// Joints are added only after the next physics step, once the positions are restored. The
-    /// base's saved partner must still exist here; a half-placed grapple has no spring and no hook
-    /// partner yet.
+    /// Joints are added only after the next physics step, once the positions are restored, in
+    /// place of the ones there. A partner never saved (an end fixed to a body-less surface, or a
+    /// half-placed grapple's hook) gives a joint to the world, as placing it did.
     /// </summary>
     IEnumerator WaitPhysics()
     {
         yield return new WaitForFixedUpdate();
+        foreach (FixedJoint joint in GetComponents<FixedJoint>())
+        {
+            Destroy(joint);
+        }
         FixedJoint joint1 = gameObject.AddComponent<FixedJoint>();
-        joint1.connectedBody = connectedBody.GetComponent<Rigidbody>();
+        joint1.connectedBody = connectedBody ? connectedBody.GetComponent<Rigidbody>() : null;
         GetComponent<Rigidbody>().isKinematic = false;
         GetComponent<BoxCollider>().enabled = true;
 
+        foreach (FixedJoint joint in hook.GetComponents<FixedJoint>())
+        {
+            Destroy(joint);
+        }
         joint1 = hook.gameObject.AddComponent<FixedJoint>();
         joint1.connectedBody = hookConnectedRB ? hookConnectedRB.GetComponent<Rigidbody>() : null;
         hook.GetComponent<Rigidbody>().isKinematic = false;

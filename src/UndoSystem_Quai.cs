@@ -15,13 +15,13 @@ public class UndoSystem_Quai : UndoSystem
     private float mass;
 
     /// <summary>
-    /// Fragments are every transform under child 0, including child 0 itself. Save and restore
-    /// index this list in the same order.
+    /// Fragments are every transform under child 0, including child 0 itself, inactive as they are
+    /// until the fracture. Save and restore index this list in the same order.
     /// </summary>
     private void Start()
     {
 
-        foreach(Transform child in transform.GetChild(0).GetComponentsInChildren<Transform>())
+        foreach(Transform child in transform.GetChild(0).GetComponentsInChildren<Transform>(true))
         {
             children.Add(child);
         }

@@ -288,6 +288,13 @@ public class ToolHandlingAndUndoTests
         Host.Frame();
         NotEqual(Away, Cube("Data cube B").transform.position);
         NoErrors();
+
+        // So is one whose base stands on the ground, which has no body to save.
+        Load("grapple");
+        Do("select Grapple", At(new Vector3(-2, 0, -3)), At(new Vector3(0, 0.5f, -0.5f)));
+        Undo();
+        Host.Frame();
+        NoErrors();
     }
 
     [Fact]
@@ -297,7 +304,8 @@ public class ToolHandlingAndUndoTests
         var a = Body("Data cube A");
         var q = Go("Quai", null, new Vector3(-1.5f, 0.5f, -1.5f), typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody), typeof(FractureObject), typeof(UndoSystem_Quai));
         q.AddComponent<ConfigurableJoint>().connectedBody = a;
-        Go("Piece", Go("Pieces", q.transform).transform, default, typeof(BoxCollider), typeof(Rigidbody)).tag = "Fracture";
+        var piece = Go("Piece", Go("Pieces", q.transform).transform, default, typeof(BoxCollider), typeof(Rigidbody)).transform;
+        piece.tag = "Fracture";
         q.transform.GetChild(0).gameObject.SetActive(false);
         var m = Go("Mine", null, Away + Vector3.up / 2, typeof(MeshRenderer), typeof(SphereCollider), typeof(AudioSource), typeof(Mine), typeof(UndoSystem_Mine));
         m.tag = "Mine";
@@ -337,6 +345,7 @@ public class ToolHandlingAndUndoTests
         Equal("Mine", m.tag);
         Host.Frame();
         False(Rb(q).isKinematic);
+        Equal(q.transform.position, piece.position); // the pieces, saved while hidden, are put back
         Same(a, Single(q.GetComponents<ConfigurableJoint>()).connectedBody);
         NoErrors();
     }
