@@ -80,9 +80,9 @@ public class AlienFXBehavior : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Releases the SDK that Start initialised.
+	/// Releases the SDK that Start initialised, once this object is gone.
 	/// </summary>
-	void OnDisable()
+	void OnDestroy()
 	{
 		AlienFXWrapperMap.LFX_Release ();
 	}

@@ -58,9 +58,9 @@ public class BombBase : ToolBase
 
         ts.delaySlider.interactable = true;
 
-        // The maximum is the current power, so each call caps the slider at the last chosen value.
-        // Power can be lowered but not raised back.
-        ts.powerSlider.maxValue = explosionPower;
+        // The maximum is the power of this bomb type's prefab, so a lowered power can be raised
+        // back up to it.
+        ts.powerSlider.maxValue = tooltype.prefab.GetComponentInChildren<BombBase>().explosionPower;
         ts.powerSlider.value = explosionPower;
         ts.delaySlider.value = delay;
     }
@@ -121,9 +121,9 @@ public class BombBase : ToolBase
             {
                 rb.WakeUp();
                 rb.AddExplosionForce(explosionPower, explosionPos, radius, 0f);
-                // Each Player hit also runs ExplodeRagdoll, which pushes every Player collider in
-                // range. With 3 Player colliders, each one is pushed 4 times.
-                if(hit.tag == "Player")
+                // The hit on Baro himself runs ExplodeRagdoll, which pushes every Player collider
+                // (his ragdoll's bones) in range once more.
+                if(hit.tag == "Player" && hit.GetComponent<Baro>())
                 {
                     hit.GetComponent<Baro>().SendMessage("HitByExplosion");
                     ExplodeRagdoll();

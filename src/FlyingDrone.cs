@@ -138,7 +138,7 @@ public class FlyingDrone : ToolBase
             UpdateUI();
             DroneMovements();
             Debug.DrawRay(new Vector3(transform.position.x,transform.position.y + 0.1f,transform.position.z), new Vector3(0,-0.25f,0),Color.black);
-            if (Input.GetButtonDown("Action"))
+            if (piloting && Input.GetButtonDown("Action"))
             {
                 if (!attached)
                     GrabObject();

@@ -329,7 +329,8 @@ public class GrappleBase : ToolBase
         {
             if (!jammed)
             {
-                if (!isTooClose)
+                // There is no spring to reel until the hook is placed.
+                if (!isTooClose && placed)
                 {
                     Debug.Log(connectedRB.IsSleeping());
                     animator.SetBool("grappling", true);

@@ -54,7 +54,8 @@ public class Mine : MonoBehaviour{
     }
 
     public void Explode() {
-
+        // A mine set off by another one's chain while it waits on its own delay goes off once.
+        CancelInvoke("Explode");
 
         // set the new tag for the mine
         gameObject.tag = "Exploded";

@@ -90,6 +90,7 @@ public class ModularPlatform : MonoBehaviour{
             target[0].position = mainPlatform.position;
         } else {
             AddTarget();
+            target[0].position = mainPlatform.position;
         }
 
 

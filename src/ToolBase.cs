@@ -146,7 +146,8 @@ public class ToolBase : MonoBehaviour {
 
     /// <summary>
     /// Resetting firstPlacement stops a half-placed two-click tool from leaving the next click in
-    /// second-point mode. Refunds unless Done.
+    /// second-point mode. Refunds unless Done. The tools' own Delete then hide them for the undo
+    /// (KillTool); a plain tool such as the beacon is destroyed here.
     /// </summary>
     public virtual void Delete() {
         GameManager.instance.firstPlacement = true;
@@ -157,6 +158,9 @@ public class ToolBase : MonoBehaviour {
         AudioManager.instance.PlaySound(deleteSound);
         UnJamTool();
         DeselectTool();
+        if (GetType() == typeof(ToolBase)) {
+            Destroy(gameObject);
+        }
     }
 
     public virtual void Done() {

@@ -57,9 +57,11 @@ public class WarpZone : ToolBase {
 
     public override void ClickOnTool() {
         if (jammed == false) {
-            // On a re-click while selected, the animator goes back to idle before expanding again.
+            // On a re-click while selected, the animator goes back to idle and the cubes get their
+            // own materials back before expanding again.
             if (selected == true) {
                 visualRadius.GetComponent<Animator>().SetTrigger("idle");
+                ResetShaderOfAllCubesWithinRadius();
             }
             base.ClickOnTool();
             selected = true;
@@ -153,7 +155,9 @@ public class WarpZone : ToolBase {
         }
         GetComponent<MeshRenderer>().enabled = true;
         GameManager.instance.warpZones.Add(gameObject);
-        InitializeJoints();
+        if (attachedObj.Count > 0) {
+            InitializeJoints();
+        }
         base.Start();
     }
 

@@ -42,6 +42,8 @@ public class ExplosivesAndLiftersTests
         BombBase bb = bomb.GetComponent<BombBase>();
         Assert.Equal(400, bb.explosionPower);
         Assert.Equal(1, bb.delay);
+        Play.Do("button Done", Play.At(OnCubeA + new Vector3(0, 0.2f, 0)));
+        Assert.Equal(500, Panel().powerSlider.maxValue); // a lowered power can be raised back
         Play.Do("button Done");
         Assert.Null(Panel());
 
@@ -95,6 +97,17 @@ public class ExplosivesAndLiftersTests
     }
 
     [Fact]
+    public void TwoBombsBesideBaroBothGoOffThoughTheFirstLeavesHisRagdollInTheSecondsRadius()
+    {
+        Play.Level();
+        Play.Beacon();
+        GameManager.instance.baro.bones[0].tag = "Player"; // the ragdoll's bones, which ExplodeRagdoll pushes
+        Play.Do("select SmallBomb", "click -2 0 4", "click -4 0 4", "key B", "wait 1");
+        Assert.All(GameManager.instance.bombs, b => Assert.Single(b.GetComponent<AudioSource>().Played));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void AFastBodyArmsAMineThatBlastsAndSetsOffTheMinesInItsRadius()
     {
         Play.Level();
@@ -115,6 +128,15 @@ public class ExplosivesAndLiftersTests
         Assert.False(b.GetComponent<MeshRenderer>().enabled);
         Assert.Equal("Mine", c.tag);
         Assert.True(c.GetComponent<MeshRenderer>().enabled);
+
+        // A mine set off by the chain while it waits on its own delay goes off once.
+        Mine d = MakeMine(new Vector3(5, 0.25f, -5)), e = MakeMine(new Vector3(7, 0.25f, -5));
+        e.explosionDelay = 1;
+        Play.Do("wait 1");
+        Box("On d", new Vector3(5, 2, -5));
+        Box("On e", new Vector3(7, 2, -5));
+        Play.Do("wait 2");
+        Assert.Equal(new[] { "Alert", "Boom" }, e.GetComponent<AudioSource>().Played.Select(s => s.name));
         Assert.Empty(Host.Exceptions);
     }
 

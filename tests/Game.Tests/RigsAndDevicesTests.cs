@@ -211,11 +211,18 @@ public class RigsAndDevicesTests
     }
 
     [Fact]
-    public void DoneOnAWarpZoneWithTheMouseOnACubeLeavesNoCubePreselected()
+    public void DoneOnAWarpZoneWithTheMouseOnACubeOrAfterAReclickLeavesNoCubePreselected()
     {
         Level("warpZone");
         Play.Do("select WarpZone", "click -7 1 0", "wait 0.1", "click -7 1.1 0", "click 0 0.5 -0.5", "button Done");
         Assert.Equal("data cube a (Instance)", Get<MeshRenderer>("Data cube A").sharedMaterial.name);
+        // Clicked again while still selected (a click on a bomb deselected the bomb, not the zone).
+        Play.Do("select SmallBomb", "click -4 0 -3", "click -7 1.1 0", "click -4 0.2 -3", "click -7 1.1 0", "click 0 0.5 -0.5", "button Done");
+        Assert.Equal("data cube b (Instance)", Get<MeshRenderer>("Data cube B").sharedMaterial.name);
+        // Deleted with no cube linked (the last click let cube A go), it comes back charged on undo.
+        Play.Do("rclick -7 1.1 0");
+        UndoManager.instance.UndoAction();
+        Assert.Equal(0, PointSystem.instance.warpAmount);
     }
 
     [Fact]
@@ -248,11 +255,14 @@ public class RigsAndDevicesTests
     }
 
     [Fact]
-    public void ASecondDroneLeavesBaroFrozenUntilThePilotedOneIsDone()
+    public void ASecondDroneLeavesBaroFrozenAndItsLoadAloneWhileTheOtherIsPiloted()
     {
         Level("flyingDrone");
         Play.Do("select FlyingDrone", "click 0 1 0", OnB, "wait 0.1", "click 0 1.2 0", "wait 0.5");
         Assert.True(Gm.baro.frozen);
+        Action();
+        Assert.Same(Get<Rigidbody>("Data cube A"), Held(Gm.drones[0].transform));
+        Assert.Null(Gm.drones[1].GetComponent<FixedJoint>()); // only the piloted drone grabs
         Play.Do("button Done");
         Assert.False(Gm.baro.frozen);
     }
@@ -350,7 +360,7 @@ public class RigsAndDevicesTests
     }
 
     // A console platform: the root turned so its local z (lift axis) is up, the trigger around Baro.
-    static ModularPlatform Platform(bool autoPilot)
+    static ModularPlatform Platform(bool autoPilot, bool targets = true)
     {
         ModularPlatform m = null;
         Host.Build(() =>
@@ -366,8 +376,11 @@ public class RigsAndDevicesTests
             p.GetComponent<Rigidbody>().isKinematic = true;
             Go("UX Arrows", p, at);
             Box(Go("Under", p, new Vector3(2, -0.05f, 6), typeof(BoxCollider), typeof(ModularPlatformUnderCollision)), new Vector3(1.8f, 1.8f, 0.1f));
-            Go("Target", root, at);
-            Go("Target", root, new Vector3(5, 0, 6));
+            if (targets)
+            {
+                Go("Target", root, at);
+                Go("Target", root, new Vector3(5, 0, 6));
+            }
             m = root.GetComponent<ModularPlatform>();
             Host.Set(m, "mainPlatform", p.transform);
             Host.Set(m, "target", new List<Transform>());
@@ -429,5 +442,14 @@ public class RigsAndDevicesTests
         Host.Run(0.5f);
         Assert.True(p.position.x > 2.9f);
         Assert.False(mp.transform.Find("console").gameObject.activeSelf || mp.GetComponent<BoxCollider>().enabled);
+
+        // With no target set, the one added at the start is where the platform stands.
+        Level();
+        p = Platform(false, false).transform.Find("Platform");
+        Host.Run(0.1f);
+        Action();
+        Axis("Horizontal", 1, 0.5f);
+        Assert.Equal(2, p.position.x, 2);
+        Assert.Empty(Host.Exceptions);
     }
 }

@@ -147,6 +147,11 @@ public class ToolHandlingAndUndoTests
         Same(bomb.GetComponent<UndoSystem_Bombs>(), UndoManager.instance.scriptToUndo);
         Do(At(Away));
         NotSame(bomb, Single(Gm.bombs));
+
+        // The beacon, a tool with no undo of its own, goes once it is refunded.
+        Do(At(BeaconSpot + Vector3.up / 2, "rclick"), At(BeaconSpot + Vector3.up / 2, "rclick"));
+        Null(GameObject.Find("Beacon(Clone)"));
+        Equal(1, Ps.beaconAmount);
         NoErrors();
     }
 
