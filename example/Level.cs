@@ -225,7 +225,7 @@ public static class Level
                 break;
             case T.SupportPole:
                 // The mouse reaches the body hit, and each part has its own: SupportPole gets it through a trigger around the first support.
-                g = Prefab("SupportPole", typeof(SupportPole), typeof(Undosystem_Support)).Box(0.2f, 0.5f, 0.5f, 0.5f, true);
+                g = Prefab("SupportPole", typeof(SupportPole), typeof(UndoSystem_Support)).Box(0.2f, 0.5f, 0.5f, 0.5f, true);
                 SupportPole sp = g.Get<SupportPole>();
                 sp.support1 = Go("Support 1", g, typeof(MeshRenderer), typeof(Rigidbody), typeof(FixedJoint)).Box(0.1f, 0.3f, 0.2f, 0.3f);
                 GameObject pole = Go("Pole", g, typeof(MeshRenderer), typeof(Rigidbody)).Box(0, 1, 1, 1).Off();

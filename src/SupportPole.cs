@@ -159,7 +159,7 @@ public class SupportPole : ToolBase {
     }
 
     /// <summary>
-    /// Hides and freezes the parts instead of destroying them, so Undosystem_Support can bring the
+    /// Hides and freezes the parts instead of destroying them, so UndoSystem_Support can bring the
     /// pole back. The spending canvas shows the +1 refund.
     /// </summary>
     public void KillTool() {
@@ -189,7 +189,7 @@ public class SupportPole : ToolBase {
         pole.GetComponent<MeshRenderer>().enabled = false;
         pole.GetComponent<BoxCollider>().enabled = false;
         pole.GetComponent<Rigidbody>().isKinematic = true;
-        GetComponent<Undosystem_Support>().StoreDeletedObject();
+        GetComponent<UndoSystem_Support>().StoreDeletedObject();
     }
 
     /// <summary>

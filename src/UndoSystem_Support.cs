@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class Undosystem_Support : UndoSystem
+public class UndoSystem_Support : UndoSystem
 {
     public Vector3 support1Pos;
     public Vector3 support2Pos;
