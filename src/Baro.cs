@@ -211,7 +211,6 @@ public class Baro : MonoBehaviour
 		
 		if (h > 0.05f || h < -0.05f || v > 0.05f || v < -0.05f) 
 		{
-			Vector3 m_vector = transform.position + m_CamForward;
 			transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(m_CamForward), Time.deltaTime * 650);
 		}
 		

@@ -67,7 +67,7 @@ public class BombBase : ToolBase
 
     public override void UpdateUISetting(ToolsSetting ts)
     {
-        ts.powertext.text = "Power: " + ts.powerSlider.value.ToString(("0.0"));
+        ts.powertext.text = "Power: " + ts.powerSlider.value.ToString("0.0");
         ts.delayText.text = "Delay: " + ts.delaySlider.value.ToString("0.0") + " Seconds";
         explosionPower = ts.force;
         delay = ts.delay;

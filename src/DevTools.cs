@@ -22,7 +22,7 @@ public class DevTools : MonoBehaviour
             {
                 hideAllUI = true;
 
-                GameManager.instance.isAllUIVisible = false; ;
+                GameManager.instance.isAllUIVisible = false;
             }            
             else if (hideAllUI == true)
             {

@@ -219,7 +219,7 @@ public class GrappleBase : ToolBase
             Destroy(grappleHook.GetComponent<FixedJoint>());
         }
 
-        GetComponent<Rigidbody>().isKinematic = true; ;
+        GetComponent<Rigidbody>().isKinematic = true;
         GetComponent<BoxCollider>().enabled = false;
         transform.GetChild(0).GetComponent<SkinnedMeshRenderer>().enabled = false;
         grappleHook.GetComponent<MeshRenderer>().enabled = false;

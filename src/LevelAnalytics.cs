@@ -59,8 +59,7 @@ public class LevelAnalytics : MonoBehaviour {
 			if(toggle.isOn == true)
 			{
 				print(toggle.transform.Find("Label").GetComponent<TMPro.TextMeshProUGUI>().text);
-				string name = "Survey";
-				Analytics.CustomEvent(name, new Dictionary<string, object>
+				Analytics.CustomEvent("Survey", new Dictionary<string, object>
 				{
 					{ "Answer", toggle.transform.Find("Label").GetComponent<TMPro.TextMeshProUGUI>().text }
 				});

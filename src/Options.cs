@@ -78,15 +78,13 @@ public class Options : MonoBehaviour {
 
     // Toggles
     public void TutorialToggle (bool _isOn) {
-        // Always true, so any call with true takes the second branch.
-        bool isOn = true;
         isTutorialsOn = _isOn;
 
         if (_isOn == false) {
             // Stored as 0 or 1; LoadTutorialToggle reads only these two values.
             SaveLoad.SaveInt("tutorialsToggle", 0);
         }
-        else if (_isOn == isOn) {
+        else {
             SaveLoad.SaveInt("tutorialsToggle", 1);
         }
     }
@@ -95,7 +93,6 @@ public class Options : MonoBehaviour {
     /// Changes every profile in the array, so all cameras that use them follow the setting.
     /// </summary>
     public void MotionblurToggle (bool _isOn) {
-        bool isOn = true;
         isMotionblurOn = _isOn;
 
         if (_isOn == false) {
@@ -104,7 +101,7 @@ public class Options : MonoBehaviour {
                 profile.motionBlur.enabled = false;
             }
         }
-        else if (_isOn == isOn) {
+        else {
             SaveLoad.SaveInt("motionblurToggle", 1);
             foreach (var profile in profiles) {
                 profile.motionBlur.enabled = true;
@@ -113,7 +110,6 @@ public class Options : MonoBehaviour {
     }
 
     public void AntialiasingToggle (bool _isOn) {
-        bool isOn = true;
         isAntialiasingOn = _isOn;
 
         if (_isOn == false) {
@@ -122,7 +118,7 @@ public class Options : MonoBehaviour {
                 profile.antialiasing.enabled = false;
             }
         }
-        else if (_isOn == isOn) {
+        else {
             SaveLoad.SaveInt("antialiasingToggle", 1);
             foreach (var profile in profiles) {
                 profile.antialiasing.enabled = true;
@@ -131,7 +127,6 @@ public class Options : MonoBehaviour {
     }
 
     public void ChromaticToggle (bool _isOn) {
-        bool isOn = true;
         isChromaticOn = _isOn;
 
         if (_isOn == false) {
@@ -140,7 +135,7 @@ public class Options : MonoBehaviour {
                 profile.chromaticAberration.enabled = false;
             }
         }
-        else if (_isOn == isOn) {
+        else {
             SaveLoad.SaveInt("chromaticToggle", 1);
             foreach (var profile in profiles) {
                 profile.chromaticAberration.enabled = true;
@@ -149,14 +144,13 @@ public class Options : MonoBehaviour {
     }
 
     public void VsyncToggle (bool _isOn) {
-        bool isOn = true;
         isVsyncOn = _isOn;
 
         if (_isOn == false) {
             SaveLoad.SaveInt("vsyncToggle", 0);
             QualitySettings.vSyncCount = 0;
         }
-        else if (_isOn == isOn) {
+        else {
             SaveLoad.SaveInt("vsyncToggle", 1);
             QualitySettings.vSyncCount = 1;
         }
@@ -172,8 +166,7 @@ public class Options : MonoBehaviour {
 
     private void LoadLanguage () {
         // Nothing saved keeps the static default, "en".
-        string loadKey = PlayerPrefs.HasKey("language") ? SaveLoad.LoadString("language") : language;
-        language = loadKey;
+        language = PlayerPrefs.HasKey("language") ? SaveLoad.LoadString("language") : language;
     }
 
     private void LoadVolumes () {

@@ -97,7 +97,7 @@ public class SupportPole : ToolBase {
     /// old ones.
     /// </summary>
     void SetJoint() {
-        FixedJoint joint = support1.AddComponent<FixedJoint>() as FixedJoint;
+        FixedJoint joint = support1.AddComponent<FixedJoint>();
         joint.connectedBody = pole.GetComponent<Rigidbody>();
         // Once a force or torque above 3000 acts on it, Unity breaks the joint and the beam comes
         // loose from that support.

@@ -104,15 +104,13 @@ public class TutorialBox : MonoBehaviour
 
     public void DontShowAgain(bool hide)
     {
-        bool toggle = true;
-
         // false turns tutorials on and true turns them off, saved as "tutorialsToggle" 1 or 0.
         if (!hide)
         {
             SaveLoad.SaveInt("tutorialsToggle", 1);
             Options.isTutorialsOn = true;
         }
-        else if (hide == toggle)
+        else
         {
             SaveLoad.SaveInt("tutorialsToggle", 0);
             Options.isTutorialsOn = false;

@@ -270,7 +270,7 @@ public class WarpZone : ToolBase {
                 attachedObj.Add(obj);
                 // Child 2 of the cube is shown while it is linked to this zone.
                 obj.transform.GetChild(2).gameObject.SetActive(true);
-                obj.transform.gameObject.AddComponent<WarpedObject>().parentWarpZone = this;
+                obj.AddComponent<WarpedObject>().parentWarpZone = this;
                 // A single cube gets no joint. Joints start with the second cube.
                 if (attachedObj.Count > 1) {
                     InitializeJoints();
