@@ -15,7 +15,7 @@ public class ConventionBuildManager : MonoBehaviour
     public float delayForPlayingVid = 30f;
 
     private GameObject canvasForIdleVideo;
-    private bool videoPLaying;
+    private bool videoPlaying;
 
     /// <summary>
     /// One timer serves both checks, and mouse movement resets it.
@@ -45,7 +45,7 @@ public class ConventionBuildManager : MonoBehaviour
             CheckForIdle();
             CheckInput();
             CheckToPlayVideo();
-            if (videoPLaying)
+            if (videoPlaying)
                 CheckForAnyButton();
         }
         
@@ -60,7 +60,7 @@ public class ConventionBuildManager : MonoBehaviour
             {
                 canvasForIdleVideo.SetActive(true);
                 AudioManager.instance.musicSource.mute = true;
-                videoPLaying = true;
+                videoPlaying = true;
                 time = 0;
             }
         }
@@ -74,7 +74,7 @@ public class ConventionBuildManager : MonoBehaviour
         {
             AudioManager.instance.musicSource.mute = false;
             canvasForIdleVideo.SetActive(false);
-            videoPLaying = false;
+            videoPlaying = false;
         }
     }
 

@@ -46,14 +46,14 @@ public class GrappleBase : ToolBase
         }
         else
         {
-            RaycastHit hoek;
+            RaycastHit hitRay;
             // The ray stops 0.1 short of the clicked point so the target surface itself is not
             // counted. If the way is blocked, firstPlacement stays false and the next click tries
             // the hook again.
-            if (Physics.Raycast(baseSocket.position, mousePos - baseSocket.position, out hoek, Vector3.Distance(baseSocket.position, mousePos) - 0.1f, mask, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(baseSocket.position, mousePos - baseSocket.position, out hitRay, Vector3.Distance(baseSocket.position, mousePos) - 0.1f, mask, QueryTriggerInteraction.Ignore))
             {
                 // Hits on this grapple's own collider do not block placement.
-                if (hoek.collider.gameObject != gameObject)
+                if (hitRay.collider.gameObject != gameObject)
                 {
                     FeedbackManager.instance.SpawnWarning("Something in the way!");
                     return;

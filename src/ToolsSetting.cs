@@ -12,7 +12,7 @@ using UnityEngine.EventSystems;
 public class ToolsSetting : MonoBehaviour
 {
     private GameObject tool;
-    private string toolName_l;
+    private string toolName;
     private ToolBase toolScript;
 
     public Slider powerSlider;
@@ -33,9 +33,9 @@ public class ToolsSetting : MonoBehaviour
         // component from it.
         tool = GameManager.instance.currentClickedObj;
         toolScript = tool.GetComponent<ToolBase>();
-        toolName_l = toolScript.name;
+        toolName = toolScript.name;
 
-        textName.text = toolName_l;
+        textName.text = toolName;
 
         toolScript.SetUISetting(this);
 

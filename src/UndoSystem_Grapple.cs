@@ -8,7 +8,7 @@ public class UndoSystem_Grapple : UndoSystem
     private Vector3 basePos;
     private Vector3 hookPos;
     private Quaternion baseRot;
-    private Quaternion hookrot;
+    private Quaternion hookRot;
     private float minDistance;
     private GameObject connectedBody;
     private GameObject hookConnectedRB;
@@ -29,7 +29,7 @@ public class UndoSystem_Grapple : UndoSystem
         basePos = transform.position;
         hookPos = hook.position;
         baseRot = transform.rotation;
-        hookrot = hook.rotation;
+        hookRot = hook.rotation;
         done = GetComponent<GrappleBase>().done;
         if (GetComponent<SpringJoint>())
         {
@@ -64,7 +64,7 @@ public class UndoSystem_Grapple : UndoSystem
                 transform.position = basePos;
                 hook.position = hookPos;
                 transform.rotation = baseRot;
-                hook.rotation = hookrot;
+                hook.rotation = hookRot;
                 if (GetComponent<SpringJoint>()) GetComponent<SpringJoint>().minDistance = minDistance;
                 StartCoroutine(WaitPhysics());
             }
@@ -80,7 +80,7 @@ public class UndoSystem_Grapple : UndoSystem
             transform.position = basePos;
             hook.position = hookPos;
             transform.rotation = baseRot;
-            hook.rotation = hookrot;
+            hook.rotation = hookRot;
             if (GetComponent<SpringJoint>()) GetComponent<SpringJoint>().minDistance = minDistance;
             StartCoroutine(WaitPhysics());
 

@@ -8,7 +8,7 @@ public class UndoSystem_Quai : UndoSystem
     List<Transform> children = new List<Transform>();
     List<Vector3> childrenPos = new List<Vector3>();
     List<Quaternion> childrenRot = new List<Quaternion>();
-    private bool isfractured;
+    private bool isFractured;
     private int jointAmount;
     private float breakForce;
     private float breakTorque;
@@ -57,7 +57,7 @@ public class UndoSystem_Quai : UndoSystem
         isEnabled = GetComponent<MeshRenderer>().enabled;
 
 
-        isfractured = GetComponent<FractureObject>().fractured;
+        isFractured = GetComponent<FractureObject>().fractured;
 
         // All joints share one breakForce and breakTorque, taken from the last joint. Example:
         // three joints give jointAmount 3 and three connectedObjects.
@@ -90,7 +90,7 @@ public class UndoSystem_Quai : UndoSystem
         GetComponent<MeshRenderer>().enabled = isEnabled;
         GetComponent<Rigidbody>().velocity = Vector3.zero;
         // Joints and fragments are rebuilt only when the snapshot was not fractured.
-        if (!isfractured)
+        if (!isFractured)
         {
             foreach (ConfigurableJoint joint in GetComponents<ConfigurableJoint>())
             {

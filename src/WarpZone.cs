@@ -321,7 +321,8 @@ public class WarpZone : ToolBase {
         if (obj == attachedObj[0]) {
             foreach (FixedJoint joint in attachedObj[0].GetComponents<FixedJoint>()) {
                 Destroy(joint);
-            }            obj.transform.GetChild(2).gameObject.SetActive(false);
+            }
+            obj.transform.GetChild(2).gameObject.SetActive(false);
             Destroy(obj.GetComponent<WarpedObject>());
             attachedObj.Remove(obj);
 
