@@ -13,11 +13,11 @@ public class ToolManager : MonoBehaviour
     private bool debugging;
 
     //Tools
-    public Tool sb;
     /// <summary>
     /// Each Tool field pairs with the progress bool in the same position: sb with smallBomb,
     /// through ffw with forcefieldWall.
     /// </summary>
+    public Tool sb;
     public Tool mb;
     public Tool lb;
     public Tool hab;
@@ -34,10 +34,10 @@ public class ToolManager : MonoBehaviour
 
     //Progress
     [Header("Progress on tool (locked or unlocked)")]
-    public bool smallBomb = true;
     /// <summary>
     /// smallBomb has no saved key, so only this Inspector value decides whether it is unlocked.
     /// </summary>
+    public bool smallBomb = true;
     public bool mediumBomb;
     public bool largeBomb;
     public bool hotAirBalloon;
