@@ -162,7 +162,7 @@ public class ExplosivesAndLiftersTests
     [Fact]
     public void ABalloonHookedToACubeRisesAndGlowsWhileHeld()
     {
-        Unlocked("hotAirBalloon");
+        Play.Unlocked("hotAirBalloon");
         PointSystem.instance.habAmount = 2;
         Play.Do("select HotAirBalloon", Play.At(OnCubeA));
         GameObject rig = Find("HotAirBalloon(Clone)");
@@ -199,7 +199,7 @@ public class ExplosivesAndLiftersTests
     [Fact]
     public void HoldingHLiftsTheBalloonAndItsCubeAndUndoPutsThemBack()
     {
-        Unlocked("hotAirBalloon");
+        Play.Unlocked("hotAirBalloon");
         Play.Do("select HotAirBalloon", Play.At(OnCubeA), "select SmallBomb", "click -8 0 -6", "key B");
         Transform balloon = Find("HotAirBalloon(Clone)/Balloon").transform, cube = Find("Data cube A").transform;
         float b = balloon.position.y, c = cube.position.y;
@@ -216,7 +216,7 @@ public class ExplosivesAndLiftersTests
     [Fact]
     public void AnUnusedBalloonIsRefundedAndOneThatLosesItsBodyGoesAway()
     {
-        Unlocked("hotAirBalloon");
+        Play.Unlocked("hotAirBalloon");
         Play.Do("select HotAirBalloon", Play.At(OnCubeA));
         HotAirBalloon hab = Find("HotAirBalloon(Clone)").GetComponentInChildren<HotAirBalloon>();
         Play.Do("wait 1", Play.At(hab.transform.position, "rclick"));
@@ -246,7 +246,7 @@ public class ExplosivesAndLiftersTests
     [Fact]
     public void ARocketOnACubeWaitsItsDelayThenPushesAlongItsUpAndIsSpent()
     {
-        Unlocked("rocket");
+        Play.Unlocked("rocket");
         Play.Do("select Rocket", Play.At(new Vector3(0, 0.5f, -0.5f)));
         GameObject rocket = GameManager.instance.rockets.Single();
         Rocket r = rocket.GetComponent<Rocket>();
@@ -282,7 +282,7 @@ public class ExplosivesAndLiftersTests
     [Fact]
     public void ARocketDeletedBeforePlayIsHiddenAndDropped()
     {
-        Unlocked("rocket");
+        Play.Unlocked("rocket");
         Play.Do("select Rocket", Play.At(OnCubeA));
         GameObject rocket = GameManager.instance.rockets.Single();
         Play.Do(Play.At(rocket.transform.position, "rclick"));
@@ -296,7 +296,7 @@ public class ExplosivesAndLiftersTests
     [Fact]
     public void APlanksEndsBindOnceToTheFirstCubeOrCrateTheyTouch()
     {
-        Unlocked("woodPlank");
+        Play.Unlocked("woodPlank");
         Play.Do("select Plank_Wood", Play.At(new Vector3(0.3f, 1, 0)));
         GameObject plank = GameManager.instance.planks.Single();
         PlankInteract a = plank.transform.Find("End A").GetComponent<PlankInteract>(), b = plank.transform.Find("End B").GetComponent<PlankInteract>();
@@ -320,15 +320,6 @@ public class ExplosivesAndLiftersTests
         Assert.False(plank.GetComponent<MeshRenderer>().enabled);
         Assert.Empty(plank.GetComponents<Joint>());
         Assert.Empty(Host.Exceptions);
-    }
-
-    // The level with a tool unlocked, as a saved game unlocks it, and the beacon placed.
-    static void Unlocked(string tool)
-    {
-        Play.Level();
-        PlayerPrefs.SetInt(tool, 1);
-        ToolManager.instance.InitTools();
-        Play.Beacon();
     }
 
     static Mine MakeMine(Vector3 at)

@@ -25,4 +25,13 @@ static class Play
 
     /// <summary>Places the beacon at its spot, as every level starts.</summary>
     public static void Beacon() => Do(At(global::Level.BeaconSpot));
+
+    /// <summary>The level, the tools of these save keys unlocked as a saved game unlocks them, the beacon placed.</summary>
+    public static void Unlocked(params string[] keys)
+    {
+        Level();
+        foreach (string k in keys) PlayerPrefs.SetInt(k, 1);
+        ToolManager.instance.InitTools();
+        Beacon();
+    }
 }

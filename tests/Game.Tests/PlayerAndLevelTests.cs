@@ -87,10 +87,7 @@ public class PlayerAndLevelTests
     [Fact]
     public void HeldKeysDriveTheInputManagersAxesForBaroAndAPilotedDrone()
     {
-        Play.Level();
-        PlayerPrefs.SetInt("flyingDrone", 1);
-        ToolManager.instance.InitTools();
-        Play.Beacon();
+        Play.Unlocked("flyingDrone");
         Play.Do("hold D 1", "wait 4");
         True(B.transform.position.x > -1);
         Play.Do("hold Space 0.5");

@@ -10,15 +10,6 @@ public class RigsAndDevicesTests
 
     static GameManager Gm => GameManager.instance;
 
-    // The level, the tools of these save keys unlocked, the beacon placed.
-    static void Level(params string[] unlocked)
-    {
-        Play.Level();
-        foreach (string k in unlocked) PlayerPrefs.SetInt(k, 1);
-        ToolManager.instance.InitTools();
-        Play.Beacon();
-    }
-
     static T Get<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     static Rigidbody Held(Component c) => c.GetComponent<FixedJoint>().connectedBody;
@@ -75,7 +66,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void GrappleHooksTwoBodiesAndReelsThemInWhileGIsHeld()
     {
-        Level("grapple");
+        Play.Unlocked("grapple");
         Play.Do("select Grapple", OnA);
         GrappleBase gb = Get<GrappleBase>("Grapple(Clone)");
         Assert.Same(Get<Rigidbody>("Data cube A"), Held(gb));
@@ -103,7 +94,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void JammedGrappleWarnsOncePerPressAndOneThatLosesABodyGoesHalfASecondLater()
     {
-        Level("grapple");
+        Play.Unlocked("grapple");
         Play.Do("select Grapple", OnA, OnC);
         GrappleBase gb = Get<GrappleBase>("Grapple(Clone)");
         gb.JamTool();
@@ -128,7 +119,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void MagnetGrapplePullsItsEndsOnlyWhileTheLevelPlaysAndIsDestroyedOnDelete()
     {
-        Level("magnetGrapple");
+        Play.Unlocked("magnetGrapple");
         Transform a = GameObject.Find("Data cube A").transform, b = GameObject.Find("Data cube B").transform;
         Play.Do("select MagnetGrapple", OnA, OnB, "wait 1");
         MagneticGrapple g = Get<MagneticGrapple>("MagnetGrapple(Clone)");
@@ -143,7 +134,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void SupportPoleSpansItsSupportsAndJoinsThemToThePoleWithABreakForceOf3000()
     {
-        Level("supportPole");
+        Play.Unlocked("supportPole");
         Play.Do("select SupportPole", OnA, OnB);
         SupportPole sp = Get<SupportPole>("SupportPole(Clone)");
         Assert.Equal("Something in the way!", Warning());
@@ -164,7 +155,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void APlacedSupportPoleIsHoveredSelectedAndDeletedAtItsFirstSupport()
     {
-        Level("supportPole");
+        Play.Unlocked("supportPole");
         Play.Do("select SupportPole", "click -2 0 -3", "click -2 0 -1.5", "wait 0.2", "click -2 0 -3");
         SupportPole sp = Get<SupportPole>("SupportPole(Clone)");
         Assert.Same(sp.gameObject, Gm.currentClickedObj);
@@ -176,7 +167,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void WarpZoneLinksUpToTwoCubesAndLetsThemGo()
     {
-        Level("warpZone");
+        Play.Unlocked("warpZone");
         GameObject a = GameObject.Find("Data cube A"), b = GameObject.Find("Data cube B");
         string Mat(GameObject cube) => cube.GetComponent<MeshRenderer>().sharedMaterial.name;
         Play.Do("select WarpZone", "click -7 1 0", "wait 0.1");
@@ -213,7 +204,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void DoneOnAWarpZoneWithTheMouseOnACubeOrAfterAReclickLeavesNoCubePreselected()
     {
-        Level("warpZone");
+        Play.Unlocked("warpZone");
         Play.Do("select WarpZone", "click -7 1 0", "wait 0.1", "click -7 1.1 0", "click 0 0.5 -0.5", "button Done");
         Assert.Equal("data cube a (Instance)", Get<MeshRenderer>("Data cube A").sharedMaterial.name);
         // Clicked again while still selected (a click on a bomb deselected the bomb, not the zone).
@@ -228,7 +219,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void PilotedDroneCarriesTheBodyUnderItAndDropsItWhenItsBatteryIsEmpty()
     {
-        Level("flyingDrone");
+        Play.Unlocked("flyingDrone");
         GameObject a = GameObject.Find("Data cube A");
         Play.Do("select FlyingDrone", "click 0 1 0", "wait 0.1");
         FlyingDrone d = Get<FlyingDrone>("FlyingDrone(Clone)");
@@ -257,7 +248,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void ASecondDroneLeavesBaroFrozenAndItsLoadAloneWhileTheOtherIsPiloted()
     {
-        Level("flyingDrone");
+        Play.Unlocked("flyingDrone");
         Play.Do("select FlyingDrone", "click 0 1 0", OnB, "wait 0.1", "click 0 1.2 0", "wait 0.5");
         Assert.True(Gm.baro.frozen);
         Action();
@@ -270,7 +261,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void ForcefieldWallHidesWhileJammedAndDeletedAndComesBackOnUndo()
     {
-        Level("forcefieldWall");
+        Play.Unlocked("forcefieldWall");
         Play.Do("select ForcefieldWall", "click 0 1 0");
         ForcefieldWall f = Get<ForcefieldWall>("ForcefieldWall(Clone)");
         Transform wall = f.transform.GetChild(0);
@@ -293,7 +284,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void SupportPoleFromACubesTopToTheCorruptedCubesSideIsNotStoppedByTheCubeItStartsOn()
     {
-        Level("supportPole");
+        Play.Unlocked("supportPole");
         Play.Do("select SupportPole", "click -0.4 1 0", OnC);
         Assert.True(Get<SupportPole>("SupportPole(Clone)").placed);
         Assert.Equal("", Warning());
@@ -302,7 +293,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void ObjectScalerIsRefundedOnDeleteAndChargedAgainOnUndo()
     {
-        Level("objectScaler");
+        Play.Unlocked("objectScaler");
         Play.Do("select ObjectScaler", OnB);
         ObjectScaler s = Get<ObjectScaler>("ObjectScaler(Clone)");
         Assert.Equal(0, PointSystem.instance.scalerAmount);
@@ -318,7 +309,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void PressurePlateSwitchesItsForcefieldsUnderWeightUnlessJammed()
     {
-        Level();
+        Play.Unlocked();
         PressurePlate plate = null;
         GameObject on = new GameObject("Field on"), off = new GameObject("Field off");
         Host.Build(() =>
@@ -392,7 +383,7 @@ public class RigsAndDevicesTests
     [Fact]
     public void ModularPlatformMovesFromItsConsoleOrOnAutopilot()
     {
-        Level();
+        Play.Unlocked();
         ModularPlatform mp = Platform(false);
         Transform p = mp.transform.Find("Platform");
         GameObject arrows = p.Find("UX Arrows").gameObject;
@@ -432,7 +423,7 @@ public class RigsAndDevicesTests
         Action();
         Assert.True(Gm.baro.frozen && arrows.activeSelf);
 
-        Level();
+        Play.Unlocked();
         mp = Platform(true);
         p = mp.transform.Find("Platform");
         Host.Run(1.5f);
@@ -444,7 +435,7 @@ public class RigsAndDevicesTests
         Assert.False(mp.transform.Find("console").gameObject.activeSelf || mp.GetComponent<BoxCollider>().enabled);
 
         // With no target set, the one added at the start is where the platform stands.
-        Level();
+        Play.Unlocked();
         p = Platform(false, false).transform.Find("Platform");
         Host.Run(0.1f);
         Action();
